@@ -11,7 +11,6 @@ using ConfigMission = com.torvinex.pangolin.config.MissionTemplate;
 using ConfigEvent = com.torvinex.pangolin.config.EventTemplate;
 using ConfigLevel = com.torvinex.pangolin.config.LevelTemplate;
 using com.torvinex.pangolin.model;
-using com.torvinex.pangolin.config.reqs;
 
 /// <summary>
 /// One panel for a single event state. It fills labels and images from the event template and the

@@ -11,7 +11,6 @@ using ConfigLevelList = com.torvinex.pangolin.config.LevelList;
 using ConfigLevel = com.torvinex.pangolin.config.LevelTemplate;
 using ConfigEvent = com.torvinex.pangolin.config.EventTemplate;
 using com.torvinex.pangolin.model;
-using com.torvinex.pangolin.config.reqs;
 using System.Collections;
 
 using EventStateType = com.torvinex.pangolin.model.EventStateType;

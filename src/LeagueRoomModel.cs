@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.model;
-using SpaceApe.Recovery;
 using JsonFx.Json;
 using UnityEngine;
 

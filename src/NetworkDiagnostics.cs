@@ -83,7 +83,7 @@ public class NetworkDiagnostics : MonoBehaviour
 		labelRect.y += yPos;
 		GUI.Label(labelRect, string.Format("HaveDoneInitialSync={0}", network.HaveDoneInitialSync.ToString()));
 
-		if (network.State == NetworkManager.NetworkState.Offline)
+		if (network.State == NetworkManager.NetworkState.Disconnected)
 		{
 			// Goes negative once the next attempt is overdue.
 			double sec = (network.LastConnectionAttemptTime.Add(network.MininumConnectionAttemptWait) - DateTime.UtcNow).TotalSeconds;

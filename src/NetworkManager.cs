@@ -14,7 +14,6 @@ using UnityEngine;
 using Network;
 
 using ELeaderboardType = com.torvinex.pangolin.model.LeaderboardType;
-using Analytics;
 
 public class NetworkManager {
 	public enum NetworkState {

@@ -8,7 +8,7 @@ public static class NetworkUtil {
 	/// True once the call has ended, in either success or failure. False for null.
 	/// </summary>
 	public static bool IsFinished(this INetworkCommand call) {
-		return call != null && call.CallStatus != null && (call.CallStatus.Status == NetworkCallStatus.SUCCESS || call.CallStatus.Status == NetworkCallStatus.FAIL);
+		return call != null && call.CallStatus != null && (call.CallStatus.Status == NetworkCallStatus.Success || call.CallStatus.Status == NetworkCallStatus.Failed);
 	}
 
 }

@@ -357,7 +357,7 @@ public static class PangolinIAP
 				cmd,																											//Run the command we just set up (so network is connected and commands can run
 				GameConfigHandler.Instance.Data.NetworkConfig.StartPurchaseTimeout ) );
 		// CallStatus is null when RunCommand could not start the command.
-		if(cmd.CallStatus == null || cmd.CallStatus.Status == NetworkCallStatus.Error)											//Command fallover exit
+		if(cmd.CallStatus == null || cmd.CallStatus.Status == NetworkCallStatus.Failed)											//Command fallover exit
 		{
 			Logger.DebugCh( "iap", "error with StartPurchaseCommand.", "cmd.CallStatus exists?", cmd.CallStatus != null );
 			HideTransition();
@@ -619,7 +619,7 @@ public static class PangolinIAP
 		
 		yield return App.Instance.StartCoroutine(RunCommand(cmd, GameConfigHandler.Instance.Data.NetworkConfig.ConsumePurchaseTimeout));							//Run our command to the server to receive our rewards
 
-		if(cmd.CallStatus == null || cmd.CallStatus.Status == NetworkCallStatus.Error)																		//Bail if that fails
+		if(cmd.CallStatus == null || cmd.CallStatus.Status == NetworkCallStatus.Failed)																		//Bail if that fails
 		{
 			HideTransition(); 
 			Logger.ErrorCh("iap", LOGCODE.IAP_CONSUME_COMMAND_FAILED, "Failed to complete consume purchase command", cmd.CallStatus != null ? cmd.CallStatus.Status.ToString() : "NULL");
@@ -723,7 +723,7 @@ public static class PangolinIAP
 			yield break;
 		}
 		DateTime timeoutAt = DateTime.UtcNow.AddMilliseconds( (double)timeoutMs );													//Timeout in ms if no response
-		while( cmd.CallStatus.Status == NetworkCallStatus.NotStarted || cmd.CallStatus.Status == NetworkCallStatus.Executing )		//Wait for network call to finish
+		while( cmd.CallStatus.Status == NetworkCallStatus.NotStarted || cmd.CallStatus.Status == NetworkCallStatus.InProgress )		//Wait for network call to finish
 		{
 			if(DateTime.UtcNow >= timeoutAt) 																						//Timed out
 			{
@@ -761,7 +761,7 @@ public static class PangolinIAP
 						{
 							if(iapChestDefn.increaseStatOnSuccess != StatType.None)															//Some chests increase a stat on success
 							{
-								profile.Stats.Add(iapChestDefn.increaseStatOnSuccess);
+								profile.Stats.Add(iapChestDefn.increaseStatOnSuccess, 1);
 							}
 						}
 						else 
@@ -775,7 +775,7 @@ public static class PangolinIAP
 							Logger.DebugCh( "iap", "SKU template ", skuTemplate.id );
 							int currencyValue = skuTemplate.nominalUsdCentsValue;
 							profile.Stats.Add( StatType.IAPSpend, currencyValue );
-							profile.Stats.Add( StatType.IAPCount );
+							profile.Stats.Add( StatType.IAPCount, 1 );
 							// IAPCount is incremented first, so the divisor is at least 1.
 							// Example: spends of 499 and 999 cents give IAPSpend 1498, IAPCount 2
 							// and MeanIAPSpend 749.

@@ -229,12 +229,12 @@ public class PlayerAds : IDisposable, IProfileComponent
             switch (type)
             {
                 case AdsType.RewardedVideo:
-                    Profile.Stats.Add(StatType.VideoAdsWatched);
+                    Profile.Stats.Add(StatType.VideoAdsWatched, 1);
                     AppsFlyerUtils.TrackVideoView();
                     break;
 
                 case AdsType.Interstitial:
-                    Profile.Stats.Add(StatType.InterstitialsWatched);
+                    Profile.Stats.Add(StatType.InterstitialsWatched, 1);
                     AppsFlyerUtils.TrackInterstitialView();
                     break;
             }
@@ -561,7 +561,7 @@ public class PlayerAds : IDisposable, IProfileComponent
             if (videoEventType != VideoEventType.Interstitial)
             {
                 // Only non-interstitial prompts are counted, matching the MaxPrompts check above.
-                Profile.Stats.Add(StatType.VideoPromptsSeen);
+                Profile.Stats.Add(StatType.VideoPromptsSeen, 1);
             }
 
             int duration = videoEvent != null ? videoEvent.EventDuration : 0;

@@ -15,7 +15,6 @@ using RakshaTO;
 using RenviDex;
 using UnityEngine;
 using UnityEngine.Networking;
-using Logger = TorviNex.Logger.Logger;
 using Object = System.Object;
 
 /// <summary>

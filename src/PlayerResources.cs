@@ -83,17 +83,17 @@ public class PlayerResources : ResourcesCollection, IDisposable, IProfileCompone
             {
                 foreach (var resource in NextLevel.Rewards)
                 {
-                    Add(resource, fireEvent: false, kpiTriggers: false);
+                    Add(resource);
                 }
 
                 // Tops up to the cap, e.g. cap 5 and 2 held adds 3.
                 if (NextLevel.RefreshFuel && Get(ResourceType.SoftCurrency2) < GetCap(ResourceType.SoftCurrency2))
                 {
-                    Add(ResourceType.SoftCurrency2, GetCap(ResourceType.SoftCurrency2) - Get(ResourceType.SoftCurrency2), causedByUserAction: true);
+                    Add(ResourceType.SoftCurrency2, GetCap(ResourceType.SoftCurrency2) - Get(ResourceType.SoftCurrency2), autoUpdateUI: true);
                 }
 
                 var oldLevel = Get(ResourceType.Level);
-                Add(ResourceType.Level, 1, causedByUserAction: true);
+                Add(ResourceType.Level, 1, autoUpdateUI: true);
                 var newLevel = Get(ResourceType.Level);
 
                 App.Instance.ProfileUtil.OnLevelUp.Fire(oldLevel, newLevel);
@@ -195,7 +195,7 @@ public class PlayerResources : ResourcesCollection, IDisposable, IProfileCompone
                 // At most one key is granted per call, even if progress is 2 or more.
                 keyCharger.ConsumeOneCharge();
 
-                Add(ResourceType.SoftCurrency2, 1, causedByUserAction: true);
+                Add(ResourceType.SoftCurrency2, 1, autoUpdateUI: true);
                 Profile.MarkDirty();
             }
         }

@@ -247,7 +247,7 @@ public class PlayerStats : IDisposable, IProfileComponent
     /// </summary>
     public void SetTag(MissionTagType tag, bool value)
     {
-        if (tag == MissionTagType.None)
+        if (tag == MissionTagType.NA)
         {
             return;
         }
@@ -257,7 +257,7 @@ public class PlayerStats : IDisposable, IProfileComponent
 
     public void AddTag(MissionTagType tag)
     {
-        if (tag == MissionTagType.None)
+        if (tag == MissionTagType.NA)
         {
             return;
         }
@@ -267,7 +267,7 @@ public class PlayerStats : IDisposable, IProfileComponent
 
     public void RemoveTag(MissionTagType tag)
     {
-        if (tag == MissionTagType.None)
+        if (tag == MissionTagType.NA)
         {
             return;
         }

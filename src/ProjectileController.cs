@@ -49,7 +49,7 @@ public class ProjectileController : ICollidable, IController, IProjectileControl
 				// Forward component is half the speed, up for player shots and down for enemy
 				// shots; x is the horizontal gap to the input runner. Only the ratio matters after
 				// normalizing: speed 100 and a gap of 50 steer at 45 degrees.
-				var velocity = Model.Definition.speed * 0.5f * ( (Model.Team == Team.Player) ? Vector3.up : - Vector3.up);
+				var velocity = Model.Definition.speed * 0.5f * ( (Model.Team == Teams.Player) ? Vector3.up : - Vector3.up);
 				velocity.x = PlayerInput.Runner.Position - Model.Runner.Position;
 
 				Model.Direction = Vector3.SmoothDamp(Model.Direction, velocity.normalized, ref directionVelocity, 0.15f);
@@ -83,7 +83,7 @@ public class ProjectileController : ICollidable, IController, IProjectileControl
 			}
 			case TargetType.Random: //steer towards a random horizontal position
 			{
-				var velocity = Model.Definition.speed * 0.5f * ( (Model.Team == Team.Player) ? Vector3.up : - Vector3.up);
+				var velocity = Model.Definition.speed * 0.5f * ( (Model.Team == Teams.Player) ? Vector3.up : - Vector3.up);
 
 				// Target x is RandomNumber * 467.5, so RandomNumber 1 aims at 467.5.
 				var target = Model.RandomNumber * 935f * 0.5f;

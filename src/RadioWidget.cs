@@ -1,6 +1,6 @@
 using UnityEngine;
 using TorviNex.UnityCommon;
-using Radio;
+using MelvaRa;
 using UnityEngine.UI;
 
 public class RadioWidget : MonoBehaviour {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using net.torvinex.chromez;
 using com.torvinex.pangolin.config;
 using UnityEngine.UI;
 

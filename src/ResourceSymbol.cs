@@ -68,9 +68,9 @@ public class ResourceSymbol : MonoBehaviour, IPoolableGameObject, UISymbolic, UI
     /// </summary>
     private void RemoveAutoTrack()
     {
-        if (AutoTrackResource != ResourceType.None && Profile != null)
+        if (AutoTrackResource != ResourceType.NA && Profile != null)
         {
-            Profile.Resources.Changed -= HandleProfileChanged;
+            Profile.Resources.Changed.Remove(HandleProfileChanged);
         }
     }
 
@@ -83,7 +83,7 @@ public class ResourceSymbol : MonoBehaviour, IPoolableGameObject, UISymbolic, UI
     {
         RemoveAutoTrack();
         Profile = playerProfile;
-        if (AutoTrackResource != ResourceType.None)
+        if (AutoTrackResource != ResourceType.NA)
         {
             AutoUpdateFromProfile(AutoTrackResource);
         }
@@ -170,7 +170,7 @@ public class ResourceSymbol : MonoBehaviour, IPoolableGameObject, UISymbolic, UI
 
     public void OnSymbolUpdated()
     {
-        if (AutoTrackResource != ResourceType.None)
+        if (AutoTrackResource != ResourceType.NA)
         {
             Set(AutoTrackResource, 1000000);
         }

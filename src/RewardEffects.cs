@@ -254,7 +254,7 @@ public class RewardEffects : MonoBehaviour {
     {
         // Ends without any counter update when the type is None, has no setting, or lacks prefabs
         // or positions.
-        if (resourceType == ResourceType.None)
+        if (resourceType == ResourceType.NA)
             yield break;
 
         ResourceType type = resourceType;

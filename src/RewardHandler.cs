@@ -106,7 +106,7 @@ public class RewardHandler
         Debug.LogFormat("Started OnTutorialPhase_Sequence For {0}", tutorialPhase.id);
 
         // NONE means the phase may open in any UI state.
-        if(tutorialPhase.requiredUIState != UIState.NONE)
+        if(tutorialPhase.requiredUIState != UIStates.None)
         {
             while(App.Instance.RootUI.ActiveUIState != tutorialPhase.requiredUIState)
             {

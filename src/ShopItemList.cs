@@ -3,7 +3,6 @@ using System.Linq;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.model;
 using UnityEngine;
-using Logger = TorviNex.Logger.Logger;
 
 // Handles the display of ShopItems in a scrollable list, grouping items into rows of rowPrefab
 public class ShopItemList : MonoBehaviour

@@ -274,4 +274,9 @@ namespace UnityEngine
 			EngineLoop.StopCoroutines(c => c.owner == this);
 		}
 	}
+
+	/// <summary>Draws a sprite in the world; nothing is drawn here.</summary>
+	public sealed class SpriteRenderer : Component
+	{
+	}
 }

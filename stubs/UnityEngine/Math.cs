@@ -16,6 +16,11 @@ namespace UnityEngine
 			this.y = y;
 		}
 
+		public float sqrMagnitude
+		{
+			get { return x * x + y * y; }
+		}
+
 		public static Vector2 operator +(Vector2 a, Vector2 b)
 		{
 			return new Vector2(a.x + b.x, a.y + b.y);

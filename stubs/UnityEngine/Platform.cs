@@ -241,7 +241,8 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0
+		None = 0,
+		Escape = 27
 	}
 
 	/// <summary>There is no keyboard: no key is ever down.</summary>

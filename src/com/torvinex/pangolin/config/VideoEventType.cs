@@ -21,5 +21,9 @@ namespace com.torvinex.pangolin.config
 		/// Trigger the video as an interstitial.
 		/// </summary>
 		Interstitial = 3,
+		/// <summary>
+		/// Trigger a video that offers an app to install.
+		/// </summary>
+		AppInstall = 4,
 	}
 }

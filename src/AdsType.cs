@@ -1,0 +1,5 @@
+public enum AdsType
+{
+    RewardedVideo,
+    Interstitial
+}

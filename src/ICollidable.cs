@@ -1,0 +1,4 @@
+public interface ICollidable
+{
+	void OnCollision(ICollidable other);
+}

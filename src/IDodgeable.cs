@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IDodgeable
+{
+	void OnDodge(IDodgeable other, Vector3 position);
+}

@@ -1,0 +1,4 @@
+public interface IObstacleController
+{
+	void HandleCollision(ICollidable other);
+}

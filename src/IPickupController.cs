@@ -1,0 +1,4 @@
+public interface IPickupController
+{
+	void HandleCollision(ICollidable other);
+}

@@ -1,0 +1,4 @@
+public interface IProjectileController
+{
+	void OnCollision(ICollidable other);
+}

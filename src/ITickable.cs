@@ -1,0 +1,4 @@
+public interface ITickable
+{
+	void Tick(float deltaTime);
+}

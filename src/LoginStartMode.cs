@@ -1,0 +1,5 @@
+public enum LoginStartMode
+{
+	Online,
+	DevLogin
+}

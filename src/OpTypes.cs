@@ -1,0 +1,9 @@
+/// <summary>
+/// How a profile operation runs. Real applies it; DryRun runs every check and reports the result
+/// without changing anything.
+/// </summary>
+public enum OpTypes
+{
+    Real,
+    DryRun,
+}

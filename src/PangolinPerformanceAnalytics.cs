@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+public class PangolinPerformanceAnalytics : PerformanceAnalytics
+{
+    protected override void TrackPerformanceEvent(string eventName, Dictionary<string, object> eventData)
+    {
+        PangolinAnalytics.AddClientParameters(eventData);
+        PangolinAnalytics.AddApplicationParameters(eventData);
+        Analytics.TrackEvent(eventName, eventData);
+    }
+}

@@ -1,0 +1,5 @@
+public class PersistedStartEventMission : BaseCommsPersistence
+{
+	public string eventId;
+	public string missionId;
+}

@@ -1,0 +1,6 @@
+using com.torvinex.pangolin.model;
+
+public class PersistedUpdateProfileAudit : BaseCommsPersistence
+{
+	public UserProfileTO userProfile;
+}

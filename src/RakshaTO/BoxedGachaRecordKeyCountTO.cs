@@ -1,0 +1,10 @@
+using raksha;
+
+namespace RakshaTO
+{
+	public class BoxedGachaRecordKeyCountTO : ProtoItem
+	{
+		public string boxKey;
+		public int count;
+	}
+}

@@ -1,0 +1,5 @@
+public enum Teams
+{
+	Player = 0,
+	Enemy = 1
+}

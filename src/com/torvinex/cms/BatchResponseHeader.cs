@@ -1,0 +1,8 @@
+using raksha;
+
+namespace com.torvinex.cms
+{
+	public class BatchResponseHeader : ProtoItem
+	{
+	}
+}

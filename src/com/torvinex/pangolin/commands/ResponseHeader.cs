@@ -1,0 +1,8 @@
+using raksha;
+
+namespace com.torvinex.pangolin.commands
+{
+	public class ResponseHeader : ProtoItem
+	{
+	}
+}

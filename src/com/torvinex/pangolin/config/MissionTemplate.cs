@@ -1,0 +1,63 @@
+using System.Globalization;
+using com.torvinex.sharedlang;
+using raksha;
+
+namespace com.torvinex.pangolin.config
+{
+	/// <summary>
+	/// A mission: reach Amount to earn Rewards (scaled by the player's level when
+	/// RewardsScaleWithLevel). Event missions may override the event's looks.
+	/// </summary>
+	public class MissionTemplate : RakshaItem
+	{
+		public string id = string.Empty;
+
+		public string Name_id = string.Empty;
+
+		[JsonFx.Json.JsonIgnore]
+		[Newtonsoft.Json.JsonIgnore]
+		public Translation Name
+		{
+			get { return GetDb<LangConfig>().GetTranslationById(Name_id); }
+		}
+
+		/// <summary>
+		/// Its text takes the amount as {0}.
+		/// </summary>
+		public string Desc_id = string.Empty;
+
+		[JsonFx.Json.JsonIgnore]
+		[Newtonsoft.Json.JsonIgnore]
+		public Translation Desc
+		{
+			get { return GetDb<LangConfig>().GetTranslationById(Desc_id); }
+		}
+
+		public long Amount;
+
+		public Resource[] Rewards = new Resource[0];
+
+		public bool RewardsScaleWithLevel;
+
+		/// <summary>
+		/// Null when the mission keeps the event's looks.
+		/// </summary>
+		public EventOverridesTemplate EventOverrides;
+
+		public MissionTemplate() {}
+		public MissionTemplate(RakshaRoot root) : base(root) {}
+
+		/// <summary>
+		/// The target amount for display, with thousands separators ("12,500").
+		/// </summary>
+		public string GetAmountAsText()
+		{
+			return GetAmountAsText(Amount);
+		}
+
+		public string GetAmountAsText(long amount)
+		{
+			return amount.ToString("N0", CultureInfo.InvariantCulture);
+		}
+	}
+}
