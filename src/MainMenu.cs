@@ -4,4 +4,8 @@
 /// </summary>
 public class MainMenu : BaseDialog
 {
+    public void Play()
+    {
+        App.Instance.StartNewGame();
+    }
 }

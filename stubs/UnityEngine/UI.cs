@@ -146,6 +146,19 @@ namespace UnityEngine.UI
 		}
 	}
 
+	/// <summary>A text field; the host types into it.</summary>
+	public class InputField : Selectable
+	{
+		[SerializeField]
+		private string m_Text = "";
+
+		public string text
+		{
+			get { return m_Text; }
+			set { m_Text = value ?? ""; }
+		}
+	}
+
 	public class ScrollRect : MonoBehaviour
 	{
 		public Vector2 velocity { get; set; }
