@@ -6,7 +6,8 @@ using UnityEngine;
 /// Starts the game as a player would: the server stand-in if none is listening, the Startup scene,
 /// then frames and the typed commands that stand for touch and screen (see "help").
 /// Options: --data DIR (the device's data folder; a second one plays a second device),
-/// --platform Android|IPhonePlayer, --device MODEL. The same settings can come from the
+/// --platform Android|IPhonePlayer, --device MODEL, --server-port N (instead of the client
+/// settings' port). The same settings can come from the
 /// environment (PANGOLIN_DATA_PATH, PANGOLIN_PLATFORM, PANGOLIN_DEVICE_MODEL, PANGOLIN_SEED).
 /// </summary>
 public static class Program
@@ -29,6 +30,9 @@ public static class Program
 					break;
 				case "--device":
 					Environment.SetEnvironmentVariable("PANGOLIN_DEVICE_MODEL", args[i + 1]);
+					break;
+				case "--server-port":
+					AppConfig.Selected().Login.port = int.Parse(args[i + 1]);
 					break;
 				default:
 					Console.Error.WriteLine("unknown option " + args[i]);
