@@ -732,7 +732,12 @@ public class App : MonoBehaviour
     { 
         if (isBanned)
         {
-            SetBannedDialog(true);
+            // A marked ban is already on screen (CheckForBanned or an earlier refused login), so
+            // the refusals of later login retries queue no second dialog for the unban to reveal.
+            if (!File.Exists(bannedFilePath))
+            {
+                SetBannedDialog(true);
+            }
             File.WriteAllText(bannedFilePath, "banned");
         }
         else
@@ -830,6 +835,12 @@ public class App : MonoBehaviour
 
     protected void OnDestroy()
     {
+        // Links that arrive before the next App (after Restart) installs its callback are held
+        // for it, instead of going to this App's discarded profile.
+        if (_instance == this)
+        {
+            AppsFlyerUtils.OnDeepLinkAttributionRecieved = null;
+        }
         if (RootUI)
         {
             DestroyImmediate(RootUI.transform.root.gameObject);

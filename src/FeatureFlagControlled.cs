@@ -18,7 +18,7 @@ public class FeatureFlagControlled : MonoBehaviour
         }
     }
 
-    void OnEnabled()
+    void OnEnable()
     {
         if (!string.IsNullOrEmpty(FlagID))
         {

@@ -1,20 +1,512 @@
-using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using com.torvinex.pangolin.cms.logic;
+using com.torvinex.pangolin.config;
+using com.torvinex.pangolin.model;
 using UnityEngine;
 
 /// <summary>
 /// Builds a race and drives it to its end. App creates it on a blank scene, waits for CreateGame
 /// behind the transition, then starts RunGame without waiting for it.
+/// The road has LaneCount lanes LaneWidth apart, centred on x = 0; the player keeps to its lane and
+/// drives up the road (Distance). Traffic, obstacles and pickups appear SpawnAhead in front of it
+/// in a random lane and leave the road DespawnBehind it. Two things touch when they are in the
+/// same lane and less than HitLength apart along the road.
 /// </summary>
 public class GameRunner : MonoBehaviour
 {
+	public const int LaneCount = 4;
+	public const float LaneWidth = 2f;
+	public const int PlayerLane = 1;
+	public const float SpawnAhead = 40f;
+	public const float DespawnBehind = 10f;
+	public const float HitLength = 1.5f;
+
+	public const string DebugHUDPrefab = "UIPrefabs/HUD/DebugHUD";
+	public const string ContinueHUDPrefab = "UIPrefabs/HUD/ContinueHUD";
+
+	/// <summary>
+	/// A weapon mounted on a vehicle, drone or obstacle, firing while its owner lives.
+	/// </summary>
+	private class Gun
+	{
+		public WeaponSystem Weapons;
+		public WeaponTemplate Weapon;
+		public Buffable Buffs;
+		public Health Health;
+		public float Cooldown;
+	}
+
+	private readonly List<Gun> guns = new List<Gun>();
+	private readonly HashSet<object> dodged = new HashSet<object>();
+	private readonly List<BaseHUD> huds = new List<BaseHUD>();
+
+	private PlayerProfile profile;
+	private GameSessionModel session;
+	private VehicleModel player;
+	private IInputController input;
+	private float roadLength;
+	private float nextVehicleSpawn;
+	private float nextObstacleSpawn;
+	private float nextPickupSpawn;
+
+	/// <summary>
+	/// The distance the player has driven.
+	/// </summary>
+	private long Score
+	{
+		get { return (long)player.Runner.Distance; }
+	}
+
 	public IEnumerator CreateGame(PlayerProfile profile, IPangolinCoroutineRunner coroutineRunner, App.RaceSettingOverrides raceSettingOverrides)
 	{
-		throw new NotImplementedException("issue 6: build the race session (player vehicle, drones, HUDs, road) from the profile and the zone");
+		this.profile = profile;
+		ZoneTemplate zone = raceSettingOverrides != null && raceSettingOverrides.ZoneTemplate != null
+			? raceSettingOverrides.ZoneTemplate
+			: GameConfigHandler.Instance.Data.ZoneDatabase[0];
+
+		session = new GameSessionModel();
+		session.Profile = profile;
+		session.Zone = zone;
+		session.ActiveZoneFauna = zone.fauna;
+		session.RivalTracking = CreateRivalTracker();
+
+		// The menu makes way for the race; GotoMenuTask opens a new one afterwards.
+		RootUI root = App.Instance.RootUI;
+		BaseDialog dialog = root.Dialogs.CurrentDialog;
+		while (dialog != null)
+		{
+			dialog.Close();
+			if (root.Dialogs.CurrentDialog == dialog)
+			{
+				break;
+			}
+			dialog = root.Dialogs.CurrentDialog;
+		}
+
+		player = new VehicleModel();
+		player.Definition = profile.Garage.Vehicles[0];
+		player.Controller = new VehicleController(player, profile);
+		player.Team = Teams.Player;
+		player.Health.MaxHealth = player.Template.health;
+		player.Init(session, true, false);
+		player.Runner.Position = LaneX(PlayerLane);
+		session.ActiveVehicle = player;
+		session.Vehicles.Add(player);
+		input = new PlayerInputController(player.Runner);
+
+		if (player.Template.weaponSystem != null)
+		{
+			WeaponHardpointItem[] hardpoints = player.Template.weaponSystem.weaponHardpoints;
+			for (int i = 0; i < hardpoints.Length; i++)
+			{
+				AddGun(player.Weapons, player.Weapons.GetWeapon(i, player.GetUpgradeLevel(hardpoints[i].upgradeRef)), player.Buffs, player.Health);
+			}
+		}
+
+		int slot = 0;
+		foreach (DroneProfileTO droneProfile in profile.Garage.Drones)
+		{
+			if (slot >= player.Drones.Length)
+			{
+				break;
+			}
+
+			DroneModel drone = new DroneModel();
+			drone.Definition = droneProfile;
+			if (drone.Init(session, player, slot) < 0)
+			{
+				continue;
+			}
+			slot++;
+
+			for (int j = 0; j < drone.Template.weaponHardpoints.Length; j++)
+			{
+				AddGun(drone.Weapons, drone.Weapons.GetWeapon(j, drone.GetUpgradeLevel(drone.Template.weaponHardpoints[j].upgradeRef)), player.Buffs, player.Health);
+			}
+		}
+
+		foreach (RoadChunkTemplate chunkTemplate in zone.roadChunks)
+		{
+			RoadChunkModel chunk = new RoadChunkModel();
+			chunk.Template = chunkTemplate;
+			chunk.Zone = zone;
+			chunk.Init(session);
+			chunk.Runner.Distance = roadLength;
+			roadLength += chunkTemplate.length;
+			session.RoadChunks.Add(chunk);
+		}
+
+		huds.Add(AddHUD(DebugHUDPrefab));
+		huds.Add(AddHUD(ContinueHUDPrefab));
+
+		nextVehicleSpawn = Random.Range(zone.fauna.MinVehicleSpawnInterval, zone.fauna.MaxVehicleSpawnInterval);
+		nextObstacleSpawn = zone.obstacleSpawnInterval;
+		nextPickupSpawn = zone.pickupSpawnInterval;
+
+		yield return null;
 	}
 
 	public IEnumerator RunGame()
 	{
-		throw new NotImplementedException("issue 6: run the race to its end (spawning, hits, pickups, continue) and fire GameStartedEvent and GameEndedEvent");
+		session.StartTime = Time.time;
+		session.State = GameSessionModel.GameState.Playing;
+		profile.EventBus.Fire(new App.GameStartedEvent { gameSessionModel = session });
+
+		while (session.State != GameSessionModel.GameState.Finished)
+		{
+			if (session.State == GameSessionModel.GameState.Playing)
+			{
+				Tick(Time.deltaTime);
+			}
+			yield return null;
+		}
+
+		profile.Stats.Add(StatType.GamesPlayed, 1);
+		profile.Stats.Add(StatType.DistanceTravelled, Score);
+		profile.Stats.Add(StatType.TotalScore, Score);
+		profile.UpdateScoreStats(Score);
+
+		foreach (BaseHUD hud in huds)
+		{
+			if (hud != null)
+			{
+				hud.Close();
+			}
+		}
+
+		profile.EventBus.Fire(new App.GameEndedEvent { gameSessionModel = session });
+	}
+
+	/// <summary>
+	/// One frame of the race: spawning, movement, shooting, hits and dodges, then the dead and the
+	/// passed leave the road. The player's death offers the continue.
+	/// </summary>
+	private void Tick(float deltaTime)
+	{
+		ZoneTemplate zone = session.Zone;
+		session.EnemyPowerMultiplier = 1f + player.Runner.Distance * zone.enemyPowerPerDistance;
+
+		Spawn(deltaTime);
+
+		foreach (VehicleModel vehicle in session.Vehicles)
+		{
+			vehicle.Buffs.Tick(deltaTime);
+			vehicle.Runner.Distance += vehicle.FinalMoveSpeed * deltaTime;
+		}
+
+		foreach (RoadChunkModel chunk in session.RoadChunks)
+		{
+			if (chunk.Runner.Distance + chunk.Template.length < player.Runner.Distance - DespawnBehind)
+			{
+				chunk.Runner.Distance += roadLength;
+			}
+		}
+
+		foreach (Gun gun in guns)
+		{
+			if (!gun.Health.IsAlive)
+			{
+				continue;
+			}
+
+			gun.Cooldown -= deltaTime;
+			if (gun.Cooldown <= 0f)
+			{
+				gun.Cooldown += 1f / gun.Weapon.rateOfFire;
+				Fire(gun);
+			}
+		}
+
+		foreach (ProjectileModel projectile in session.Projectiles.ToArray())
+		{
+			((ITickable)projectile.Controller).Tick(deltaTime);
+		}
+
+		Collide();
+		RemoveDeadAndPassed();
+
+		session.RivalTracking.SetPlayerScore(Score);
+
+		if (!player.Health.IsAlive)
+		{
+			profile.Stats.Add(StatType.TimesDied, 1);
+			session.State = GameSessionModel.GameState.Continue;
+		}
+	}
+
+	private static float LaneX(int lane)
+	{
+		return (lane - (LaneCount - 1) * 0.5f) * LaneWidth;
+	}
+
+	private static bool Touches(RoadRunner a, RoadRunner b)
+	{
+		return System.Math.Abs(a.Position - b.Position) < LaneWidth * 0.5f && System.Math.Abs(a.Distance - b.Distance) < HitLength;
+	}
+
+	private static Vector3 Point(RoadRunner runner)
+	{
+		return new Vector3(runner.Position, runner.Distance, 0f);
+	}
+
+	private RivalTracker CreateRivalTracker()
+	{
+		List<LeagueRoomEntryModel> entries = App.Instance.Network.LeagueRoom.Entries ?? new List<LeagueRoomEntryModel>();
+		string clide = profile.GetServerOrLocalClide();
+		LeagueRoomEntryModel playerEntry = entries.FirstOrDefault(e => e.Clide == clide) ?? new LeagueRoomEntryModel(new LeagueRoomEntryTO
+		{
+			Clide = clide,
+			Score = profile.Stats.Get(StatType.HighScore, StatScopeType.Global),
+			PlayerInfo = new LeagueRoomPlayerInfoTO { Name = profile.Name, ProfileImage = profile.ProfileImage, Level = profile.Resources.Level }
+		});
+		return new RivalTracker(entries, playerEntry);
+	}
+
+	private BaseHUD AddHUD(string prefab)
+	{
+		RootUI root = App.Instance.RootUI;
+		BaseHUD hud = root.AddPrefabToLayer(Resources.Load<BaseHUD>(prefab), root.DialogLayer);
+		hud.Init(session);
+		return hud;
+	}
+
+	private void AddGun(WeaponSystem weapons, WeaponTemplate weapon, Buffable buffs, Health health)
+	{
+		if (weapon != null && weapon.projectile != null && weapon.rateOfFire > 0f)
+		{
+			guns.Add(new Gun { Weapons = weapons, Weapon = weapon, Buffs = buffs, Health = health, Cooldown = 1f / weapon.rateOfFire });
+		}
+	}
+
+	private void Fire(Gun gun)
+	{
+		for (int shot = 0; shot < gun.Weapon.numShots; shot++)
+		{
+			ProjectileModel projectile = new ProjectileModel();
+			projectile.Definition = gun.Weapon.projectile;
+			projectile.Init(gun.Weapons, gun.Weapon, gun.Buffs, Random.Range(-1f, 1f), gun.Weapon.targetType);
+			projectile.Runner.Position = gun.Weapons.Runner.Position;
+			projectile.Runner.Distance = gun.Weapons.Runner.Distance;
+			projectile.Direction = new Vector2(0f, projectile.Team == Teams.Player ? 1f : -1f);
+
+			ProjectileController controller = new ProjectileController(input);
+			projectile.Controller = controller;
+			controller.Init(session, projectile);
+			session.Projectiles.Add(projectile);
+
+			if (projectile.Team == Teams.Player)
+			{
+				profile.Stats.Add(StatType.ShotsFired, 1);
+			}
+		}
+	}
+
+	private void Spawn(float deltaTime)
+	{
+		ZoneTemplate zone = session.Zone;
+		float ahead = player.Runner.Distance + SpawnAhead;
+
+		nextVehicleSpawn -= deltaTime;
+		if (nextVehicleSpawn <= 0f && zone.npcVehicles_id.Length > 0)
+		{
+			nextVehicleSpawn += Random.Range(zone.fauna.MinVehicleSpawnInterval, zone.fauna.MaxVehicleSpawnInterval);
+			SpawnVehicle(zone.npcVehicles[Random.Range(0, zone.npcVehicles_id.Length)], ahead);
+		}
+
+		nextObstacleSpawn -= deltaTime;
+		if (zone.obstacleSpawnInterval > 0f && nextObstacleSpawn <= 0f && zone.obstacles.Length > 0)
+		{
+			nextObstacleSpawn += zone.obstacleSpawnInterval;
+			SpawnObstacle(zone.obstacles[Random.Range(0, zone.obstacles.Length)], ahead);
+		}
+
+		nextPickupSpawn -= deltaTime;
+		if (zone.pickupSpawnInterval > 0f && nextPickupSpawn <= 0f && zone.pickups.Length > 0)
+		{
+			nextPickupSpawn += zone.pickupSpawnInterval;
+			PickupModel pickup = new PickupModel();
+			pickup.Definition = zone.pickups[Random.Range(0, zone.pickups.Length)];
+			pickup.Controller = new PickupController(pickup, session);
+			pickup.Init();
+			pickup.Runner.Position = LaneX(Random.Range(0, LaneCount));
+			pickup.Runner.Distance = ahead;
+			session.Pickups.Add(pickup);
+		}
+	}
+
+	/// <summary>
+	/// NPCs have every weapon of their template at its first level, and health scaled like the
+	/// enemies DebugHUD weighs: by the player's power and the enemy power multiplier.
+	/// </summary>
+	private void SpawnVehicle(VehicleTemplate template, float distance)
+	{
+		WeaponHardpointItem[] hardpoints = template.weaponSystem != null ? template.weaponSystem.weaponHardpoints : new WeaponHardpointItem[0];
+
+		VehicleModel vehicle = new VehicleModel();
+		vehicle.Definition = new VehicleProfileTO
+		{
+			Template = template.id,
+			Upgrades = hardpoints.Select(h => new UpgradeItem { upgradeType = h.upgradeRef, level = 0 }).ToArray()
+		};
+		vehicle.Controller = new VehicleController(vehicle, profile);
+		vehicle.Team = Teams.Enemy;
+		vehicle.HomeZoneTemplate = session.Zone;
+		vehicle.Health.MaxHealth = template.health * player.Power * session.EnemyPowerMultiplier;
+		vehicle.Init(session, false, false);
+		vehicle.SpawnedLane = Random.Range(0, LaneCount);
+		vehicle.Runner.Position = LaneX(vehicle.SpawnedLane);
+		vehicle.Runner.Distance = distance;
+		session.Vehicles.Add(vehicle);
+
+		for (int i = 0; i < hardpoints.Length; i++)
+		{
+			AddGun(vehicle.Weapons, vehicle.Weapons.GetWeapon(i, 0), vehicle.Buffs, vehicle.Health);
+		}
+	}
+
+	private void SpawnObstacle(ObstacleTemplate template, float distance)
+	{
+		ObstacleModel obstacle = new ObstacleModel();
+		obstacle.Definition = template;
+		obstacle.Controller = new ObstacleController(obstacle);
+		obstacle.Health.MaxHealth = template.health * player.Power * session.EnemyPowerMultiplier;
+		obstacle.Init(session);
+		obstacle.Runner.Position = LaneX(Random.Range(0, LaneCount));
+		obstacle.Runner.Distance = distance;
+		session.Obstacles.Add(obstacle);
+
+		for (int i = 0; i < template.weaponHardpoints.Length; i++)
+		{
+			AddGun(obstacle.Weapons, obstacle.Weapons.GetWeapon(i, 0), obstacle.Buffs, obstacle.Health);
+		}
+	}
+
+	private void Collide()
+	{
+		foreach (ProjectileModel projectile in session.Projectiles.ToArray())
+		{
+			if (!session.Projectiles.Contains(projectile))
+			{
+				continue;
+			}
+
+			VehicleModel vehicle = session.Vehicles.Find(v => v.Team != projectile.Team && v.Health.IsAlive && Touches(projectile.Runner, v.Runner));
+			if (vehicle != null)
+			{
+				CountHit(projectile);
+				((ProjectileController)projectile.Controller).CollisionEventFromView(vehicle, Point(projectile.Runner));
+				continue;
+			}
+
+			ObstacleModel obstacle = session.Obstacles.Find(o => o.Team != projectile.Team && o.Health.IsAlive && Touches(projectile.Runner, o.Runner));
+			if (obstacle != null)
+			{
+				CountHit(projectile);
+				obstacle.OnCollision(projectile);
+				projectile.OnCollision(obstacle);
+			}
+		}
+
+		foreach (VehicleModel vehicle in session.Vehicles.ToArray())
+		{
+			if (vehicle == player || !vehicle.Health.IsAlive)
+			{
+				continue;
+			}
+
+			if (Touches(player.Runner, vehicle.Runner))
+			{
+				player.OnCollision(vehicle);
+			}
+			else if (vehicle.Runner.Distance < player.Runner.Distance - HitLength && dodged.Add(vehicle))
+			{
+				player.OnDodge(vehicle, Point(vehicle.Runner));
+			}
+		}
+
+		foreach (ObstacleModel obstacle in session.Obstacles.ToArray())
+		{
+			if (!obstacle.Health.IsAlive)
+			{
+				continue;
+			}
+
+			if (Touches(player.Runner, obstacle.Runner))
+			{
+				player.OnCollision(obstacle);
+			}
+			else if (obstacle.Runner.Distance < player.Runner.Distance - HitLength && dodged.Add(obstacle))
+			{
+				obstacle.OnDodge(player, Point(obstacle.Runner));
+			}
+		}
+
+		foreach (PickupModel pickup in session.Pickups.ToArray())
+		{
+			if (Touches(player.Runner, pickup.Runner))
+			{
+				pickup.OnCollision(player);
+			}
+		}
+	}
+
+	private void CountHit(ProjectileModel projectile)
+	{
+		if (projectile.Team == Teams.Player)
+		{
+			profile.Stats.Add(StatType.ShotsHit, 1);
+		}
+	}
+
+	/// <summary>
+	/// A destroyed enemy vehicle earns the zone's kill reward.
+	/// </summary>
+	private void RemoveDeadAndPassed()
+	{
+		float behind = player.Runner.Distance - DespawnBehind;
+
+		foreach (VehicleModel vehicle in session.Vehicles.ToArray())
+		{
+			if (vehicle == player || (vehicle.Health.IsAlive && vehicle.Runner.Distance >= behind))
+			{
+				continue;
+			}
+
+			if (!vehicle.Health.IsAlive)
+			{
+				profile.Stats.Add(StatType.VehiclesDestroyed, 1);
+				session.SessionResources.Add(session.Zone.killReward);
+				vehicle.OnDestroyed.Fire(vehicle);
+			}
+			guns.RemoveAll(g => g.Weapons == vehicle.Weapons);
+			dodged.Remove(vehicle);
+			vehicle.CleanUp();
+			session.Vehicles.Remove(vehicle);
+		}
+
+		foreach (ObstacleModel obstacle in session.Obstacles.ToArray())
+		{
+			if (obstacle.Health.IsAlive && obstacle.Runner.Distance >= behind)
+			{
+				continue;
+			}
+
+			if (!obstacle.Health.IsAlive)
+			{
+				profile.Stats.Add(StatType.ObstaclesDestroyed, 1);
+			}
+			guns.RemoveAll(g => g.Weapons == obstacle.Weapons);
+			dodged.Remove(obstacle);
+			obstacle.CleanUp();
+			session.Obstacles.Remove(obstacle);
+		}
+
+		foreach (PickupModel pickup in session.Pickups.FindAll(p => p.Runner.Distance < behind))
+		{
+			pickup.CleanUp();
+			session.Pickups.Remove(pickup);
+		}
 	}
 }

@@ -35,6 +35,9 @@ public class GameSessionModel
 	public readonly ResourcesCollection SessionResources = new ResourcesCollection();
 	public readonly List<VehicleModel> Vehicles = new List<VehicleModel>();
 	public readonly List<ProjectileModel> Projectiles = new List<ProjectileModel>();
+	public readonly List<ObstacleModel> Obstacles = new List<ObstacleModel>();
+	public readonly List<PickupModel> Pickups = new List<PickupModel>();
+	public readonly List<RoadChunkModel> RoadChunks = new List<RoadChunkModel>();
 
 	private GameState _state = GameState.Starting;
 
@@ -54,6 +57,11 @@ public class GameSessionModel
 		}
 	}
 
+	/// <summary>
+	/// The player racing; continues are paid from its resources.
+	/// </summary>
+	public PlayerProfile Profile { get; set; }
+	public ZoneTemplate Zone { get; set; }
 	public RivalTracker RivalTracking { get; set; }
 	public VehicleModel ActiveVehicle { get; set; }
 	public ZoneFaunaTemplate ActiveZoneFauna { get; set; }
@@ -64,14 +72,52 @@ public class GameSessionModel
 	/// </summary>
 	public float StartTime { get; set; }
 
+	/// <summary>
+	/// Continues bought in this race.
+	/// </summary>
+	public int ContinuesUsed { get; private set; }
+
+	/// <summary>
+	/// BalanceConstants.ContinueCosts by the number of continues already bought; past the end,
+	/// the last cost.
+	/// </summary>
 	public Resource GetCurrentContinueCost()
 	{
-		throw new NotImplementedException("issue 6: the continue cost of the race");
+		Resource[] costs = GameConfigHandler.Instance.BalanceConstants.ContinueCosts;
+		return costs[Mathf.Min(ContinuesUsed, costs.Length - 1)];
 	}
 
+	/// <summary>
+	/// Pays the continue cost, brings the player's vehicle back to full health, clears the enemy
+	/// shots from the road and plays on. A DryRun only checks.
+	/// </summary>
 	public ContinueRaceResult ContinueRace(OpTypes opType)
 	{
-		throw new NotImplementedException("issue 6: continue the race (spend the cost, revive the player)");
+		if (State != GameState.Continue)
+		{
+			return ContinueRaceResult.Error_NotInContinue;
+		}
+
+		Resource cost = GetCurrentContinueCost();
+		if (!Profile.Resources.CanAfford(cost))
+		{
+			return ContinueRaceResult.Error_CannotAfford;
+		}
+
+		if (opType == OpTypes.Real)
+		{
+			Profile.Resources.Spend(cost);
+			Profile.Stats.Add(StatType.Continues, 1);
+			ContinuesUsed++;
+
+			foreach (ProjectileModel projectile in Projectiles.FindAll(p => p.Team != ActiveVehicle.Team))
+			{
+				DestroyProjectileModel(projectile);
+			}
+			ActiveVehicle.Health.Init(ActiveVehicle.Buffs);
+			State = GameState.Playing;
+		}
+		return ContinueRaceResult.Success;
 	}
 
 	/// <summary>

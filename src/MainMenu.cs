@@ -8,4 +8,16 @@ public class MainMenu : BaseDialog
     {
         App.Instance.StartNewGame();
     }
+
+    /// <summary>The Options button: opens the options screen over the menu.</summary>
+    public void OpenOptions()
+    {
+        RootUI.AddDialogPrefab<OptionsDialog>(UnityEngine.Resources.Load<OptionsDialog>("UIPrefabs/OptionsDialog"));
+    }
+
+    /// <summary>The debug button: shows or hides the network diagnostics overlay.</summary>
+    public void ToggleNetworkDiagnostics()
+    {
+        NetworkDiagnostics.ToggleUI();
+    }
 }

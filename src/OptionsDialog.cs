@@ -1,8 +1,56 @@
 using UnityEngine;
+using UnityEngine.UI;
 
-/// <summary>The options screen. SendMail opens a prefilled support mail to the support address.</summary>
+/// <summary>
+/// The options screen (UIPrefabs/OptionsDialog, opened from the main menu): account recovery by
+/// code. SendMail opens a prefilled support mail to the support address.
+/// </summary>
 public class OptionsDialog : BaseDialog
 {
+    /// <summary>Where the player types the recovery code of the account to move to this device.</summary>
+    public InputField RecoveryCodeInput;
+
+    private NetworkManager network;
+
+    protected override bool CanCloseFromEscKey
+    {
+        get { return true; }
+    }
+
+    protected override void Start()
+    {
+        base.Start();
+        network = App.Instance.Network;
+        network.OnRecoverLogin += OnRecoverLogin;
+    }
+
+    protected override void OnDestroy()
+    {
+        if (network != null)
+        {
+            network.OnRecoverLogin -= OnRecoverLogin;
+        }
+        base.OnDestroy();
+    }
+
+    /// <summary>
+    /// The Recover button. A code the server accepts restarts the app into the recovered account;
+    /// NetworkManager itself tells of a failed connection.
+    /// </summary>
+    public void OnRecoverPressed()
+    {
+        App.Instance.CoroutineRunner.StartProfiledCoroutine("RecoverAccount", App.Instance.Network.RecoverAccount(RecoveryCodeInput.text.Trim()));
+    }
+
+    /// <summary>Null when no connection was made; empty when the server refused the code.</summary>
+    private void OnRecoverLogin(string cinta)
+    {
+        if (cinta != null && cinta.Length == 0)
+        {
+            BasicDialog.AppendSequence(Lang.Tran("help-recoverycodes-invalid", "That recovery code is not valid."), true);
+        }
+    }
+
     /// <summary>
     /// Subject and body go into the query of a mailto link, opened by the platform's mail handler;
     /// spaces are written as %20, since '+' is not a space in mailto links.

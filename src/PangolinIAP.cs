@@ -565,7 +565,7 @@ public static class PangolinIAP
 		if( App.Instance.Network.State != NetworkManager.NetworkState.Connected )																//Warn if cannot operate on purchase because we don't have a network connection
 		{
 			Logger.WarnCh( "iap", "Network not connected, assuming we're doing prod->review redirect & retrying connection" );
-			yield return App.Instance.Network.TryConnectNow( GameConfigHandler.Instance.Data.NetworkConfig.ConsumePurchaseTimeout );
+			yield return App.Instance.Network.TryConnectNow( GameConfigHandler.Instance.Data.NetworkConfig.ConsumePurchaseTimeout / 1000f );
 		}
 		// Being connected is not enough: the consume command also needs an authenticated
 		// connection.

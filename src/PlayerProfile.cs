@@ -759,9 +759,9 @@ public class PlayerProfile : IDisposable
             return UpgradeResult.Error_UpgradeFeatureNotUnlocked;
         }
 
-        // Star-limited upgrades cap at stars * levelsPerStar - 1. Example: 2 stars with 5 levels
-        // per star gives maxLevel 9, and the level can be raised only while it is below 8.
-        var maxLevel = templateItem.stars > 0 ? profileItem.stars * templateItem.levelsPerStar - 1 : templateItem.maxLevel;
+        // Star-limited upgrades have stars * levelsPerStar levels. Example: 2 stars with 5 levels
+        // per star gives maxLevel 10, and the level can be raised only while it is below 9.
+        var maxLevel = templateItem.stars > 0 ? profileItem.stars * templateItem.levelsPerStar : templateItem.maxLevel;
         if (profileItem.level >= maxLevel - 1)
         {
             return UpgradeResult.Error_MaxLevelReached;

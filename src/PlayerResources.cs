@@ -210,11 +210,12 @@ public class PlayerResources : ResourcesCollection, IDisposable, IProfileCompone
 
     internal TimeSpan GetTimeUntilNextKey()
     {
-        // Buffs are not applied here, e.g. progress 0.25 with 600 seconds per key gives 450
-        // seconds.
+        // At the rate of the buffs active now, e.g. progress 0.25 with 600 seconds per key and a
+        // 2x buff gives 225 seconds.
         var remainingProgress = 1f - GetCurrentKeyChargeProgress();
         var secondsPerKey = GameConfigHandler.Instance.Data.GlobalConfig.KeyRechargeSeconds;
-        return TimeSpan.FromSeconds(remainingProgress * secondsPerKey);
+        var buffMultiplier = Profile.Buffs.GetKeyRechargeRateMultiplier(ServerTime.Instance.GetCurrentTime());
+        return TimeSpan.FromSeconds(remainingProgress * secondsPerKey / buffMultiplier);
     }
 
     /// <summary>

@@ -22,6 +22,10 @@ public class PlayerStats : IDisposable, IProfileComponent
     /// first.
     /// </summary>
     private List<StatScopeType> ActiveScopes = new List<StatScopeType>();
+    /// <summary>
+    /// The UTC day (Unix days) that the Day values belong to.
+    /// </summary>
+    private int dayStatsUnixDays = DateUtils.DateTimeToUnixDays(DateTime.UtcNow);
     private Dictionary<MissionTagType, bool> ActiveTags = new Dictionary<MissionTagType, bool>(MissionTagTypeComparer.Instance);
 
     public readonly Command<StatScopeType> ScopeAdded = new Command<StatScopeType>();
@@ -435,28 +439,16 @@ public class PlayerStats : IDisposable, IProfileComponent
     #endregion
 
     /// <summary>
-    /// Clears Day values when the last save fell on a different UTC day. The Day scope itself stays
-    /// active. The profile is marked dirty either way.
+    /// Clears Day values when they belong to an earlier UTC day than today. The Day scope itself
+    /// stays active. The profile is marked dirty either way.
     /// </summary>
     public void CheckDailyStatsReset()
     {
-        if (Profile == null)
-        {
-            return;
-        }
-
-        var userProfileTO = Profile.PopulateToTO();
-        if (userProfileTO == null)
-        {
-            return;
-        }
-
         int unixDaysUtcNow = DateUtils.DateTimeToUnixDays(DateTime.UtcNow);
-        int unixDaysLastSave = DateUtils.DateTimeToUnixDays(DateUtils.UnixSecondsToDateTime(userProfileTO.LastSaveSecs));
-
-        if (unixDaysUtcNow != unixDaysLastSave)
+        if (unixDaysUtcNow != dayStatsUnixDays)
         {
             Reset(StatScopeType.Day);
+            dayStatsUnixDays = unixDaysUtcNow;
         }
 
         Profile.MarkDirty(false);
@@ -482,6 +474,7 @@ public class PlayerStats : IDisposable, IProfileComponent
 
         int unixDaysUtcNow = DateUtils.DateTimeToUnixDays(DateTime.UtcNow);
         int unixDaysLastSave = DateUtils.DateTimeToUnixDays(DateUtils.UnixSecondsToDateTime(profile.LastSaveSecs));
+        dayStatsUnixDays = unixDaysUtcNow;
 
         // Saved day values only count if the save happened on today's UTC day. Otherwise the Day
         // scope starts empty.

@@ -94,7 +94,7 @@ public class ResourcesCollection
 	{
 		foreach (var resource in resources)
 		{
-			Add(resource, autoUpdateUI);
+			Add(resource, false, autoUpdateUI);
 		}
 	}
 

@@ -204,7 +204,7 @@ internal class ShopItem : MonoBehaviour
     {
         if (this.boxListenerAdded)
         {
-            App.Instance.ProfileUtil.CurrentProfileBus.AddListener<PlayerProfileUtil.BoxedGachaCountUpdatedEvent>(new Action<PlayerProfileUtil.BoxedGachaCountUpdatedEvent>(this.CheckChestStatus), null);
+            App.Instance.ProfileUtil.CurrentProfileBus.RemoveListener<PlayerProfileUtil.BoxedGachaCountUpdatedEvent>(new Action<PlayerProfileUtil.BoxedGachaCountUpdatedEvent>(this.CheckChestStatus));
         }
     }
 

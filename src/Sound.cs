@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// The game's audio manager: one instance on a DontDestroyOnLoad object. Sound effects and music
-/// are named by event id. Nothing is heard in this build; the music state is kept as a player
-/// would keep it, and the stereo reads it to decide when to move on.
+/// are named by event id; a music event is the AudioClip at that Resources path. Nothing is heard
+/// in this build; the music state is kept as a player would keep it, music stops when its clip has
+/// played to the end, and the stereo reads the state to decide when to move on.
 /// </summary>
 public class Sound : MonoBehaviour
 {
@@ -57,7 +58,7 @@ public class Sound : MonoBehaviour
     /// </summary>
     public void PlayMusic(string eventName)
     {
-        music.Play(eventName);
+        music.Play(eventName, Resources.Load<AudioClip>(eventName).length);
         Logger.DebugCh(LogCh, "Play music ", eventName);
     }
 
@@ -84,6 +85,11 @@ public class Sound : MonoBehaviour
         {
             Logger.DebugCh(LogCh, paused ? "Pause music " : "Resume music ", music.CurrentEvent);
         }
+    }
+
+    private void Update()
+    {
+        music.Advance(Time.unscaledDeltaTime);
     }
 
     private void OnDestroy()

@@ -248,7 +248,7 @@ namespace RenviDex
             Logger.DebugCh(MelvaRa.SAStereo.LogCh, "AppleMusicPlaybackInfoCallback", " TrackName:", _trackName, " Artist:", _artistName);
             if (OnAppleMusicPlaybackInfoChanged != null)
             {
-                OnAppleMusicPlaybackInfoChanged(nowPlayingArtist, nowPlayingTrackName);
+                OnAppleMusicPlaybackInfoChanged(nowPlayingTrackName, nowPlayingArtist);
             }
         }
 

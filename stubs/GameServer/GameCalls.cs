@@ -141,7 +141,7 @@ namespace GameServer
 			account.AcceptedOrders.Add(orderId);
 			account.StartedPurchaseChestId = null;
 			result.result = PurchaseResult.Accepted;
-			response.rewards = ChestRewards(iapChest.chest_id);
+			response.rewards = ChestRewards(iapChest.chest_id).Select(r => Granted(r, receipt)).ToArray();
 			Note(orderId + " accepted, chest " + iapChest.chest_id);
 			return response;
 		}
@@ -212,6 +212,33 @@ namespace GameServer
 		}
 
 		/// <summary>A chest's inline rewards and the ChestTemplateItems that name it.</summary>
+		/// <summary>
+		/// A subscription reward as granted for a purchase: a copy with the receipt's order id and a
+		/// period of SubscriptionDays from the purchase time. Other rewards as they are.
+		/// </summary>
+		private static Reward Granted(Reward reward, JObject receipt)
+		{
+			var subscription = reward as SubscriptionReward;
+			if (subscription == null)
+			{
+				return reward;
+			}
+			long start = (long)receipt["purchaseTime"];
+			return new SubscriptionReward
+			{
+				Id = subscription.Id,
+				quantity = subscription.quantity,
+				Weighting = subscription.Weighting,
+				subscriptionConfig_id = subscription.subscriptionConfig_id,
+				orderId = (string)receipt["orderId"],
+				subscriptionStartTimestamp = start,
+				subscriptionExpiryTimestamp = start + (long)TimeSpan.FromDays(SubscriptionDays).TotalMilliseconds
+			};
+		}
+
+		/// <summary>How long a bought subscription runs.</summary>
+		private const int SubscriptionDays = 30;
+
 		private Reward[] ChestRewards(string chestId)
 		{
 			ChestTemplate chest = game.ChestDatabase.FirstOrDefault(c => c.id == chestId);

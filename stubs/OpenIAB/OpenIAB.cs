@@ -250,7 +250,6 @@ namespace OnePF
 	public static class OpenIAB_Android
 	{
 		public const string STORE_GOOGLE = "com.google.play";
-		public const string STORE_AMAZON = "com.amazon.apps";
 	}
 
 	public static class OpenIAB_iOS

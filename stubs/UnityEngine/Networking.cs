@@ -64,11 +64,6 @@ namespace UnityEngine.Networking
 			get { return responseCode >= 400; }
 		}
 
-		public void SetRequestHeader(string name, string value)
-		{
-			message.Headers.TryAddWithoutValidation(name, value);
-		}
-
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
 			if (uploadHandler != null)

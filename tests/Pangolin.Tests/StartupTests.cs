@@ -13,24 +13,6 @@ public class StartupTests : TestData
 {
 	private readonly int port = FreePort();
 
-	private static int FreePort()
-	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
-	}
-
-	private static bool RunUntil(Func<bool> condition, float seconds)
-	{
-		for (int frame = 0; frame < seconds / EngineLoop.FrameSeconds && !condition(); frame++)
-		{
-			PlayerHost.RunFrames(1);
-		}
-		return condition();
-	}
-
 	/// <summary>Starts the game against a server at the given port (none need be listening).</summary>
 	private static void StartGame(int serverPort)
 	{

@@ -1,8 +1,9 @@
 namespace com.torvinex.audio
 {
     /// <summary>
-    /// The music slot of an audio manager: which music event is loaded and whether it is paused.
-    /// Only one piece of music plays at a time; playing another replaces it.
+    /// The music slot of an audio manager: which music event is loaded, whether it is paused and
+    /// how much of it is left. Only one piece of music plays at a time; playing another replaces
+    /// it.
     /// </summary>
     public class MusicChannel
     {
@@ -13,10 +14,29 @@ namespace com.torvinex.audio
 
         public bool IsPaused { get; private set; }
 
-        public void Play(string eventName)
+        private float secondsLeft;
+
+        public void Play(string eventName, float length)
         {
             CurrentEvent = eventName;
             IsPaused = false;
+            secondsLeft = length;
+        }
+
+        /// <summary>
+        /// Plays on for the given time unless paused or stopped; music that reaches its end stops.
+        /// </summary>
+        public void Advance(float seconds)
+        {
+            if (CurrentEvent == null || IsPaused)
+            {
+                return;
+            }
+            secondsLeft -= seconds;
+            if (secondsLeft <= 0f)
+            {
+                Stop();
+            }
         }
 
         public void Stop()

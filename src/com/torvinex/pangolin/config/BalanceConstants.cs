@@ -15,6 +15,12 @@ namespace com.torvinex.pangolin.config
 
 		public float TransformationMaxSpawnInterval;
 
+		/// <summary>
+		/// The cost of the first continue in a race, of the second, and so on; the last applies to
+		/// every later one.
+		/// </summary>
+		public Resource[] ContinueCosts = new Resource[0];
+
 		public BalanceConstants() {}
 		public BalanceConstants(RakshaRoot root) : base(root) {}
 	}

@@ -81,6 +81,11 @@ namespace com.torvinex.pangolin.config
 
 		public FeatureFlag[] FeatureFlags = new FeatureFlag[0];
 
+		/// <summary>
+		/// The zones of the road; a race runs in the first unless told otherwise.
+		/// </summary>
+		public ZoneTemplate[] ZoneDatabase = new ZoneTemplate[0];
+
 		public string GetVersion()
 		{
 			return version;

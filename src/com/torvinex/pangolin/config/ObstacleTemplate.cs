@@ -9,6 +9,8 @@ namespace com.torvinex.pangolin.config
 	{
 		public WeaponHardpointItem[] weaponHardpoints = new WeaponHardpointItem[0];
 
+		public float health;
+
 		public ObstacleTemplate() {}
 		public ObstacleTemplate(RakshaRoot root) : base(root) {}
 	}

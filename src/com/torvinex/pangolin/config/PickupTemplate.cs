@@ -12,6 +12,11 @@ namespace com.torvinex.pangolin.config
 		/// </summary>
 		public float duration;
 
+		/// <summary>
+		/// Added to the race's resources when collected; null for nothing.
+		/// </summary>
+		public Resource reward;
+
 		public PickupTemplate() {}
 		public PickupTemplate(RakshaRoot root) : base(root) {}
 	}

@@ -7,6 +7,11 @@ namespace com.torvinex.pangolin.config
 	/// </summary>
 	public class RoadChunkTemplate : RakshaItem
 	{
+		/// <summary>
+		/// Length along the road.
+		/// </summary>
+		public float length;
+
 		public RoadChunkTemplate() {}
 		public RoadChunkTemplate(RakshaRoot root) : base(root) {}
 	}

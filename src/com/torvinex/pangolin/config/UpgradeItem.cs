@@ -17,7 +17,7 @@ namespace com.torvinex.pangolin.config
 		public int maxLevel;
 
 		/// <summary>
-		/// With stars, each star opens this many levels: the cap is stars * levelsPerStar - 1.
+		/// With stars, each star opens this many levels: the top level is stars * levelsPerStar - 1.
 		/// </summary>
 		public int levelsPerStar;
 

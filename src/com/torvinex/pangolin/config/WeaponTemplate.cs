@@ -35,6 +35,11 @@ namespace com.torvinex.pangolin.config
 		/// </summary>
 		public ProjectileTemplate projectile;
 
+		/// <summary>
+		/// How the projectiles pick their target.
+		/// </summary>
+		public TargetType targetType;
+
 		public WeaponTemplate() {}
 		public WeaponTemplate(RakshaRoot root) : base(root) {}
 	}

@@ -1,0 +1,306 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using com.torvinex.pangolin.config;
+using com.torvinex.pangolin.model;
+using GameServer;
+using OnePF;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The shop, in-app purchases and subscriptions, through the host as a player buys.</summary>
+public class ShopTests : TestData
+{
+	private readonly int port = FreePort();
+
+	private static PlayerProfile Profile
+	{
+		get { return App.Instance.Profile; }
+	}
+
+	private static int Balance(ResourceType type)
+	{
+		return Profile.Resources.Get(type);
+	}
+
+	/// <summary>
+	/// Starts the game, names the player and waits for the main menu, signed in. The store's event
+	/// manager outlives a scene as the game keeps it; a test's engine reset does not, so it is made
+	/// again here for a billing set up by an earlier test of this process.
+	/// </summary>
+	private static void StartAtMainMenu(int serverPort)
+	{
+		AppConfig.Selected().Login.port = serverPort;
+		var storeEvents = new GameObject("OpenIABEventManager");
+		UnityEngine.Object.DontDestroyOnLoad(storeEvents);
+		storeEvents.AddComponent<OpenIABEventManager>();
+		PlayerHost.Boot();
+		Assert.True(PlayerHost.WaitFor("What's your name?", 20));
+		PlayerHost.Type("Name", "Ann");
+		PlayerHost.Tap("OK");
+		Assert.True(PlayerHost.WaitFor("Main Menu", 10));
+		Assert.True(RunUntil(() => !string.IsNullOrEmpty(Profile.ServerClide) &&
+			App.Instance.Network.State == NetworkManager.NetworkState.Connected, 20));
+		// The store's prices (from the inventory query once signed in) differ from the nominal ones.
+		Assert.True(RunUntil(() => PriceLabel("sku_gems_small") != "$1.99", 5));
+		// The resources bar wires its symbols to the shop when it starts, a frame after it shows.
+		Assert.True(PlayerHost.WaitFor("ResourcesMenu(Clone)/Gems", 5));
+		PlayerHost.RunFrames(1);
+	}
+
+	private static void OpenShopFromTheResourcesBar()
+	{
+		Assert.True(PlayerHost.Tap("ResourcesMenu(Clone)/Gems"));
+		Assert.True(PlayerHost.WaitFor("ShopMenu(Clone)/Items", 5));
+	}
+
+	private static string PriceLabel(string skuId)
+	{
+		return GameConfigHandler.Instance.Data.GetInAppPurchaseSkuDatabaseById(skuId).GetPriceStr();
+	}
+
+	/// <summary>
+	/// Taps the priced button of an in-app item, after the 2 s the game lets pass between two
+	/// purchases (an earlier test of this process may just have bought).
+	/// </summary>
+	private static void BuyInApp(string skuId)
+	{
+		PlayerHost.RunFrames((int)(2 / EngineLoop.FrameSeconds) + 1);
+		Assert.True(PlayerHost.Tap(PriceLabel(skuId)));
+	}
+
+	[Fact]
+	public void CoinsBuyAShopChestFromTheResourcesBarAndAnItemNotAffordableIsRefused()
+	{
+		using (GameServerHost.Start(port))
+		{
+			StartAtMainMenu(port);
+			OpenShopFromTheResourcesBar();
+			Assert.Contains("Lucky Crate", PlayerHost.Screen());
+			Assert.Equal(500, Balance(ResourceType.SoftCurrency1));
+			int awards = 0;
+			Profile.EventBus.AddListener<PlayerProfile.ChestAwardingEvent>(e => awards++);
+
+			Assert.True(PlayerHost.Tap("Coins: 500"));
+			Assert.True(PlayerHost.WaitFor("GatchaRewardDialog(Clone)/", 5));
+			Assert.Equal(1, awards);
+			// The crate may hold coins (200), so the balance ends below the 500 it cost from.
+			int coins = Balance(ResourceType.SoftCurrency1);
+			Assert.True(coins < 500);
+
+			Assert.True(PlayerHost.Tap("Coins: 500"));
+			PlayerHost.RunFrames(10);
+			Assert.Equal(1, awards);
+			Assert.Equal(coins, Balance(ResourceType.SoftCurrency1));
+		}
+	}
+
+	[Fact]
+	public void AnUnpaidInAppPurchaseEndsInTheStoresFailureAndGrantsNothing()
+	{
+		using (GameServerHost server = GameServerHost.Start(port))
+		{
+			StartAtMainMenu(port);
+			OpenShopFromTheResourcesBar();
+			// The label is the store's price from start-up, not the nominal $1.99 of the config.
+			Assert.Contains("[" + PriceLabel("sku_gems_small") + "]", PlayerHost.Screen());
+
+			BuyInApp("sku_gems_small");
+			Assert.True(PlayerHost.WaitFor("Purchase failed", 10));
+			Account account = server.GetAccount(Profile.ServerClide);
+			Assert.Equal("iap_gems_small", account.StartedPurchaseChestId);
+			Assert.Empty(account.AcceptedOrders);
+			Assert.Empty(account.ConsumedRewards);
+			Assert.Equal(20, Balance(ResourceType.PremiumCurrency));
+			Assert.Equal(0, Profile.Stats.Get(StatType.IAPCount));
+		}
+	}
+
+	[Fact]
+	public void APaidInAppPurchaseIsConsumedOnTheServerAndItsRewardsArrive()
+	{
+		using (GameServerHost server = GameServerHost.Start(port))
+		{
+			OpenIAB.TestSetPaid(true);
+			try
+			{
+				StartAtMainMenu(port);
+				OpenShopFromTheResourcesBar();
+				BuyInApp("sku_gems_small");
+
+				Assert.True(PlayerHost.WaitFor("Gems: 100", 10));
+				Assert.True(RunUntil(() => Balance(ResourceType.PremiumCurrency) == 120, 10));
+				Account account = server.GetAccount(Profile.ServerClide);
+				Assert.Single(account.AcceptedOrders);
+				Assert.Equal(new[] { "iap_gems_100" }, account.ConsumedRewards);
+				Assert.Equal(1, Profile.Stats.Get(StatType.IAPCount));
+				Assert.Equal(199, Profile.Stats.Get(StatType.IAPSpend));
+			}
+			finally
+			{
+				OpenIAB.TestSetPaid(false);
+			}
+		}
+	}
+
+	[Fact]
+	public void ABoughtSubscriptionIsAddedPaysItsDailyChestAndGoesWhenCancelled()
+	{
+		using (GameServerHost server = GameServerHost.Start(port))
+		{
+			OpenIAB.TestSetPaid(true);
+			try
+			{
+				StartAtMainMenu(port);
+				OpenShopFromTheResourcesBar();
+				Assert.Contains("VIP Pass", PlayerHost.Screen());
+				BuyInApp("sku_vip");
+
+				Assert.True(RunUntil(() => Profile.Subscriptions.IsSubscriptionConfigActive("sub_vip"), 10));
+				Account account = server.GetAccount(Profile.ServerClide);
+				string orderId = account.AcceptedOrders.Single();
+				Assert.True(Profile.Subscriptions.DoesSubscriptionExist(orderId));
+				Tag vipTag = GameConfigHandler.Instance.Data.GetSubscriptionConfigById("sub_vip").playerBuff.Tag;
+				Assert.Single(Profile.Buffs.FindByTag(vipTag));
+				// Today's chest (250 coins) is claimed at once, and only once.
+				Assert.Equal(750, Balance(ResourceType.SoftCurrency1));
+				Profile.Subscriptions.TryClaimAnyReward();
+				Assert.Equal(750, Balance(ResourceType.SoftCurrency1));
+				// The shop no longer offers a subscription the player has.
+				PlayerHost.RunFrames(2);
+				Assert.DoesNotContain("VIP Pass", PlayerHost.Screen());
+
+				// The store's receipt says cancelled: the subscription and its buff go.
+				Profile.Subscriptions.RemoveSubscriptions(sub => sub.orderId == orderId);
+				Assert.False(Profile.Subscriptions.IsSubscriptionConfigActive("sub_vip"));
+				Assert.Empty(Profile.Buffs.FindByTag(vipTag));
+				PlayerHost.RunFrames(2);
+				Assert.Contains("VIP Pass", PlayerHost.Screen());
+			}
+			finally
+			{
+				OpenIAB.TestSetPaid(false);
+			}
+		}
+	}
+
+	[Fact]
+	public void AConsumeTheServerAsksToRetryIsSentOnceMoreAndGrantsOnce()
+	{
+		using (GameServerHost server = GameServerHost.Start(port))
+		{
+			OpenIAB.TestSetPaid(true);
+			try
+			{
+				StartAtMainMenu(port);
+				DeviceSettings.IAP_ConsumePurchaseRetryOnce.Value = true;
+				OpenShopFromTheResourcesBar();
+				BuyInApp("sku_gems_small");
+
+				Assert.True(RunUntil(() => !DeviceSettings.IAP_ConsumePurchaseRetryOnce.Value &&
+					Balance(ResourceType.PremiumCurrency) == 120, 10));
+				PlayerHost.RunFrames(60);
+				Assert.Equal(120, Balance(ResourceType.PremiumCurrency));
+				Account account = server.GetAccount(Profile.ServerClide);
+				Assert.Single(account.AcceptedOrders);
+				Assert.Equal(new[] { "iap_gems_100" }, account.ConsumedRewards);
+				Assert.DoesNotContain("Consume purchase failed", PlayerHost.Screen());
+			}
+			finally
+			{
+				OpenIAB.TestSetPaid(false);
+			}
+		}
+	}
+
+	[Fact]
+	public void ATimedBundleShowsForItsDurationThenWaitsOutTheCooldownBeforeTheNextPick()
+	{
+		using (GameServerHost.Start(port))
+		{
+			StartAtMainMenu(port);
+			ShopItemTemplate bundle = GameConfigHandler.Instance.Data.ShopItems.Find(si => si.Id == "shop_starter_bundle");
+			PlayerShop shop = Profile.Shop;
+			shop.RefreshShop();
+			Assert.Contains(bundle, shop.GetActiveShopItems());
+			Assert.True(shop.NewOffersAvailable);
+			DateTime expiry = shop.GetExpiryTime(bundle);
+			Assert.InRange((expiry - DateTime.UtcNow).TotalSeconds, bundle.Duration - 60, bundle.Duration);
+
+			// Shown a day and a minute ago: expired, and the cooldown keeps the slot empty.
+			var to = Profile.PopulateToTO();
+			to.ShopItemRecords[0].showDate = DateTime.UtcNow.AddSeconds(-bundle.Duration - 60).ToBinary();
+			shop.PopulateFromTO(to);
+			shop.RefreshShop();
+			Assert.DoesNotContain(bundle, shop.GetActiveShopItems());
+			shop.RefreshShop();
+			Assert.DoesNotContain(bundle, shop.GetActiveShopItems());
+
+			// Once the cooldown has passed the bundle is picked again.
+			shop.SetCooldownOverride(0);
+			shop.RefreshShop();
+			Assert.Contains(bundle, shop.GetActiveShopItems());
+
+			// A player who has bought it no longer sees it.
+			Profile.Stats.Set(StatType.IapBundle1, 1);
+			Assert.DoesNotContain(bundle, shop.GetActiveShopItems());
+		}
+	}
+
+	[Fact]
+	public void ALockedItemShowsItsLockUntilItsRequirementHolds()
+	{
+		using (GameServerHost.Start(port))
+		{
+			StartAtMainMenu(port);
+			OpenShopFromTheResourcesBar();
+			Assert.Contains("Gem Crate", PlayerHost.Screen());
+			Assert.Contains("/Locked/Label: Locked", PlayerHost.Screen());
+
+			Profile.Stats.Set(StatType.Level, 5);
+			PlayerHost.RunFrames(2);
+			Assert.Contains("Gem Crate", PlayerHost.Screen());
+			Assert.DoesNotContain("/Locked/Label: Locked", PlayerHost.Screen());
+		}
+	}
+
+	[Fact]
+	public void ASubscriptionPaysOneChestForEachPeriodUpToNowOrItsExpiry()
+	{
+		using (GameServerHost.Start(port))
+		{
+			StartAtMainMenu(port);
+			const long day = 86400000L;
+			long now = ServerTime.Instance.GetCurrentTimeLongMs();
+			int coins = Balance(ResourceType.SoftCurrency1);
+
+			// Started two days ago: today's chest and the two missed ones.
+			Profile.Subscriptions.AddSubscription(new SubscriptionReward
+			{
+				subscriptionConfig_id = "sub_vip", orderId = "order-a",
+				subscriptionStartTimestamp = now - 2 * day, subscriptionExpiryTimestamp = now + 28 * day
+			});
+			Assert.Equal(coins + 3 * 250, Balance(ResourceType.SoftCurrency1));
+			Profile.Subscriptions.TryClaimAnyReward();
+			Assert.Equal(coins + 3 * 250, Balance(ResourceType.SoftCurrency1));
+
+			// Ran from ten days ago to five days ago: only the days it ran are paid.
+			Profile.Subscriptions.AddSubscription(new SubscriptionReward
+			{
+				subscriptionConfig_id = "sub_vip", orderId = "order-b",
+				subscriptionStartTimestamp = now - 10 * day, subscriptionExpiryTimestamp = now - 5 * day
+			});
+			long periods = (now - 5 * day) / day - (now - 10 * day) / day + 1;
+			Assert.Equal(coins + (3 + periods) * 250, Balance(ResourceType.SoftCurrency1));
+
+			// Without an order the reward is not a subscription.
+			Profile.Subscriptions.AddSubscription(new SubscriptionReward
+			{
+				subscriptionConfig_id = "sub_vip", orderId = "",
+				subscriptionStartTimestamp = now, subscriptionExpiryTimestamp = now + day
+			});
+			Assert.False(Profile.Subscriptions.DoesSubscriptionExist(""));
+		}
+	}
+}
