@@ -258,14 +258,17 @@ public class NetworkManager {
 				LeagueRoom.SetSeenLeagueScores(null);
 
 
-				var cmd = new CompleteRestoreAuditCommand();
-				cmd.SetCurrentConfig(); // Needed because EnqueueRequest is not being used
-				// Queued straight to the game service, so it is neither superseded nor written
-				// to the transaction log.
-				ConnectionProvider.GameService.Queue(cmd);
-
-				if (restoring)
+				if (!restoring)
 				{
+					var cmd = new CompleteRestoreAuditCommand();
+					cmd.SetCurrentConfig(); // Needed because EnqueueRequest is not being used
+					// Queued straight to the game service, so it is neither superseded nor written
+					// to the transaction log.
+					ConnectionProvider.GameService.Queue(cmd);
+				}
+				else
+				{
+					// Can't possibly be applying a profile and restoring at the same time
 					ConnectionProvider.LoginManager.Authenticator.CintaProvider.Cinta = cinta;
 					// Cleared so a later start does not restore again.
 					CintaProvider.PendingRestoreCinta = null;

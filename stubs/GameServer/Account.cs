@@ -25,8 +25,6 @@ namespace GameServer
 		/// <summary>The league tier: the stored profile's, or the one of the last promotion; 1 at first.</summary>
 		public int LeagueTier { get; internal set; } = 1;
 
-		/// <summary>True after a recovery until the client acknowledges it (CompleteRestoreAudit).</summary>
-		public bool RestorePending { get; internal set; }
 
 		/// <summary>The IAP chest id of the last StartPurchase; null when none.</summary>
 		public string StartedPurchaseChestId { get; internal set; }

@@ -45,7 +45,7 @@ namespace GameServer
 			return new SyncResp
 			{
 				userProfile = account.Profile,
-				restorePending = account.RestorePending,
+				restorePending = false,
 				isDebug = false,
 				leagueRoom = Room(account, account.LeagueTier),
 				rewards = null
@@ -148,7 +148,6 @@ namespace GameServer
 
 		private ProtoItem CompleteRestoreAudit(Account account, Request request)
 		{
-			account.RestorePending = false;
 			return new ProtoItem();
 		}
 

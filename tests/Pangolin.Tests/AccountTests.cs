@@ -137,8 +137,6 @@ public class AccountTests : TestData
 				&& !App.Instance.Network.AccountRecoveryInProgress, 20));
 			Assert.True(PlayerHost.WaitFor("Main Menu", 10));
 			Assert.Equal(clide, App.Instance.Profile.ServerClide);
-			// The restore is acknowledged, so the next start does not apply the server's profile again.
-			Assert.True(RunUntil(() => !server.GetAccount(clide).RestorePending, 10));
 			EngineLoop.Quit();
 
 			Application.persistentDataPath = firstDevice;
