@@ -77,6 +77,24 @@ public static class PlayerHost
 		return true;
 	}
 
+	/// <summary>
+	/// Drags the active scroll view found by its path up by distance units (negative drags down):
+	/// its content moves, and its velocity is that movement over one frame, then rests at zero.
+	/// </summary>
+	public static bool Scroll(string query, float distance)
+	{
+		ScrollRect scrollRect = Find<ScrollRect>(query).LastOrDefault();
+		if (scrollRect == null || scrollRect.content == null)
+		{
+			return false;
+		}
+		scrollRect.content.anchoredPosition += new Vector2(0f, distance);
+		scrollRect.velocity = new Vector2(0f, distance / EngineLoop.FrameSeconds);
+		RunFrames(1);
+		scrollRect.velocity = new Vector2(0f, 0f);
+		return true;
+	}
+
 	/// <summary>What the screen shows: the active texts, the buttons and the labels drawn from OnGUI.</summary>
 	public static string Screen()
 	{

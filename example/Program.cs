@@ -14,7 +14,7 @@ public static class Program
 {
 	private const string Help =
 		"commands: run [N] (frames, 30 a second) | wait TEXT (run until the screen shows it) | screen |\n" +
-		"  tap LABEL-or-PATH | type FIELD TEXT | link URL | pause | resume | quit";
+		"  tap LABEL-or-PATH | type FIELD TEXT | scroll PATH DISTANCE | link URL | pause | resume | quit";
 
 	public static int Main(string[] args)
 	{
@@ -70,6 +70,10 @@ public static class Program
 				case "type":
 					string[] field = argument.Split(new[] { ' ' }, 2);
 					Console.WriteLine(PlayerHost.Type(field[0], field.Length > 1 ? field[1] : "") ? "typed" : "no field " + field[0]);
+					break;
+				case "scroll":
+					string[] drag = argument.Split(new[] { ' ' }, 2);
+					Console.WriteLine(drag.Length > 1 && PlayerHost.Scroll(drag[0], float.Parse(drag[1], System.Globalization.CultureInfo.InvariantCulture)) ? "scrolled " + argument : "no scroll view " + drag[0]);
 					break;
 				case "link":
 					AppsFlyerUtils.ReceiveDeepLink(argument);

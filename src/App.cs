@@ -869,6 +869,11 @@ public class App : MonoBehaviour
             {
                 Profile.Missions.CheckForJobRefresh();
             }
+
+            if (Profile.Events != null)
+            {
+                Profile.Events.CheckEvents();
+            }
         }
 
         if (!IsGameActive && !IsStartingGame && Instance.RootUI.Dialogs.CurrentDialog is MainMenu)

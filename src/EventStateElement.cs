@@ -76,6 +76,9 @@ public class EventStateElement : MonoBehaviour
     /// </summary>
     public void Set(MissionEntryTO entry, ConfigMission template)
     {
+        // Cleared on every call so a previous mission's link is not kept when this mission has
+        // no overrides, or when there is no mission.
+        externalUrl = string.Empty;
         if (entry == null || template == null)
         {
             GameObjectUtils.SetActiveIfExists(MissionActiveRoot, false);
@@ -113,9 +116,6 @@ public class EventStateElement : MonoBehaviour
                 }
             }
 
-            // Cleared on every call so a previous mission's link is not kept when this mission has
-            // no overrides.
-            externalUrl = string.Empty;
             if (template.EventOverrides != null)
             {
                 // override the background image for the event if it has one.

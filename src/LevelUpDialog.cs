@@ -1,10 +1,13 @@
 using System.Collections.Generic;
+using com.torvinex.pangolin.config;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// The level-up alert. Level-ups wait in LevelEventQueue; an open alert takes all of them at its
-/// start and shows the level reached, so later queued steps find the queue empty.
+/// start and shows the level reached, so later queued steps find the queue empty. The rewards of
+/// every level reached (already in the balances) show as copies of its RewardProxy; OK flies them
+/// to their counters through its RewardEffects and closes.
 /// </summary>
 public class LevelUpDialog : BaseDialog
 {
@@ -22,6 +25,14 @@ public class LevelUpDialog : BaseDialog
     [SerializeField]
     private ButtonSymbol okButton;
 
+    [SerializeField]
+    private RewardProxy rewardProxy;
+
+    [SerializeField]
+    private RewardEffects rewardEffects;
+
+    private readonly List<Resource> rewards = new List<Resource>();
+
     protected override void Start()
     {
         base.Start();
@@ -29,15 +40,45 @@ public class LevelUpDialog : BaseDialog
         int toLevel = 0;
         while (LevelEventQueue.Count > 0)
         {
-            toLevel = Mathf.Max(toLevel, LevelEventQueue.Dequeue().ToLevel);
+            LevelEvent levelEvent = LevelEventQueue.Dequeue();
+            for (int level = levelEvent.FromLevel + 1; level <= levelEvent.ToLevel; level++)
+            {
+                PlayerLevelTemplate levelTemplate = GameConfigHandler.Instance.GetPlayerLevel(level);
+                if (levelTemplate != null && levelTemplate.Rewards != null)
+                {
+                    rewards.AddRange(levelTemplate.Rewards);
+                }
+            }
+            toLevel = Mathf.Max(toLevel, levelEvent.ToLevel);
         }
         if (levelText != null)
         {
             levelText.text = toLevel.ToString();
         }
+        if (rewardProxy != null)
+        {
+            foreach (Resource reward in rewards)
+            {
+                RewardProxy shown = Instantiate(rewardProxy, rewardProxy.transform.parent);
+                shown.Set(reward);
+                shown.gameObject.SetActive(true);
+            }
+        }
         if (okButton != null)
         {
-            okButton.SetOnClick(Close);
+            okButton.SetOnClick(OnOk);
         }
+    }
+
+    private void OnOk()
+    {
+        if (rewardEffects != null)
+        {
+            foreach (Resource reward in rewards)
+            {
+                rewardEffects.AddResource(reward.type, reward.amount, 0.0f);
+            }
+        }
+        Close();
     }
 }

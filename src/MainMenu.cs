@@ -15,6 +15,12 @@ public class MainMenu : BaseDialog
         RootUI.AddDialogPrefab<OptionsDialog>(UnityEngine.Resources.Load<OptionsDialog>("UIPrefabs/OptionsDialog"));
     }
 
+    /// <summary>The Leaderboard button: opens the global leaderboard over the menu.</summary>
+    public void OpenGlobalLeaderboard()
+    {
+        RootUI.AddDialogPrefab<BaseDialog>(UnityEngine.Resources.Load<BaseDialog>("UIPrefabs/GlobalLeaderboardMenu"));
+    }
+
     /// <summary>The debug button: shows or hides the network diagnostics overlay.</summary>
     public void ToggleNetworkDiagnostics()
     {

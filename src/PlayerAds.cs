@@ -415,7 +415,7 @@ public class PlayerAds : IDisposable, IProfileComponent
         }
 
         // Max prompts for day reached? Only for non interstitials though
-        if (videoEventType != VideoEventType.Interstitial && Profile.Stats.Get(StatType.VideoPromptsSeen, StatScopeType.Day) > GameConfigHandler.Instance.VideoAdConstants.MaxPrompts)
+        if (videoEventType != VideoEventType.Interstitial && Profile.Stats.Get(StatType.VideoPromptsSeen, StatScopeType.Day) >= GameConfigHandler.Instance.VideoAdConstants.MaxPrompts)
         {
             return TriggerVideoEventResult.ERROR_MaxVideosWatched;
         }
@@ -473,7 +473,7 @@ public class PlayerAds : IDisposable, IProfileComponent
             }
 
             // Daily count exceeded?
-            if (entry != null && item.DailyCount > 0 && entry.DailyCount > item.DailyCount)
+            if (entry != null && item.DailyCount > 0 && entry.DailyCount >= item.DailyCount)
             {
                 continue;
             }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using com.torvinex.pangolin.config;
+using com.torvinex.pangolin.commands;
 using com.torvinex.pangolin.model;
 
 /// <summary>
@@ -68,17 +69,16 @@ public class PlayerEvents : IDisposable, IProfileComponent
 
     /// <summary>
     /// Safe at any time, also with no event. Announces the phase of the event shown since the
-    /// last load, and hides a shown event whose template left the config. Picking the event to
-    /// show from the config dates and moving it through its phases is issue 9.
+    /// last load, hides a shown event whose template left the config, picks an enabled event whose
+    /// ShowDate has come (once per event) and moves the shown event through Starting, Active and
+    /// Finished by its dates (Unix milliseconds), hiding it at its HideDate. An event that must go
+    /// online to start stays Starting until the server accepts the start; after a refusal it is
+    /// not asked again while this profile is loaded. Called every frame outside races.
     /// </summary>
     public void CheckEvents()
     {
-        if (ShowingEvent == null)
-        {
-            return;
-        }
-
-        if (GameConfigHandler.Instance.Data.GetEventDatabaseById(ShowingEvent.ActiveEvent) == null)
+        if (ShowingEvent != null &&
+            GameConfigHandler.Instance.Data.GetEventDatabaseById(ShowingEvent.ActiveEvent) == null)
         {
             EventEntryTO hidden = ShowingEvent;
             events.Remove(hidden);
@@ -86,7 +86,6 @@ public class PlayerEvents : IDisposable, IProfileComponent
             announceShowingEvent = false;
             profile.MarkDirty();
             OnEventHidden.Fire(hidden);
-            return;
         }
 
         if (announceShowingEvent)
@@ -104,6 +103,103 @@ public class PlayerEvents : IDisposable, IProfileComponent
                     OnEventFinished.Fire(ShowingEvent);
                     break;
             }
+        }
+
+        DateTime now = ServerTime.Instance.GetCurrentTime();
+
+        if (ShowingEvent == null)
+        {
+            EventTemplate next = GameConfigHandler.Instance.Data.EventDatabase.FirstOrDefault(t =>
+                t.Enabled && DateUtils.UnixMsToDateTime(t.ShowDate) <= now &&
+                now < DateUtils.UnixMsToDateTime(t.HideDate) && events.All(e => e.ActiveEvent != t.id));
+            if (next == null)
+            {
+                return;
+            }
+
+            ShowingEvent = new EventEntryTO { ActiveEvent = next.id, EventState = EventStateType.Starting };
+            events.Add(ShowingEvent);
+            profile.MarkDirty();
+            OnEventShown.Fire(ShowingEvent);
+        }
+
+        EventEntryTO entry = ShowingEvent;
+        EventTemplate template = GameConfigHandler.Instance.Data.GetEventDatabaseById(entry.ActiveEvent);
+
+        if (now >= DateUtils.UnixMsToDateTime(template.HideDate))
+        {
+            entry.EventState = EventStateType.Inactive;
+            ShowingEvent = null;
+            profile.MarkDirty();
+            OnEventHidden.Fire(entry);
+            return;
+        }
+
+        if (now >= DateUtils.UnixMsToDateTime(template.EndDate))
+        {
+            if (entry.EventState != EventStateType.Finished)
+            {
+                entry.EventState = EventStateType.Finished;
+                profile.MarkDirty();
+                OnEventFinished.Fire(entry);
+            }
+            return;
+        }
+
+        if (entry.EventState == EventStateType.Starting && now >= DateUtils.UnixMsToDateTime(template.StartDate))
+        {
+            if (!template.MustGoOnlineToStart)
+            {
+                StartShowingEvent(entry);
+            }
+            else if (CurrentActivationStatus != ActivationStatus.InProgress &&
+                     CurrentActivationStatus != ActivationStatus.Failed)
+            {
+                NetworkManager network = App.Instance.Network;
+                if (network == null || network.State != NetworkManager.NetworkState.Connected)
+                {
+                    SetActivationStatus(ActivationStatus.Offline);
+                    return;
+                }
+
+                SetActivationStatus(ActivationStatus.InProgress);
+                App.Instance.CoroutineRunner.StartProfiledCoroutine("RequestEventStart",
+                    network.RequestEventStart(entry.ActiveEvent, response =>
+                    {
+                        if (response.result == StartEventResult.Ok && ShowingEvent == entry)
+                        {
+                            SetActivationStatus(ActivationStatus.NotTrying);
+                            StartShowingEvent(entry);
+                        }
+                        else
+                        {
+                            SetActivationStatus(ActivationStatus.Failed);
+                        }
+                    }));
+            }
+        }
+    }
+
+    private void StartShowingEvent(EventEntryTO entry)
+    {
+        entry.EventState = EventStateType.Active;
+        EventTemplate template = GameConfigHandler.Instance.Data.GetEventDatabaseById(entry.ActiveEvent);
+        profile.Missions.StartEventMission(entry, template.EventMissions.FirstOrDefault());
+        profile.MarkDirty();
+        OnEventStarted.Fire(entry);
+    }
+
+    private void SetActivationStatus(ActivationStatus status)
+    {
+        if (CurrentActivationStatus == status)
+        {
+            return;
+        }
+
+        CurrentActivationStatus = status;
+        if (OnActivationStatusChanged != null)
+        {
+            OnActivationStatusChanged(status);
         }
     }
 

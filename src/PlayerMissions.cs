@@ -31,10 +31,12 @@ public class PlayerMissions : IDisposable, IProfileComponent
     public PlayerMissions(PlayerProfile profile)
     {
         this.profile = profile;
+        profile.EventBus.AddListener<PlayerStats.StatUpdate>(OnStatUpdate);
     }
 
     public void Dispose()
     {
+        profile.EventBus.RemoveListener<PlayerStats.StatUpdate>(OnStatUpdate);
     }
 
     public void PopulateFromTO(UserProfileTO userProfile)
@@ -83,7 +85,47 @@ public class PlayerMissions : IDisposable, IProfileComponent
     }
 
     /// <summary>
-    /// Claims a completed mission.
+    /// Makes the mission the event's current one, counting its stat (Global) from now, and tells
+    /// the server. A null mission leaves the event with none (all missions done).
+    /// </summary>
+    public void StartEventMission(EventEntryTO eventEntry, MissionTemplate template)
+    {
+        if (template == null)
+        {
+            eventEntry.ActiveMission = null;
+            return;
+        }
+
+        long start = profile.Stats.Get(template.Stat);
+        eventEntry.ActiveMission = new MissionEntryTO { Mission = template.id, Start = start, Current = start };
+        profile.MarkDirty();
+        if (App.Instance.Network != null)
+        {
+            App.Instance.Network.NotifyEventMissionStart(eventEntry.ActiveEvent, template.id);
+        }
+    }
+
+    /// <summary>
+    /// The active event mission follows its stat's Global value until it reaches its Amount.
+    /// </summary>
+    private void OnStatUpdate(PlayerStats.StatUpdate update)
+    {
+        MissionEntry mission = GetActiveEventMission();
+        if (update.TrackingScope != StatScopeType.Global || mission == null || mission.Template == null ||
+            mission.Entry.Complete || mission.Template.Stat != update.StatType)
+        {
+            return;
+        }
+
+        mission.Entry.Current = update.NewAmount;
+        mission.Entry.Complete = mission.Entry.Current - mission.Entry.Start >= mission.Template.Amount;
+        profile.MarkDirty();
+    }
+
+    /// <summary>
+    /// Claims a completed mission: only the event's current mission, once. Its rewards are added
+    /// to the profile (the claim animation updates the resources bar), the server is told, and the
+    /// event's next mission starts.
     /// </summary>
     public ResolveMissionResult ResolveMission(MissionEntry mission)
     {
@@ -97,6 +139,27 @@ public class PlayerMissions : IDisposable, IProfileComponent
             return ResolveMissionResult.ERROR_NOT_COMPLETE;
         }
 
-        throw new NotImplementedException("issue 9: resolving a mission (rewards, next mission, server notice)");
+        EventEntryTO showingEvent = profile.Events.ShowingEvent;
+        if (showingEvent == null || showingEvent.ActiveMission != mission.Entry)
+        {
+            return ResolveMissionResult.ERROR_INVALID_MISSION;
+        }
+
+        int level = profile.Resources.Level;
+        foreach (Resource reward in mission.Template.Rewards)
+        {
+            profile.Resources.Add(reward.type,
+                mission.Template.RewardsScaleWithLevel ? reward.GetModifiedCurrencyAmount(level) : reward.amount);
+        }
+
+        if (App.Instance.Network != null)
+        {
+            App.Instance.Network.NotifyEventMissionCompleted(showingEvent.ActiveEvent, mission.Template.id);
+        }
+
+        MissionTemplate[] eventMissions = GameConfigHandler.Instance.Data.GetEventDatabaseById(showingEvent.ActiveEvent).EventMissions;
+        StartEventMission(showingEvent, eventMissions.SkipWhile(m => m != mission.Template).Skip(1).FirstOrDefault());
+        profile.MarkDirty();
+        return ResolveMissionResult.SUCCESS;
     }
 }

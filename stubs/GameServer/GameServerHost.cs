@@ -285,6 +285,18 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>A new account that has raced elsewhere: its stored profile holds its name and high score; it sits in the league tier.</summary>
+		public Account AddPlayer(string name, long highScore, int leagueTier = 1)
+		{
+			lock (sync)
+			{
+				Account account = CreateAccount(NewCinta());
+				account.LeagueTier = leagueTier;
+				account.StoreProfile(new UserProfileTO { Name = name, Stats = new[] { new StatEntryTO { Stat = com.torvinex.pangolin.config.StatType.HighScore, Amount = highScore } } });
+				return account;
+			}
+		}
+
 		/// <summary>A copy of the last profile the account sent; null when it sent none.</summary>
 		public UserProfileTO GetProfile(string clide)
 		{

@@ -159,8 +159,11 @@ namespace UnityEngine.UI
 		}
 	}
 
+	/// <summary>The content moves as the player drags it (the host's scroll); velocity is that movement per second.</summary>
 	public class ScrollRect : MonoBehaviour
 	{
+		public RectTransform content;
+
 		public Vector2 velocity { get; set; }
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -42,6 +43,12 @@ public class ShopTests : TestData
 		Assert.True(PlayerHost.WaitFor("Main Menu", 10));
 		Assert.True(RunUntil(() => !string.IsNullOrEmpty(Profile.ServerClide) &&
 			App.Instance.Network.State == NetworkManager.NetworkState.Connected, 20));
+		// Billing is set up once a process (PangolinIAP keeps it in statics, subscribed to the first
+		// App's network), so the inventory query it makes on connecting is made here for this App.
+		if (PriceLabel("sku_gems_small") == "$1.99")
+		{
+			typeof(PangolinIAP).GetMethod("QueryInventory", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+		}
 		// The store's prices (from the inventory query once signed in) differ from the nominal ones.
 		Assert.True(RunUntil(() => PriceLabel("sku_gems_small") != "$1.99", 5));
 		// The resources bar wires its symbols to the shop when it starts, a frame after it shows.

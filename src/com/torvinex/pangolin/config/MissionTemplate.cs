@@ -35,6 +35,11 @@ namespace com.torvinex.pangolin.config
 
 		public long Amount;
 
+		/// <summary>
+		/// The stat whose rise since the mission started counts towards Amount.
+		/// </summary>
+		public StatType Stat;
+
 		public Resource[] Rewards = new Resource[0];
 
 		public bool RewardsScaleWithLevel;

@@ -123,6 +123,7 @@ namespace com.torvinex.pangolin.model {
             currentCommand = new GetLeaderboardCommand(offset, countToRequest, true);
 
             yield return coroutineRunner.StartProfiledCoroutine("GlobalLeaderboardFetch", currentCommand.Fetch());
+            LastError = currentCommand.Error;
             // Runs even when no players came back; a null MyPosition clears the server position.
             SetMyServerPosition(currentCommand.MyPosition.HasValue ? (int?) currentCommand.MyPosition.Value : null);
 
@@ -228,7 +229,7 @@ namespace com.torvinex.pangolin.model {
                 Clide = profile.ServerClide,
                 Score = profile.Stats.Get(StatType.HighScore, StatScopeType.Global),
                 PlayerInfo = new LeagueRoomPlayerInfoTO {
-                    Level = (int) profile.Stats.Get(StatType.Level, StatScopeType.Global),
+                    Level = profile.Resources.Level,
                     Name = profile.Name,
                     ProfileImage = profile.ProfileImage
                 }

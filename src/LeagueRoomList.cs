@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using com.torvinex.pangolin.model;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The league room's rows on the league screen (UIPrefabs/LeagueViewMenu): one LeaderboardElement
+/// per entry of NetworkManager.LeagueRoom in its sorted order, and the player's position (from the
+/// profile, zero-based there). Refilled whenever the room refreshes while shown.
+/// </summary>
+public class LeagueRoomList : MonoBehaviour
+{
+    [SerializeField]
+    private LeaderboardElement elementPrefab;
+
+    [SerializeField]
+    private Transform content;
+
+    [SerializeField]
+    private Text positionText;
+
+    private readonly List<LeaderboardElement> rows = new List<LeaderboardElement>();
+
+    private void OnEnable()
+    {
+        LeagueRoomModel room = App.Instance.Network.LeagueRoom;
+        room.RefreshLeagueRoomEntries.AddListener(Show);
+        Show(room.Entries);
+    }
+
+    private void OnDisable()
+    {
+        App.Instance.Network.LeagueRoom.RefreshLeagueRoomEntries.RemoveListener(Show);
+    }
+
+    private void Show(List<LeagueRoomEntryModel> entries)
+    {
+        foreach (LeaderboardElement row in rows)
+        {
+            Destroy(row.gameObject);
+        }
+        rows.Clear();
+        if (entries == null)
+        {
+            return;
+        }
+        for (int i = 0; i < entries.Count; i++)
+        {
+            LeaderboardElement row = Instantiate(elementPrefab, content, false);
+            row.Set(i + 1, new LeagueRoomEntryTO { Clide = entries[i].Clide, Score = entries[i].Score, PlayerInfo = entries[i].PlayerInfo });
+            rows.Add(row);
+        }
+        if (positionText != null)
+        {
+            positionText.text = Lang.Tran("league-position", "Position", (App.Instance.Profile.LeaguePosition + 1).ToString(), "Your position: [Position]");
+        }
+    }
+}

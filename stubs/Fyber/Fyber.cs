@@ -1,0 +1,133 @@
+// Stand-in for the Fyber ad SDK (FyberPlugin) and the ad network behind it: every request finds an
+// ad, and a started ad reports itself finished, watched to the end, half a second later on a
+// later frame, through FyberCallback as the SDK's native side would.
+using System;
+using System.Collections;
+using UnityEngine;
+
+namespace FyberPlugin
+{
+	public enum AdFormat
+	{
+		REWARDED_VIDEO,
+		INTERSTITIAL
+	}
+
+	public enum AdStatus
+	{
+		OK,
+		Error
+	}
+
+	public class AdResult
+	{
+		public AdFormat AdFormat { get; internal set; }
+		public AdStatus Status { get; internal set; }
+		/// <summary>"CLOSE_FINISHED" when watched to the end, "CLOSE_ABORTED" when closed early.</summary>
+		public string Message { get; internal set; }
+	}
+
+	public static class FyberCallback
+	{
+		public static event Action<Ad> AdAvailable;
+		public static event Action<Ad> AdStarted;
+		public static event Action<AdResult> AdFinished;
+
+		internal static void OnAdAvailable(Ad ad) { if (AdAvailable != null) AdAvailable(ad); }
+		internal static void OnAdStarted(Ad ad) { if (AdStarted != null) AdStarted(ad); }
+		internal static void OnAdFinished(AdResult result) { if (AdFinished != null) AdFinished(result); }
+	}
+
+	public class Ad
+	{
+		public AdFormat AdFormat { get; private set; }
+
+		internal Ad(AdFormat format)
+		{
+			AdFormat = format;
+		}
+
+		public void Start()
+		{
+			FyberCallback.OnAdStarted(this);
+			Fyber.Runner.StartCoroutine(Finish());
+		}
+
+		private IEnumerator Finish()
+		{
+			yield return new WaitForSeconds(0.5f);
+			FyberCallback.OnAdFinished(new AdResult { AdFormat = AdFormat, Status = AdStatus.OK, Message = "CLOSE_FINISHED" });
+		}
+	}
+
+	public class RewardedVideoRequester
+	{
+		public static RewardedVideoRequester Create() { return new RewardedVideoRequester(); }
+
+		public void Request() { Fyber.Deliver(AdFormat.REWARDED_VIDEO); }
+	}
+
+	public class InterstitialRequester
+	{
+		public static InterstitialRequester Create() { return new InterstitialRequester(); }
+
+		public void Request() { Fyber.Deliver(AdFormat.INTERSTITIAL); }
+	}
+
+	public class Fyber
+	{
+		private class CallbackRunner : MonoBehaviour
+		{
+		}
+
+		private static CallbackRunner runner;
+
+		internal static MonoBehaviour Runner
+		{
+			get
+			{
+				if (runner == null)
+				{
+					GameObject go = new GameObject("FyberCallbacks");
+					UnityEngine.Object.DontDestroyOnLoad(go);
+					runner = go.AddComponent<CallbackRunner>();
+				}
+				return runner;
+			}
+		}
+
+		private readonly string appId;
+
+		private Fyber(string appId)
+		{
+			this.appId = appId;
+		}
+
+		public static Fyber With(string appId)
+		{
+			return new Fyber(appId);
+		}
+
+		public Fyber WithSecurityToken(string securityToken)
+		{
+			return this;
+		}
+
+		public void Start()
+		{
+			Debug.Log("Fyber started for app " + appId);
+		}
+
+		/// <summary>The network always has an ad: it arrives on the next frame.</summary>
+		internal static void Deliver(AdFormat format)
+		{
+			Runner.StartCoroutine(DeliverNextFrame(format));
+		}
+
+		private static IEnumerator DeliverNextFrame(AdFormat format)
+		{
+			yield return null;
+			FyberCallback.OnAdAvailable(new Ad(format));
+		}
+	}
+}

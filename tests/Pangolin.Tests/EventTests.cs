@@ -1,0 +1,230 @@
+using System;
+using System.IO;
+using com.torvinex.pangolin.config;
+using com.torvinex.pangolin.model;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The live event on the main menu with its missions, and the rules they rest on.</summary>
+public class EventTests : TestData
+{
+	private readonly int port = FreePort();
+	private readonly StringWriter log = new StringWriter();
+	private readonly TextWriter consoleLog = EngineLoop.Log;
+	private Action restoreDates = () => { };
+
+	/// <summary>The server's clock moved on by Offset.</summary>
+	private class LaterServerTime : ServerTime
+	{
+		public TimeSpan Offset;
+
+		public override DateTime GetCurrentTime()
+		{
+			return DateTime.UtcNow + Offset;
+		}
+	}
+
+	public EventTests()
+	{
+		EngineLoop.Log = log;
+	}
+
+	public override void Dispose()
+	{
+		EngineLoop.Log = consoleLog;
+		ServerTime.Instance = null;
+		// The baked config is shared by the tests of this run.
+		restoreDates();
+		base.Dispose();
+	}
+
+	private static PlayerProfile Profile
+	{
+		get { return App.Instance.Profile; }
+	}
+
+	private static EventTemplate Spring
+	{
+		get { return GameConfigHandler.Instance.Data.GetEventDatabaseById("event_spring"); }
+	}
+
+	private static bool RunGameUntil(Func<bool> condition, float gameSeconds)
+	{
+		for (int frame = 0; frame < gameSeconds / EngineLoop.FrameSeconds && !condition(); frame++)
+		{
+			EngineLoop.Step();
+		}
+		return condition();
+	}
+
+	private void StartAtTheMainMenu()
+	{
+		AppConfig.Selected().Login.port = port;
+		PlayerHost.Boot();
+		Assert.True(PlayerHost.WaitFor("What's your name?", 20));
+		PlayerHost.Type("Name", "Ann");
+		PlayerHost.Tap("OK");
+		Assert.True(PlayerHost.WaitFor("[Play]", 10));
+	}
+
+	/// <summary>A race from Play that ends through the continue offer, back to the main menu.</summary>
+	private static void Race()
+	{
+		Assert.True(PlayerHost.Tap("Play"));
+		Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("Continue?"), 60));
+		RunGameUntil(() => false, 1);
+		Assert.True(PlayerHost.Tap("No thanks"));
+		Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("Main Menu"), 10));
+	}
+
+	private static long Progress()
+	{
+		MissionEntryTO mission = Profile.Events.ShowingEvent.ActiveMission;
+		return mission.Current - mission.Start;
+	}
+
+	[Fact]
+	public void TheRunningEventShowsItsMissionWhichRacesMoveAndWhoseClaimPaysOnceAndTellsTheServer()
+	{
+		using (GameServerHost server = GameServerHost.Start(port))
+		{
+			StartAtTheMainMenu();
+			Assert.True(PlayerHost.WaitFor("Ends in", 10));
+			string screen = PlayerHost.Screen();
+			Assert.Contains("Events/Active/Title: Spring Rally", screen);
+			Assert.Contains("Events/Active/Mission/Progress", screen);
+			Assert.Equal(EventStateType.Active, Profile.Events.ShowingEvent.EventState);
+			Assert.Equal(1, Profile.Stats.Get(StatType.EventsActive));
+			Account account = server.GetAccount(Profile.ServerClide);
+			Assert.Contains("event_spring", account.StartedEvents);
+			Assert.True(RunUntil(() => account.StartedMissions.Contains("event_spring/mission_spring_distance"), 5));
+
+			long distance = Profile.Stats.Get(StatType.DistanceTravelled);
+			Race();
+			Assert.True(Profile.Stats.Get(StatType.DistanceTravelled) > distance);
+			Assert.Equal(Profile.Stats.Get(StatType.DistanceTravelled) - distance, Progress());
+			Assert.Contains(Progress().ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + "/</color>5,000", PlayerHost.Screen());
+
+			Assert.DoesNotContain("[Claim]", PlayerHost.Screen());
+			Profile.Stats.Add(StatType.DistanceTravelled, 5000);
+			Race();
+			Assert.Contains("[Claim]", PlayerHost.Screen());
+			int tokens = Profile.Resources.Get(ResourceType.EventCurrency1);
+			Assert.True(PlayerHost.Tap("Claim"));
+			// The claim is queued behind the main menu's video offer, if one is open.
+			if (RunUntil(() => PlayerHost.Screen().Contains("[Not now]"), 1))
+			{
+				Assert.True(PlayerHost.Tap("Not now"));
+			}
+			Assert.True(RunUntil(() => Profile.Events.ShowingEvent.ActiveMission.Mission == "mission_spring_destroy", 5));
+			Assert.Equal(tokens + 50, Profile.Resources.Get(ResourceType.EventCurrency1));
+			Assert.True(RunUntil(() => PlayerHost.Screen().Contains("EventCurrency/Amount: " + (tokens + 50)), 2), PlayerHost.Screen());
+			Assert.True(RunUntil(() => account.CompletedMissions.Contains("event_spring/mission_spring_distance")
+				&& account.StartedMissions.Contains("event_spring/mission_spring_destroy"), 5));
+			Assert.True(RunUntil(() => !PlayerHost.Screen().Contains("[Claim]"), 2));
+			Assert.True(PlayerHost.Tap("Claim") == false);
+			Assert.Equal(tokens + 50, Profile.Resources.Get(ResourceType.EventCurrency1));
+
+			// The next mission's link.
+			Assert.True(PlayerHost.Tap("Event link"));
+			Assert.Contains("OpenURL: https://www.torvinex.example/events/spring", log.ToString());
+
+			// With every mission claimed, the link no longer opens the last mission's page.
+			Profile.Stats.Add(StatType.VehiclesDestroyed, 10);
+			Race();
+			Assert.True(PlayerHost.Tap("Claim"));
+			if (RunUntil(() => PlayerHost.Screen().Contains("[Not now]"), 1))
+			{
+				Assert.True(PlayerHost.Tap("Not now"));
+			}
+			Assert.True(RunUntil(() => Profile.Events.ShowingEvent.ActiveMission == null, 5));
+			log.GetStringBuilder().Clear();
+			PlayerHost.Tap("Event link");
+			Assert.DoesNotContain("OpenURL", log.ToString());
+			EngineLoop.Quit();
+		}
+	}
+
+	[Fact]
+	public void TheEventIsStartingBeforeItsStartActiveOnceTheServerStartsItFinishedAfterItsEndAndHiddenAfterItsHideDate()
+	{
+		using (GameServerHost server = GameServerHost.Start(port))
+		{
+			var clock = new LaterServerTime();
+			long now = clock.GetCurrentTimeLongMs();
+			long[] baked = { Spring.ShowDate, Spring.StartDate, Spring.EndDate, Spring.HideDate };
+			restoreDates = () =>
+			{
+				Spring.ShowDate = baked[0];
+				Spring.StartDate = baked[1];
+				Spring.EndDate = baked[2];
+				Spring.HideDate = baked[3];
+			};
+			Spring.ShowDate = now - 3600000;
+			Spring.StartDate = now + 3600000;
+			Spring.EndDate = now + 7200000;
+			Spring.HideDate = now + 10800000;
+
+			StartAtTheMainMenu();
+			ServerTime.Instance = clock;
+			Assert.True(PlayerHost.WaitFor("Starts in 59m", 5));
+			Assert.Equal(EventStateType.Starting, Profile.Events.ShowingEvent.EventState);
+			Assert.Equal(1, Profile.Stats.Get(StatType.EventsStarting));
+			Assert.Null(Profile.Missions.GetActiveEventMission());
+
+			clock.Offset = TimeSpan.FromMinutes(61);
+			Assert.True(PlayerHost.WaitFor("Events/Active/Time: Ends in 5", 5));
+			Assert.Contains("event_spring", server.GetAccount(Profile.ServerClide).StartedEvents);
+			Assert.Equal("mission_spring_distance", Profile.Missions.GetActiveEventMission().Template.id);
+
+			clock.Offset = TimeSpan.FromMinutes(121);
+			Assert.True(PlayerHost.WaitFor("Events/Finished/Title: Spring Rally", 5));
+			Assert.Equal(EventStateType.Finished, Profile.Events.ShowingEvent.EventState);
+			Assert.Equal(1, Profile.Stats.Get(StatType.EventsEnding));
+			Assert.Null(Profile.Missions.GetActiveEventMission());
+
+			clock.Offset = TimeSpan.FromMinutes(181);
+			Assert.True(RunUntil(() => Profile.Events.ShowingEvent == null, 2));
+			Assert.DoesNotContain("Spring Rally", PlayerHost.Screen());
+			Assert.Equal(0, Profile.Stats.Get(StatType.EventsEnding));
+			EngineLoop.Quit();
+		}
+	}
+
+	[Fact]
+	public void AMissionCountsItsStatFromItsStartAndIsClaimedOnlyWhenCompleteAndOnlyOnce()
+	{
+		using (GameServerHost.Start(port))
+		{
+			StartAtTheMainMenu();
+			Assert.True(RunUntil(() => Profile.Missions.GetActiveEventMission() != null, 5));
+			PlayerMissions.MissionEntry mission = Profile.Missions.GetActiveEventMission();
+			Assert.Equal(0, Progress());
+
+			Profile.Stats.Add(StatType.DistanceTravelled, 4999);
+			Assert.Equal(4999, Progress());
+			Assert.Equal(PlayerMissions.ResolveMissionResult.ERROR_NOT_COMPLETE, Profile.Missions.ResolveMission(mission));
+
+			Profile.Stats.Add(StatType.DistanceTravelled, 700);
+			Profile.Stats.Add(StatType.VehiclesDestroyed, 3);
+			Assert.True(mission.Entry.Complete);
+			int gems = Profile.Resources.Get(ResourceType.PremiumCurrency);
+			Assert.Equal(PlayerMissions.ResolveMissionResult.SUCCESS, Profile.Missions.ResolveMission(mission));
+			Assert.Equal(PlayerMissions.ResolveMissionResult.ERROR_INVALID_MISSION, Profile.Missions.ResolveMission(mission));
+			Assert.Equal(gems + mission.Template.Rewards[1].GetModifiedCurrencyAmount(Profile.Resources.Level),
+				Profile.Resources.Get(ResourceType.PremiumCurrency));
+
+			// The next mission counts its own stat from the moment it started, not from zero.
+			Assert.Equal(0, Progress());
+			Profile.Stats.Add(StatType.VehiclesDestroyed, 10);
+			PlayerMissions.MissionEntry last = Profile.Missions.GetActiveEventMission();
+			Assert.True(last.Entry.Complete);
+			int coins = Profile.Resources.Get(ResourceType.SoftCurrency1);
+			Assert.Equal(PlayerMissions.ResolveMissionResult.SUCCESS, Profile.Missions.ResolveMission(last));
+			Assert.Equal(coins + 300, Profile.Resources.Get(ResourceType.SoftCurrency1));
+			Assert.Null(Profile.Missions.GetActiveEventMission());
+			EngineLoop.Quit();
+		}
+	}
+}
