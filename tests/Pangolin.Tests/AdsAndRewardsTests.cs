@@ -45,16 +45,6 @@ public class AdsAndRewardsTests : TestData
 		return Profile.Resources.Get(type);
 	}
 
-	/// <summary>Runs game frames without waiting for the clock.</summary>
-	private static bool RunGameUntil(Func<bool> condition, float gameSeconds)
-	{
-		for (int frame = 0; frame < gameSeconds / EngineLoop.FrameSeconds && !condition(); frame++)
-		{
-			EngineLoop.Step();
-		}
-		return condition();
-	}
-
 	private void StartAtTheMainMenu()
 	{
 		AppConfig.Selected().Login.port = port;

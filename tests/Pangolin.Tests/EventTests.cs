@@ -49,15 +49,6 @@ public class EventTests : TestData
 		get { return GameConfigHandler.Instance.Data.GetEventDatabaseById("event_spring"); }
 	}
 
-	private static bool RunGameUntil(Func<bool> condition, float gameSeconds)
-	{
-		for (int frame = 0; frame < gameSeconds / EngineLoop.FrameSeconds && !condition(); frame++)
-		{
-			EngineLoop.Step();
-		}
-		return condition();
-	}
-
 	private void StartAtTheMainMenu()
 	{
 		AppConfig.Selected().Login.port = port;

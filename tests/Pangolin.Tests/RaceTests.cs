@@ -23,16 +23,6 @@ public class RaceTests : TestData
 		}
 	}
 
-	/// <summary>Runs game frames without waiting for the clock, so a race takes game time only.</summary>
-	private static bool RunGameUntil(Func<bool> condition, float gameSeconds)
-	{
-		for (int frame = 0; frame < gameSeconds / EngineLoop.FrameSeconds && !condition(); frame++)
-		{
-			EngineLoop.Step();
-		}
-		return condition();
-	}
-
 	private static void RunGameSeconds(float gameSeconds)
 	{
 		RunGameUntil(() => false, gameSeconds);

@@ -38,6 +38,16 @@ public abstract class TestData : IDisposable
 		return port;
 	}
 
+	/// <summary>Runs game frames without waiting for the clock, so a race takes game time only.</summary>
+	protected static bool RunGameUntil(Func<bool> condition, float gameSeconds)
+	{
+		for (int frame = 0; frame < gameSeconds / EngineLoop.FrameSeconds && !condition(); frame++)
+		{
+			EngineLoop.Step();
+		}
+		return condition();
+	}
+
 	/// <summary>Runs frames, paced to the clock, until the condition holds; false if it did not in time.</summary>
 	protected static bool RunUntil(Func<bool> condition, float seconds)
 	{
