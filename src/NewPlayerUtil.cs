@@ -59,6 +59,7 @@ public static class NewPlayerUtil
             Resources = resources.Select(r => new Resource {type = r.Key, amount = r.Value}).ToArray(),
             KeyChargeTsMs = DateUtils.DateTimeToUnixMs(now),
             KeyChargeProgress = 0f,
+            JobChargeTsMs = DateUtils.DateTimeToUnixMs(now),
         };
 
         VehicleTemplate startingVehicle = globalConfig.StartingVehicle;

@@ -5,7 +5,7 @@ using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.model;
 
 /// <summary>
-/// The player's missions: the saved mission entries, and the mission of the live event on show.
+/// The player's missions: the daily missions (jobs), and the mission of the live event on show.
 /// </summary>
 public class PlayerMissions : IDisposable, IProfileComponent
 {
@@ -26,6 +26,7 @@ public class PlayerMissions : IDisposable, IProfileComponent
     }
 
     private readonly PlayerProfile profile;
+    private readonly JobCharger jobCharger = new JobCharger();
     private List<MissionEntryTO> missions = new List<MissionEntryTO>();
 
     public PlayerMissions(PlayerProfile profile)
@@ -42,27 +43,68 @@ public class PlayerMissions : IDisposable, IProfileComponent
     public void PopulateFromTO(UserProfileTO userProfile)
     {
         missions = userProfile.Missions.Select(m => (MissionEntryTO) m.DeepCopy()).ToList();
+        jobCharger.Set(userProfile.JobChargeTsMs, userProfile.JobChargeProgress);
     }
 
     public void PopulateToTO(UserProfileTO userProfile)
     {
         userProfile.Missions = missions.Select(m => (MissionEntryTO) m.DeepCopy()).ToArray();
+        userProfile.JobChargeTsMs = DateUtils.DateTimeToUnixMs(jobCharger.JobChargeTime);
+        userProfile.JobChargeProgress = jobCharger.JobChargeProgress;
     }
 
     /// <summary>
-    /// Called every frame outside races. Jobs (mission slots) recharging over time is issue 9;
-    /// until then there is nothing to refresh.
+    /// Called every frame outside races. While a daily mission is free to hand out, the job
+    /// charges over GlobalConfig.JobRechargeSeconds (faster under job-recharge buffs), and each
+    /// full charge hands one out. With none free the charge waits at zero.
     /// </summary>
     public void CheckForJobRefresh()
     {
+        if (!FreeTemplates(MissionCategoryType.Daily).Any())
+        {
+            jobCharger.Reset();
+            return;
+        }
+
+        DateTime now = ServerTime.Instance.GetCurrentTime();
+        float multiplier = profile.Buffs.GetJobRechargeRateMultiplier(now);
+        if (jobCharger.GetJobChargeProgress(now, multiplier) >= 1f)
+        {
+            jobCharger.AdvanceJobChargeTime(now, multiplier);
+            RefreshDailyMissions(false, true, 1, MissionCategoryType.Daily);
+        }
     }
 
     /// <summary>
-    /// Called on every return to the main menu. Choosing the daily missions is issue 9, which
-    /// also settles what the two flags and the count mean; until then no mission is handed out.
+    /// Hands out missions of the category, in config order, from its templates that have none in
+    /// progress: count of them, or all there are when count is 0. Each one spends a job charge,
+    /// unless force. With notify the profile is marked dirty, so the change is saved and synced.
     /// </summary>
     public void RefreshDailyMissions(bool force, bool notify, int count, MissionCategoryType category)
     {
+        foreach (MissionTemplate template in FreeTemplates(category).Take(count > 0 ? count : int.MaxValue).ToArray())
+        {
+            if (!force)
+            {
+                if (jobCharger.JobChargeProgress < 1f)
+                {
+                    return;
+                }
+                jobCharger.ConsumeOneCharge();
+            }
+
+            long start = profile.Stats.Get(template.Stat);
+            missions.Add(new MissionEntryTO { Mission = template.id, Start = start, Current = start });
+            if (notify)
+            {
+                profile.MarkDirty();
+            }
+        }
+    }
+
+    private IEnumerable<MissionTemplate> FreeTemplates(MissionCategoryType category)
+    {
+        return GameConfigHandler.Instance.Data.MissionDatabase.Where(t => t.Category == category && missions.All(m => m.Mission != t.id));
     }
 
     /// <summary>
@@ -106,26 +148,51 @@ public class PlayerMissions : IDisposable, IProfileComponent
     }
 
     /// <summary>
-    /// The active event mission follows its stat's Global value until it reaches its Amount.
+    /// The active event mission and the daily missions follow their stat's Global value until it
+    /// reaches their Amount. Daily missions have no claim button: one pays out as it completes,
+    /// which frees its job.
     /// </summary>
     private void OnStatUpdate(PlayerStats.StatUpdate update)
     {
-        MissionEntry mission = GetActiveEventMission();
-        if (update.TrackingScope != StatScopeType.Global || mission == null || mission.Template == null ||
-            mission.Entry.Complete || mission.Template.Stat != update.StatType)
+        if (update.TrackingScope != StatScopeType.Global)
         {
             return;
+        }
+
+        MissionEntry eventMission = GetActiveEventMission();
+        if (eventMission != null)
+        {
+            Follow(eventMission, update);
+        }
+
+        foreach (MissionEntryTO entry in missions.ToArray())
+        {
+            MissionEntry daily = new MissionEntry { Template = GameConfigHandler.Instance.Data.GetMissionDatabaseById(entry.Mission), Entry = entry };
+            if (Follow(daily, update))
+            {
+                ResolveMission(daily);
+            }
+        }
+    }
+
+    /// <returns>True when this update completed the mission.</returns>
+    private bool Follow(MissionEntry mission, PlayerStats.StatUpdate update)
+    {
+        if (mission.Template == null || mission.Entry.Complete || mission.Template.Stat != update.StatType)
+        {
+            return false;
         }
 
         mission.Entry.Current = update.NewAmount;
         mission.Entry.Complete = mission.Entry.Current - mission.Entry.Start >= mission.Template.Amount;
         profile.MarkDirty();
+        return mission.Entry.Complete;
     }
 
     /// <summary>
-    /// Claims a completed mission: only the event's current mission, once. Its rewards are added
-    /// to the profile (the claim animation updates the resources bar), the server is told, and the
-    /// event's next mission starts.
+    /// Claims a completed mission, once: a daily one, or the event's current mission. Its rewards
+    /// are added to the profile (the claim animation updates the resources bar). A daily mission
+    /// then leaves; for the event's the server is told, and the event's next mission starts.
     /// </summary>
     public ResolveMissionResult ResolveMission(MissionEntry mission)
     {
@@ -140,7 +207,8 @@ public class PlayerMissions : IDisposable, IProfileComponent
         }
 
         EventEntryTO showingEvent = profile.Events.ShowingEvent;
-        if (showingEvent == null || showingEvent.ActiveMission != mission.Entry)
+        bool daily = missions.Contains(mission.Entry);
+        if (!daily && (showingEvent == null || showingEvent.ActiveMission != mission.Entry))
         {
             return ResolveMissionResult.ERROR_INVALID_MISSION;
         }
@@ -150,6 +218,13 @@ public class PlayerMissions : IDisposable, IProfileComponent
         {
             profile.Resources.Add(reward.type,
                 mission.Template.RewardsScaleWithLevel ? reward.GetModifiedCurrencyAmount(level) : reward.amount);
+        }
+
+        if (daily)
+        {
+            missions.Remove(mission.Entry);
+            profile.MarkDirty();
+            return ResolveMissionResult.SUCCESS;
         }
 
         if (App.Instance.Network != null)

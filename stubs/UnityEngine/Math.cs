@@ -374,6 +374,11 @@ namespace UnityEngine
 			return int.TryParse(Environment.GetEnvironmentVariable("PANGOLIN_SEED"), out seed) ? new System.Random(seed) : new System.Random();
 		}
 
+		public static void InitState(int seed)
+		{
+			generator = new System.Random(seed);
+		}
+
 		/// <summary>An int from min (inclusive) to max (exclusive); max when min == max.</summary>
 		public static int Range(int min, int max)
 		{

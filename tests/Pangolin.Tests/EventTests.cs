@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.model;
 using GameServer;
@@ -133,6 +134,40 @@ public class EventTests : TestData
 			log.GetStringBuilder().Clear();
 			PlayerHost.Tap("Event link");
 			Assert.DoesNotContain("OpenURL", log.ToString());
+			EngineLoop.Quit();
+		}
+	}
+
+	private static string[] DailyMissions()
+	{
+		return Profile.PopulateToTO().Missions.Select(m => m.Mission).ToArray();
+	}
+
+	[Fact]
+	public void TheDailyMissionsComeWithTheMainMenuAndOnePaysAsItCompletesThenItsJobRechargesANewOne()
+	{
+		using (GameServerHost.Start(port))
+		{
+			StartAtTheMainMenu();
+			var clock = new LaterServerTime();
+			ServerTime.Instance = clock;
+			Assert.Equal(new[] { "mission_daily_distance", "mission_daily_destroy" }, DailyMissions());
+
+			int coins = Profile.Resources.Get(ResourceType.SoftCurrency1);
+			Profile.Stats.Add(StatType.VehiclesDestroyed, 4);
+			Assert.Equal(2, DailyMissions().Length);
+			Profile.Stats.Add(StatType.VehiclesDestroyed, 1);
+			Assert.Equal(new[] { "mission_daily_distance" }, DailyMissions());
+			Assert.Equal(coins + 150, Profile.Resources.Get(ResourceType.SoftCurrency1));
+
+			// The freed job takes JobRechargeSeconds (an hour) to hand out a new mission.
+			clock.Offset = TimeSpan.FromMinutes(59);
+			RunGameUntil(() => false, 0.1f);
+			Assert.Single(DailyMissions());
+			clock.Offset = TimeSpan.FromMinutes(61);
+			Assert.True(RunGameUntil(() => DailyMissions().Length == 2, 1));
+			MissionEntryTO again = Profile.PopulateToTO().Missions[1];
+			Assert.Equal(Profile.Stats.Get(StatType.VehiclesDestroyed), again.Start);
 			EngineLoop.Quit();
 		}
 	}

@@ -53,9 +53,10 @@ public class RaceTests : TestData
 		Assert.True(PlayerHost.WaitFor("[Play]", 10));
 	}
 
-	/// <summary>Taps Play and hands back the race once it has started.</summary>
+	/// <summary>Taps Play and hands back the race once it has started; its spawns are the same each run.</summary>
 	private static GameSessionModel TapPlay()
 	{
+		UnityEngine.Random.InitState(1);
 		GameSessionModel session = null;
 		App.Instance.ProfileUtil.CurrentProfileBus.AddListener<App.GameStartedEvent>(e => session = e.gameSessionModel, null);
 		Assert.True(PlayerHost.Tap("Play"));

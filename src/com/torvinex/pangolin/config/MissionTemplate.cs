@@ -49,6 +49,11 @@ namespace com.torvinex.pangolin.config
 		/// </summary>
 		public EventOverridesTemplate EventOverrides;
 
+		/// <summary>
+		/// Daily for the daily missions; event missions are named by their event.
+		/// </summary>
+		public MissionCategoryType Category;
+
 		public MissionTemplate() {}
 		public MissionTemplate(RakshaRoot root) : base(root) {}
 

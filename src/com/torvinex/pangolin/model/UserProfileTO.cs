@@ -60,6 +60,8 @@ namespace com.torvinex.pangolin.model
 
 		// PlayerMissions
 		public MissionEntryTO[] Missions = new MissionEntryTO[0];
+		public long JobChargeTsMs;
+		public float JobChargeProgress;
 
 		// PlayerEvents
 		public EventEntryTO[] Events = new EventEntryTO[0];
