@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using com.torvinex.pangolin.config;
 using com.torvinex.unityui;
 using UnityEngine;
@@ -52,11 +54,7 @@ public class BaseDialog : MonoBehaviour
         {
             if (canvasGroup == null)
             {
-                canvasGroup = GetComponent<CanvasGroup>();
-                if (canvasGroup == null)
-                {
-                    canvasGroup = gameObject.AddComponent<CanvasGroup>();
-                }
+                canvasGroup = gameObject.AddMissingComponent<CanvasGroup>();
             }
             return canvasGroup;
         }
@@ -77,6 +75,29 @@ public class BaseDialog : MonoBehaviour
     private bool IsTopDialog
     {
         get { return Stack != null && Stack.CurrentDialog == this; }
+    }
+
+    /// <summary>
+    /// A step of App's SequenceRunner: adds the dialog prefab at prefabPath, hands it to setup and
+    /// ends once it has closed. A missing prefab is a content error: it is logged, with the message
+    /// the dialog was to show, and the step ends.
+    /// </summary>
+    protected static IEnumerator ShowUntilClosed<T>(string prefabPath, string message, Action<T> setup) where T : BaseDialog
+    {
+        T prefab = Resources.Load<T>(prefabPath);
+        if (prefab == null)
+        {
+            Logger.ErrorCh("ui", typeof(T).Name + ": no dialog prefab at", prefabPath, "for message", message);
+            yield break;
+        }
+
+        T dialog = App.Instance.RootUI.AddDialogPrefab<T>(prefab);
+        setup(dialog);
+
+        while (!dialog.IsClosed)
+        {
+            yield return null;
+        }
     }
 
     public void Init(RootUI rootUI)

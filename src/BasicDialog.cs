@@ -69,24 +69,14 @@ public class BasicDialog : BaseDialog
     /// <summary>A missing prefab is a content error: it is logged and the step ends.</summary>
     private static IEnumerator ShowSequence(Request request)
     {
-        BasicDialog prefab = Resources.Load<BasicDialog>(request.PrefabPath);
-        if (prefab == null)
+        return ShowUntilClosed<BasicDialog>(request.PrefabPath, request.Message, dialog =>
         {
-            Logger.ErrorCh("ui", "BasicDialog: no dialog prefab at", request.PrefabPath, "for message", request.Message);
-            yield break;
-        }
-
-        BasicDialog dialog = App.Instance.RootUI.AddDialogPrefab<BasicDialog>(prefab);
-        dialog.Setup(request.Message, request.Closable, request.Buttons);
-        if (request.OnShown != null)
-        {
-            request.OnShown(dialog);
-        }
-
-        while (!dialog.IsClosed)
-        {
-            yield return null;
-        }
+            dialog.Setup(request.Message, request.Closable, request.Buttons);
+            if (request.OnShown != null)
+            {
+                request.OnShown(dialog);
+            }
+        });
     }
 
     /// <summary>An empty message keeps the prefab's own text.</summary>

@@ -32,11 +32,7 @@ public class ButtonSymbol : MonoBehaviour
         {
             return;
         }
-        button = GetComponent<Button>();
-        if (button == null)
-        {
-            button = gameObject.AddComponent<Button>();
-        }
+        button = gameObject.AddMissingComponent<Button>();
         button.onClick.AddListener(HandleClick);
     }
 

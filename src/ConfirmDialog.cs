@@ -55,7 +55,7 @@ public class ConfirmDialog : BaseDialog
     {
         string label = cost == null ? "" :
             string.Format("{0} {1}", cost.amount, GameConfigHandler.Instance.GetResourceName(cost.type));
-        AppendSequence(new Parameters(title ?? "", label, onConfirm, onCancel));
+        DoConfirm(label, onConfirm, onCancel, title);
     }
 
     /// <summary>Asks to confirm with the given label (a price, "Buy") on the confirm button.</summary>
@@ -67,20 +67,7 @@ public class ConfirmDialog : BaseDialog
     /// <summary>A missing prefab is a content error: it is logged and the step ends.</summary>
     private static IEnumerator ShowSequence(Parameters parameters)
     {
-        ConfirmDialog prefab = Resources.Load<ConfirmDialog>(parameters.Prefab);
-        if (prefab == null)
-        {
-            Logger.ErrorCh("ui", "ConfirmDialog: no dialog prefab at", parameters.Prefab, "for message", parameters.Message);
-            yield break;
-        }
-
-        ConfirmDialog dialog = App.Instance.RootUI.AddDialogPrefab<ConfirmDialog>(prefab);
-        dialog.Setup(parameters);
-
-        while (!dialog.IsClosed)
-        {
-            yield return null;
-        }
+        return ShowUntilClosed<ConfirmDialog>(parameters.Prefab, parameters.Message, dialog => dialog.Setup(parameters));
     }
 
     private void Setup(Parameters dialogParameters)

@@ -3,7 +3,7 @@ using com.torvinex.pangolin.model;
 
 /// <summary>
 /// A drone flying with a vehicle. The creator sets Definition, then Init puts it in a slot of its
-/// owner; CleanUp takes it out again.
+/// owner.
 /// </summary>
 public class DroneModel : ITeamMember
 {
@@ -64,13 +64,5 @@ public class DroneModel : ITeamMember
 		IsActive = owner.IsActive;
 		Weapons.Init(gameSession, this, Template.weaponHardpoints, owner.Runner);
 		return slot;
-	}
-
-	public void CleanUp()
-	{
-		if (Owner != null)
-		{
-			Owner.RemoveDrone(this);
-		}
 	}
 }

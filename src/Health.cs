@@ -32,17 +32,4 @@ public class Health
 			IsAlive = false;
 		}
 	}
-
-	/// <summary>
-	/// Never above MaxHealth, and a dead model stays dead.
-	/// </summary>
-	public void Heal(float amount)
-	{
-		if (!IsAlive || amount <= 0f)
-		{
-			return;
-		}
-
-		Current = Mathf.Min(MaxHealth, Current + amount);
-	}
 }

@@ -171,7 +171,11 @@ public static class PangolinAnalytics
         }
     }
 
-    private static void Track(string eventName, Dictionary<string, object> data)
+    /// <summary>
+    /// Adds the client and application parameters and hands the event to the Analytics hub; also
+    /// the path of PangolinPerformanceAnalytics' events.
+    /// </summary>
+    internal static void Track(string eventName, Dictionary<string, object> data)
     {
         AddClientParameters(data);
         AddApplicationParameters(data);

@@ -4,8 +4,6 @@ public class PangolinPerformanceAnalytics : PerformanceAnalytics
 {
     protected override void TrackPerformanceEvent(string eventName, Dictionary<string, object> eventData)
     {
-        PangolinAnalytics.AddClientParameters(eventData);
-        PangolinAnalytics.AddApplicationParameters(eventData);
-        Analytics.TrackEvent(eventName, eventData);
+        PangolinAnalytics.Track(eventName, eventData);
     }
 }

@@ -77,8 +77,8 @@ public class PlayerEvents : IDisposable, IProfileComponent
     /// </summary>
     public void CheckEvents()
     {
-        if (ShowingEvent != null &&
-            GameConfigHandler.Instance.Data.GetEventDatabaseById(ShowingEvent.ActiveEvent) == null)
+        EventTemplate template = GetShowingTemplate();
+        if (ShowingEvent != null && template == null)
         {
             EventEntryTO hidden = ShowingEvent;
             events.Remove(hidden);
@@ -121,10 +121,10 @@ public class PlayerEvents : IDisposable, IProfileComponent
             events.Add(ShowingEvent);
             profile.MarkDirty();
             OnEventShown.Fire(ShowingEvent);
+            template = GetShowingTemplate();
         }
 
         EventEntryTO entry = ShowingEvent;
-        EventTemplate template = GameConfigHandler.Instance.Data.GetEventDatabaseById(entry.ActiveEvent);
 
         if (now >= DateUtils.UnixMsToDateTime(template.HideDate))
         {

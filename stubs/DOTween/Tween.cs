@@ -3,7 +3,6 @@
 // duration, completes (OnComplete) and dies (OnKill). The frames come from DOTween's runner object
 // (DOTween.cs). Only what the game's scripts call is here.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace DG.Tweening
@@ -33,28 +32,10 @@ namespace DG.Tweening
 		/// <summary>The object the tween changes; when it is destroyed the tween dies quietly.</summary>
 		private readonly UnityEngine.Object target;
 
-		/// <summary>Set for a tween nested in a sequence, which then drives it.</summary>
-		internal Sequence parent;
-
 		internal Tween(UnityEngine.Object target, float duration)
 		{
 			this.target = target;
 			this.duration = Math.Max(0f, duration);
-		}
-
-		internal bool IsAlive
-		{
-			get { return !killed; }
-		}
-
-		internal bool IsComplete
-		{
-			get { return completed; }
-		}
-
-		internal float Position
-		{
-			get { return position; }
 		}
 
 		/// <summary>Jumps to the end, firing OnComplete and then OnKill.</summary>
@@ -64,12 +45,12 @@ namespace DG.Tweening
 		}
 
 		/// <summary>
-		/// Jumps to the end, firing OnComplete and then OnKill. For a sequence, withCallbacks also fires
-		/// the callbacks of the tweens inside it.
+		/// Jumps to the end, firing OnComplete and then OnKill. In DOTween withCallbacks also fires the
+		/// callbacks of the tweens inside a sequence; sequences here hold none, so it changes nothing.
 		/// </summary>
 		public void Complete(bool withCallbacks)
 		{
-			if (killed || completed || parent != null)
+			if (killed || completed)
 			{
 				return;
 			}
@@ -80,7 +61,7 @@ namespace DG.Tweening
 			}
 			Start();
 			position = delay + duration;
-			Finish(withCallbacks);
+			Finish();
 		}
 
 		/// <summary>Stops the tween where it is and fires OnKill; with complete, it completes first.</summary>
@@ -90,14 +71,13 @@ namespace DG.Tweening
 			{
 				return;
 			}
-			if (complete && !completed && parent == null)
+			if (complete && !completed)
 			{
 				Complete();
 				return;
 			}
 			killed = true;
 			TweenManager.Remove(this);
-			KillNested();
 			Fire(onKill);
 		}
 
@@ -122,26 +102,20 @@ namespace DG.Tweening
 			float elapsed = position - delay;
 			if (elapsed >= duration)
 			{
-				Finish(true);
+				Finish();
 				return;
 			}
-			Apply(Evaluate(elapsed / duration), elapsed, true);
+			Apply(Evaluate(elapsed / duration));
 		}
 
-		/// <summary>Sets the tween to the end and completes it; a top-level tween then dies.</summary>
-		internal void Finish(bool nestedCallbacks)
+		/// <summary>Sets the tween to the end and completes it; it then dies.</summary>
+		private void Finish()
 		{
 			Start();
-			Apply(1f, duration, nestedCallbacks);
+			Apply(1f);
 			completed = true;
-			if (parent == null || nestedCallbacks)
-			{
-				Fire(onComplete);
-			}
-			if (parent == null)
-			{
-				Kill();
-			}
+			Fire(onComplete);
+			Kill();
 		}
 
 		private void Start()
@@ -172,12 +146,8 @@ namespace DG.Tweening
 		/// <summary>Reads the start value from the target, on the first frame after the delay.</summary>
 		protected abstract void Startup();
 
-		/// <summary>Sets the target at eased progress t, elapsed seconds after the delay.</summary>
-		internal abstract void Apply(float t, float elapsed, bool nestedCallbacks);
-
-		internal virtual void KillNested()
-		{
-		}
+		/// <summary>Sets the target at eased progress t.</summary>
+		internal abstract void Apply(float t);
 
 		/// <summary>An exception in a callback is logged and the tween goes on, as DOTween does.</summary>
 		internal static void Fire(TweenCallback callback)
@@ -220,7 +190,7 @@ namespace DG.Tweening
 			startValue = getter();
 		}
 
-		internal override void Apply(float t, float elapsed, bool nestedCallbacks)
+		internal override void Apply(float t)
 		{
 			Vector3 value = new Vector3(
 				startValue.x + (endValue.x - startValue.x) * t,
@@ -235,58 +205,23 @@ namespace DG.Tweening
 	}
 
 	/// <summary>
-	/// A tween made of tweens placed on one timeline; it lasts until the last one ends. Nothing in
-	/// the game's scripts adds to one yet, so placing tweens (Append, Join, Insert) is not public.
+	/// In DOTween, a tween made of tweens placed on one timeline. Nothing in the game's scripts adds
+	/// to one, so placing tweens (Append, Join, Insert) is not here: a sequence holds no tweens,
+	/// lasts no time and completes on its first frame after its delay.
 	/// </summary>
 	public sealed class Sequence : Tween
 	{
-		private readonly List<KeyValuePair<float, Tween>> nested = new List<KeyValuePair<float, Tween>>();
-
 		internal Sequence()
 			: base(null, 0f)
 		{
-		}
-
-		/// <summary>Places tween at atPosition seconds on this sequence's timeline.</summary>
-		internal void Insert(float atPosition, Tween tween)
-		{
-			TweenManager.Remove(tween);
-			tween.parent = this;
-			nested.Add(new KeyValuePair<float, Tween>(atPosition, tween));
-			duration = Math.Max(duration, atPosition + tween.delay + tween.duration);
 		}
 
 		protected override void Startup()
 		{
 		}
 
-		internal override void Apply(float t, float elapsed, bool nestedCallbacks)
+		internal override void Apply(float t)
 		{
-			foreach (var entry in nested.ToArray())
-			{
-				Tween tween = entry.Value;
-				float local = elapsed - entry.Key;
-				if (local < 0f || tween.IsComplete || !tween.IsAlive)
-				{
-					continue;
-				}
-				if (local >= tween.delay + tween.duration)
-				{
-					tween.Finish(nestedCallbacks);
-				}
-				else
-				{
-					tween.Advance(local - tween.Position);
-				}
-			}
-		}
-
-		internal override void KillNested()
-		{
-			foreach (var entry in nested)
-			{
-				entry.Value.Kill();
-			}
 		}
 	}
 }

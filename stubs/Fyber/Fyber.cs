@@ -108,11 +108,6 @@ namespace FyberPlugin
 			return new Fyber(appId);
 		}
 
-		public Fyber WithSecurityToken(string securityToken)
-		{
-			return this;
-		}
-
 		public void Start()
 		{
 			Debug.Log("Fyber started for app " + appId);

@@ -15,9 +15,6 @@ namespace GameServer
 {
 	public partial class GameServerHost
 	{
-		/// <summary>Order ids of every purchase accepted so far (a second consume answers AlreadyConsumed).</summary>
-		private readonly HashSet<string> consumedOrders = new HashSet<string>();
-
 		private CallHandler GameCall(int rpcType)
 		{
 			switch ((RpcType)rpcType)
@@ -131,13 +128,13 @@ namespace GameServer
 				return response;
 			}
 			result.inAppPurchaseChestId = iapChest.chest_id;
-			if (consumedOrders.Contains(orderId))
+			// An order accepted for any account is not accepted again.
+			if (accounts.Values.Any(a => a.AcceptedOrders.Contains(orderId)))
 			{
 				result.result = PurchaseResult.AlreadyConsumed;
 				Note(orderId + " already consumed");
 				return response;
 			}
-			consumedOrders.Add(orderId);
 			account.AcceptedOrders.Add(orderId);
 			account.StartedPurchaseChestId = null;
 			result.result = PurchaseResult.Accepted;
@@ -210,7 +207,6 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>A chest's inline rewards and the ChestTemplateItems that name it.</summary>
 		/// <summary>
 		/// A subscription reward as granted for a purchase: a copy with the receipt's order id and a
 		/// period of SubscriptionDays from the purchase time. Other rewards as they are.
@@ -238,6 +234,7 @@ namespace GameServer
 		/// <summary>How long a bought subscription runs.</summary>
 		private const int SubscriptionDays = 30;
 
+		/// <summary>A chest's inline rewards and the ChestTemplateItems that name it.</summary>
 		private Reward[] ChestRewards(string chestId)
 		{
 			ChestTemplate chest = game.ChestDatabase.FirstOrDefault(c => c.id == chestId);

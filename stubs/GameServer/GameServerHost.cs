@@ -10,7 +10,6 @@ using System.Threading;
 using com.torvinex.network.proto;
 using com.torvinex.pangolin.model;
 using com.torvinex.rpc;
-using Newtonsoft.Json.Linq;
 using raksha;
 
 namespace GameServer
@@ -55,13 +54,6 @@ namespace GameServer
 			host.loop.Start();
 			host.Log("listening on http://127.0.0.1:" + port + "/");
 			return host;
-		}
-
-		/// <summary>The port of the client settings beside the build (Resources/Config/AppConfig.json).</summary>
-		public static int ConfiguredPort()
-		{
-			string path = Path.Combine(AppContext.BaseDirectory, "Resources", "Config", "AppConfig.json");
-			return (int)JObject.Parse(File.ReadAllText(path))["Login"]["port"];
 		}
 
 		public int Port { get; private set; }
@@ -304,18 +296,6 @@ namespace GameServer
 			{
 				Account account = GetAccount(clide);
 				return account == null || account.Profile == null ? null : ProtoInput.FromBytes<UserProfileTO>(account.Profile.ToBytes());
-			}
-		}
-
-		/// <summary>The clides of every account, in the order they were created.</summary>
-		public IList<string> Clides
-		{
-			get
-			{
-				lock (sync)
-				{
-					return accounts.Values.Select(a => a.Clide).ToList();
-				}
 			}
 		}
 

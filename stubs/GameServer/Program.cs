@@ -33,7 +33,7 @@ namespace GameServer
 			string dataPath = Path.Combine(Path.GetTempPath(), "GameServer-" + Environment.ProcessId);
 			UnityEngine.Application.persistentDataPath = dataPath;
 
-			GameServerHost server = GameServerHost.Start(port > 0 ? port : GameServerHost.ConfiguredPort());
+			GameServerHost server = GameServerHost.Start(port > 0 ? port : AppConfig.Selected().Login.port);
 			server.PrintRecoveryCodes = true;
 			server.ConfigVersion = configVersion ?? server.ConfigVersion;
 			foreach (string clide in (bannedList ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))

@@ -76,16 +76,6 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>The account that logs in with this cinta; null when none does.</summary>
-		public Account FindByCinta(string cinta)
-		{
-			lock (sync)
-			{
-				Account account;
-				return byCinta.TryGetValue(cinta ?? "", out account) ? account : null;
-			}
-		}
-
 		private CallHandler UserCall(int rpcType)
 		{
 			switch ((ReqRepType)rpcType)
@@ -110,7 +100,7 @@ namespace GameServer
 				account = CreateAccount(string.IsNullOrEmpty(login.cinta) ? NewCinta() : login.cinta);
 				how = "new account";
 			}
-			if (banned.Contains(account.Clide) || BannedInFile().Contains(account.Clide))
+			if (IsBanned(account.Clide))
 			{
 				Note(how + " " + account.Clide + ", banned: FORBIDDEN");
 				return new LoginResp { status = ReqRepStatus.FORBIDDEN };

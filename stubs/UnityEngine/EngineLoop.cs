@@ -19,7 +19,7 @@ namespace UnityEngine
 		private static readonly List<Behaviour> behaviours = new List<Behaviour>();
 		private static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		private static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
-		private static readonly Dictionary<string, MethodInfo> messageCache = new Dictionary<string, MethodInfo>();
+		private static readonly Dictionary<(Type, string, int), MethodInfo> messageCache = new Dictionary<(Type, string, int), MethodInfo>();
 		private static string pendingScene;
 
 		/// <summary>What each named scene creates; the host fills it (Startup creates the App object).</summary>
@@ -124,7 +124,7 @@ namespace UnityEngine
 		public static object SendMessage(object target, string methodName, params object[] args)
 		{
 			Type type = target.GetType();
-			string key = type.FullName + "::" + methodName + "/" + args.Length;
+			var key = (type, methodName, args.Length);
 			MethodInfo method;
 			if (!messageCache.TryGetValue(key, out method))
 			{
@@ -166,7 +166,7 @@ namespace UnityEngine
 		{
 			Time.Advance(FrameSeconds);
 			behaviours.RemoveAll(b => b.destroyed);
-			SendToAll("Start", b => b.isActiveAndEnabled && !b.started && MarkStarted(b));
+			StartNewBehaviours();
 			SendToAll("Update", b => b.isActiveAndEnabled && b.started);
 			ResumeCoroutines(false);
 			SendToAll("LateUpdate", b => b.isActiveAndEnabled && b.started);
@@ -190,19 +190,21 @@ namespace UnityEngine
 			}
 		}
 
-		private static bool MarkStarted(Behaviour behaviour)
+		/// <summary>Sends Start once to each active script; a Start that returns IEnumerator runs as a coroutine.</summary>
+		private static void StartNewBehaviours()
 		{
-			behaviour.started = true;
-			if (behaviour is MonoBehaviour)
+			foreach (Behaviour behaviour in behaviours.ToArray())
 			{
-				MethodInfo start = behaviour.GetType().GetMethod("Start", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				if (start != null && typeof(IEnumerator).IsAssignableFrom(start.ReturnType))
+				if (!behaviour.destroyed && behaviour.isActiveAndEnabled && !behaviour.started)
 				{
-					((MonoBehaviour)behaviour).StartCoroutine((IEnumerator)SendMessage(behaviour, "Start"));
-					return false;
+					behaviour.started = true;
+					var routine = SendMessage(behaviour, "Start") as IEnumerator;
+					if (routine != null && behaviour is MonoBehaviour)
+					{
+						((MonoBehaviour)behaviour).StartCoroutine(routine);
+					}
 				}
 			}
-			return true;
 		}
 
 		/// <summary>Sends OnApplicationPause(paused) to every active script.</summary>
@@ -271,8 +273,7 @@ namespace UnityEngine
 		{
 			foreach (Coroutine coroutine in coroutines.Where(c => match(c)).ToList())
 			{
-				coroutine.done = true;
-				coroutines.Remove(coroutine);
+				Finish(coroutine);
 			}
 		}
 
@@ -340,7 +341,6 @@ namespace UnityEngine
 
 		internal static void ScheduleDestroy(Object obj, float delay)
 		{
-			obj.destroyPending = true;
 			pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
 		}
 

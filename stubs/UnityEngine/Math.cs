@@ -352,11 +352,6 @@ namespace UnityEngine
 			return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
 		}
 
-		public static float Atan(float f)
-		{
-			return (float)Math.Atan(f);
-		}
-
 		public static float Atan2(float y, float x)
 		{
 			return (float)Math.Atan2(y, x);

@@ -27,7 +27,6 @@ namespace UnityEngine
 		private string objectName = "";
 
 		internal bool destroyed;
-		internal bool destroyPending;
 
 		public virtual string name
 		{
@@ -134,19 +133,6 @@ namespace UnityEngine
 
 	public abstract class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject
-		{
-			return (T)CreateInstance(typeof(T));
-		}
-
-		public static ScriptableObject CreateInstance(Type type)
-		{
-			var instance = (ScriptableObject)Activator.CreateInstance(type, true);
-			instance.name = "";
-			EngineLoop.SendMessage(instance, "Awake");
-			EngineLoop.SendMessage(instance, "OnEnable");
-			return instance;
-		}
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]

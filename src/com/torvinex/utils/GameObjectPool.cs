@@ -55,11 +55,7 @@ namespace com.torvinex.utils
         private PooledGameObject Create(GameObject prefab)
         {
             GameObject instance = Instantiate(prefab, transform, false);
-            var pooled = instance.GetComponent<PooledGameObject>();
-            if (pooled == null)
-            {
-                pooled = instance.AddComponent<PooledGameObject>();
-            }
+            PooledGameObject pooled = instance.AddMissingComponent<PooledGameObject>();
             pooled.Pool = this;
             pooled.Prefab = prefab;
             return pooled;
