@@ -444,6 +444,11 @@ public class PlayerStats : IDisposable, IProfileComponent
     /// </summary>
     public void CheckDailyStatsReset()
     {
+        if (Profile == null)
+        {
+            return;
+        }
+
         int unixDaysUtcNow = DateUtils.DateTimeToUnixDays(DateTime.UtcNow);
         if (unixDaysUtcNow != dayStatsUnixDays)
         {
