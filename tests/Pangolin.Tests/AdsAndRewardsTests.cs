@@ -35,43 +35,10 @@ public class AdsAndRewardsTests : TestData
 		base.Dispose();
 	}
 
-	private static PlayerProfile Profile
-	{
-		get { return App.Instance.Profile; }
-	}
-
-	private static int Get(ResourceType type)
-	{
-		return Profile.Resources.Get(type);
-	}
-
 	private void StartAtTheMainMenu()
 	{
-		AppConfig.Selected().Login.port = port;
-		PlayerHost.Boot();
-		Assert.True(PlayerHost.WaitFor("What's your name?", 20));
-		PlayerHost.Type("Name", "Ann");
-		PlayerHost.Tap("OK");
-		Assert.True(PlayerHost.WaitFor("[Play]", 10));
+		StartAtTheMainMenu(port);
 		Assert.True(RunUntil(() => App.Instance.Network.State == NetworkManager.NetworkState.Connected, 10));
-	}
-
-	/// <summary>
-	/// Plays a race from Play to the continue offer and declines it, back to the main menu;
-	/// duringTheRace runs a second into it.
-	/// </summary>
-	private static void RaceAndComeBack(Action duringTheRace = null)
-	{
-		Assert.True(PlayerHost.Tap("Play"));
-		if (duringTheRace != null)
-		{
-			RunGameUntil(() => false, 1);
-			duringTheRace();
-		}
-		Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("Continue?"), 60));
-		RunGameUntil(() => false, 1);
-		Assert.True(PlayerHost.Tap("No thanks"));
-		Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("Main Menu") && !App.Instance.IsGameActive, 10));
 	}
 
 	private static VideoEventTemplate MainMenuOffer(string id, int weighting, StatCondition[] conditions = null)

@@ -13,18 +13,7 @@ public class EventTests : TestData
 	private readonly int port = FreePort();
 	private readonly StringWriter log = new StringWriter();
 	private readonly TextWriter consoleLog = EngineLoop.Log;
-	private Action restoreDates = () => { };
-
-	/// <summary>The server's clock moved on by Offset.</summary>
-	private class LaterServerTime : ServerTime
-	{
-		public TimeSpan Offset;
-
-		public override DateTime GetCurrentTime()
-		{
-			return DateTime.UtcNow + Offset;
-		}
-	}
+	private Action restoreConfig = () => { };
 
 	public EventTests()
 	{
@@ -36,38 +25,13 @@ public class EventTests : TestData
 		EngineLoop.Log = consoleLog;
 		ServerTime.Instance = null;
 		// The baked config is shared by the tests of this run.
-		restoreDates();
+		restoreConfig();
 		base.Dispose();
-	}
-
-	private static PlayerProfile Profile
-	{
-		get { return App.Instance.Profile; }
 	}
 
 	private static EventTemplate Spring
 	{
 		get { return GameConfigHandler.Instance.Data.GetEventDatabaseById("event_spring"); }
-	}
-
-	private void StartAtTheMainMenu()
-	{
-		AppConfig.Selected().Login.port = port;
-		PlayerHost.Boot();
-		Assert.True(PlayerHost.WaitFor("What's your name?", 20));
-		PlayerHost.Type("Name", "Ann");
-		PlayerHost.Tap("OK");
-		Assert.True(PlayerHost.WaitFor("[Play]", 10));
-	}
-
-	/// <summary>A race from Play that ends through the continue offer, back to the main menu.</summary>
-	private static void Race()
-	{
-		Assert.True(PlayerHost.Tap("Play"));
-		Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("Continue?"), 60));
-		RunGameUntil(() => false, 1);
-		Assert.True(PlayerHost.Tap("No thanks"));
-		Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("Main Menu"), 10));
 	}
 
 	private static long Progress()
@@ -81,7 +45,7 @@ public class EventTests : TestData
 	{
 		using (GameServerHost server = GameServerHost.Start(port))
 		{
-			StartAtTheMainMenu();
+			StartAtTheMainMenu(port);
 			Assert.True(PlayerHost.WaitFor("Ends in", 10));
 			string screen = PlayerHost.Screen();
 			Assert.Contains("Events/Active/Title: Spring Rally", screen);
@@ -93,14 +57,14 @@ public class EventTests : TestData
 			Assert.True(RunUntil(() => account.StartedMissions.Contains("event_spring/mission_spring_distance"), 5));
 
 			long distance = Profile.Stats.Get(StatType.DistanceTravelled);
-			Race();
+			RaceAndComeBack();
 			Assert.True(Profile.Stats.Get(StatType.DistanceTravelled) > distance);
 			Assert.Equal(Profile.Stats.Get(StatType.DistanceTravelled) - distance, Progress());
 			Assert.Contains(Progress().ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + "/</color>5,000", PlayerHost.Screen());
 
 			Assert.DoesNotContain("[Claim]", PlayerHost.Screen());
 			Profile.Stats.Add(StatType.DistanceTravelled, 5000);
-			Race();
+			RaceAndComeBack();
 			Assert.Contains("[Claim]", PlayerHost.Screen());
 			int tokens = Profile.Resources.Get(ResourceType.EventCurrency1);
 			Assert.True(PlayerHost.Tap("Claim"));
@@ -124,7 +88,7 @@ public class EventTests : TestData
 
 			// With every mission claimed, the link no longer opens the last mission's page.
 			Profile.Stats.Add(StatType.VehiclesDestroyed, 10);
-			Race();
+			RaceAndComeBack();
 			Assert.True(PlayerHost.Tap("Claim"));
 			if (RunUntil(() => PlayerHost.Screen().Contains("[Not now]"), 1))
 			{
@@ -148,7 +112,7 @@ public class EventTests : TestData
 	{
 		using (GameServerHost.Start(port))
 		{
-			StartAtTheMainMenu();
+			StartAtTheMainMenu(port);
 			var clock = new LaterServerTime();
 			ServerTime.Instance = clock;
 			Assert.Equal(new[] { "mission_daily_distance", "mission_daily_destroy" }, DailyMissions());
@@ -180,7 +144,7 @@ public class EventTests : TestData
 			var clock = new LaterServerTime();
 			long now = clock.GetCurrentTimeLongMs();
 			long[] baked = { Spring.ShowDate, Spring.StartDate, Spring.EndDate, Spring.HideDate };
-			restoreDates = () =>
+			restoreConfig = () =>
 			{
 				Spring.ShowDate = baked[0];
 				Spring.StartDate = baked[1];
@@ -192,7 +156,7 @@ public class EventTests : TestData
 			Spring.EndDate = now + 7200000;
 			Spring.HideDate = now + 10800000;
 
-			StartAtTheMainMenu();
+			StartAtTheMainMenu(port);
 			ServerTime.Instance = clock;
 			Assert.True(PlayerHost.WaitFor("Starts in 59m", 5));
 			Assert.Equal(EventStateType.Starting, Profile.Events.ShowingEvent.EventState);
@@ -223,7 +187,7 @@ public class EventTests : TestData
 	{
 		using (GameServerHost.Start(port))
 		{
-			StartAtTheMainMenu();
+			StartAtTheMainMenu(port);
 			Assert.True(RunUntil(() => Profile.Missions.GetActiveEventMission() != null, 5));
 			PlayerMissions.MissionEntry mission = Profile.Missions.GetActiveEventMission();
 			Assert.Equal(0, Progress());

@@ -15,21 +15,6 @@ public class LeaderboardTests : TestData
 	private const string Rows = "GlobalLeaderboardMenu(Clone)/Leaderboard/Scroll/Content/LeaderboardElement(Clone)/";
 	private const string Pinned = "GlobalLeaderboardMenu(Clone)/Leaderboard/MyBottom/";
 
-	private static PlayerProfile Profile
-	{
-		get { return App.Instance.Profile; }
-	}
-
-	private void StartAtTheMainMenu(string name)
-	{
-		AppConfig.Selected().Login.port = port;
-		PlayerHost.Boot();
-		Assert.True(PlayerHost.WaitFor("What's your name?", 20));
-		PlayerHost.Type("Name", name);
-		PlayerHost.Tap("OK");
-		Assert.True(PlayerHost.WaitFor("[Play]", 10));
-	}
-
 	/// <summary>The shown rows' values of one kind ("Rank", "Name", "Score"), top to bottom.</summary>
 	private static List<string> Shown(string field)
 	{
@@ -66,7 +51,7 @@ public class LeaderboardTests : TestData
 		using (GameServerHost server = GameServerHost.Start(port))
 		{
 			AddRivals(server, 45);
-			StartAtTheMainMenu("Ann");
+			StartAtTheMainMenu(port);
 			Assert.True(RunUntil(() => server.HighScores.Any(e => e.Clide == Profile.ServerClide), 10));
 			Assert.True(PlayerHost.Tap("Leaderboard"));
 			Assert.True(RunUntil(() => Shown("Rank").Count > 0, 10));
@@ -94,12 +79,7 @@ public class LeaderboardTests : TestData
 	[Fact]
 	public void WithTheServerDownTheLeaderboardShowsOffline()
 	{
-		AppConfig.Selected().Login.port = port;
-		PlayerHost.Boot();
-		Assert.True(PlayerHost.WaitFor("What's your name?", 20));
-		PlayerHost.Type("Name", "Ann");
-		PlayerHost.Tap("OK");
-		Assert.True(PlayerHost.WaitFor("[Leaderboard]", 20));
+		StartAtTheMainMenu(port, "[Leaderboard]", 20);
 		Assert.True(RunUntil(() => App.Instance.Network.State == NetworkManager.NetworkState.Disconnected, 20));
 		Assert.True(PlayerHost.Tap("Leaderboard"));
 		Assert.True(PlayerHost.WaitFor("Leaderboard/Offline: Offline", 5));
@@ -114,7 +94,7 @@ public class LeaderboardTests : TestData
 		{
 			AddRivals(server, 3);
 			AddRivals(server, 2, 2);
-			StartAtTheMainMenu("Ann");
+			StartAtTheMainMenu(port);
 
 			// The Sync answer's room reached the model: the player's row from the live profile, sorted,
 			// the position kept in the profile and the room cached.
@@ -153,7 +133,7 @@ public class LeaderboardTests : TestData
 		using (GameServerHost server = GameServerHost.Start(port))
 		{
 			AddRivals(server, 45);
-			StartAtTheMainMenu("Ann");
+			StartAtTheMainMenu(port);
 			Assert.True(RunUntil(() => server.HighScores.Any(e => e.Clide == Profile.ServerClide), 10));
 			GlobalLeaderboardModel model = App.Instance.GlobalLeaderboard;
 			var updated = new List<int>();
@@ -211,12 +191,7 @@ public class LeaderboardTests : TestData
 	public void TheRoomSortsByScoreWithTheLiveOwnRowKeepsThePositionAndReadsItsCacheBack()
 	{
 		// No server: the room starts from the config's bots.
-		AppConfig.Selected().Login.port = port;
-		PlayerHost.Boot();
-		Assert.True(PlayerHost.WaitFor("What's your name?", 20));
-		PlayerHost.Type("Name", "Ann");
-		PlayerHost.Tap("OK");
-		Assert.True(PlayerHost.WaitFor("[Play]", 20));
+		StartAtTheMainMenu(port, "[Play]", 20);
 		Profile.Stats.Set(StatType.HighScore, 1000);
 		string me = Profile.GetServerOrLocalClide();
 

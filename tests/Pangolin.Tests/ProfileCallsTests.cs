@@ -31,12 +31,7 @@ public class ProfileCallsTests : TestData
 	/// <summary>Starts the game, names the player and waits for the main menu.</summary>
 	private PlayerProfile StartToMainMenu()
 	{
-		AppConfig.Selected().Login.port = port;
-		PlayerHost.Boot();
-		Assert.True(PlayerHost.WaitFor("What's your name?", 20));
-		PlayerHost.Type("Name", "Ann");
-		PlayerHost.Tap("OK");
-		Assert.True(PlayerHost.WaitFor("Main Menu", 10));
+		StartAtTheMainMenu(port, "Main Menu");
 		return App.Instance.Profile;
 	}
 

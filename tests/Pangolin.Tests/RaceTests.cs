@@ -12,17 +12,6 @@ public class RaceTests : TestData
 {
 	private readonly int port = FreePort();
 
-	/// <summary>The server's clock moved on by Offset, as if that much time had passed.</summary>
-	private class LaterServerTime : ServerTime
-	{
-		public TimeSpan Offset;
-
-		public override DateTime GetCurrentTime()
-		{
-			return DateTime.UtcNow + Offset;
-		}
-	}
-
 	private static void RunGameSeconds(float gameSeconds)
 	{
 		RunGameUntil(() => false, gameSeconds);
@@ -31,26 +20,6 @@ public class RaceTests : TestData
 	private static GameConfig Config
 	{
 		get { return GameConfigHandler.Instance.Data; }
-	}
-
-	private static PlayerProfile Profile
-	{
-		get { return App.Instance.Profile; }
-	}
-
-	private static int Get(ResourceType type)
-	{
-		return Profile.Resources.Get(type);
-	}
-
-	private void StartAtTheMainMenu()
-	{
-		AppConfig.Selected().Login.port = port;
-		PlayerHost.Boot();
-		Assert.True(PlayerHost.WaitFor("What's your name?", 20));
-		PlayerHost.Type("Name", "Ann");
-		PlayerHost.Tap("OK");
-		Assert.True(PlayerHost.WaitFor("[Play]", 10));
 	}
 
 	/// <summary>Taps Play and hands back the race once it has started; its spawns are the same each run.</summary>
@@ -69,7 +38,7 @@ public class RaceTests : TestData
 	{
 		using (GameServerHost.Start(port))
 		{
-			StartAtTheMainMenu();
+			StartAtTheMainMenu(port);
 			Profile.Buffs.AddBuff(Config.GetPlayerBuffTemplateById("buff_double_xp"));
 			int keys = Get(ResourceType.SoftCurrency2);
 			int coins = Get(ResourceType.SoftCurrency1);
@@ -106,7 +75,7 @@ public class RaceTests : TestData
 	{
 		using (GameServerHost.Start(port))
 		{
-			StartAtTheMainMenu();
+			StartAtTheMainMenu(port);
 			var clock = new LaterServerTime();
 			ServerTime.Instance = clock;
 			while (Profile.Resources.SpendKey())
@@ -146,7 +115,7 @@ public class RaceTests : TestData
 	{
 		using (GameServerHost.Start(port))
 		{
-			StartAtTheMainMenu();
+			StartAtTheMainMenu(port);
 			int gems = Get(ResourceType.PremiumCurrency);
 			GameSessionModel session = TapPlay();
 			Assert.Equal(GameSessionModel.ContinueRaceResult.Error_NotInContinue, session.ContinueRace(OpTypes.Real));
@@ -177,7 +146,7 @@ public class RaceTests : TestData
 	{
 		using (GameServerHost.Start(port))
 		{
-			StartAtTheMainMenu();
+			StartAtTheMainMenu(port);
 			Assert.Equal(1, Profile.Resources.Level);
 			int coins = Get(ResourceType.SoftCurrency1);
 			Profile.Resources.SpendKey();
@@ -279,7 +248,7 @@ public class RaceTests : TestData
 	{
 		using (GameServerHost.Start(port))
 		{
-			StartAtTheMainMenu();
+			StartAtTheMainMenu(port);
 			var session = new GameSessionModel { Profile = Profile };
 			VehicleModel player = Vehicle(session, "car_starter", Teams.Player, 0f, 0f);
 			player.Controller = new VehicleController(player, Profile);

@@ -15,16 +15,6 @@ public class ShopTests : TestData
 {
 	private readonly int port = FreePort();
 
-	private static PlayerProfile Profile
-	{
-		get { return App.Instance.Profile; }
-	}
-
-	private static int Balance(ResourceType type)
-	{
-		return Profile.Resources.Get(type);
-	}
-
 	/// <summary>
 	/// Starts the game, names the player and waits for the main menu, signed in. The store's event
 	/// manager outlives a scene as the game keeps it; a test's engine reset does not, so it is made
@@ -32,15 +22,10 @@ public class ShopTests : TestData
 	/// </summary>
 	private static void StartAtMainMenu(int serverPort)
 	{
-		AppConfig.Selected().Login.port = serverPort;
 		var storeEvents = new GameObject("OpenIABEventManager");
 		UnityEngine.Object.DontDestroyOnLoad(storeEvents);
 		storeEvents.AddComponent<OpenIABEventManager>();
-		PlayerHost.Boot();
-		Assert.True(PlayerHost.WaitFor("What's your name?", 20));
-		PlayerHost.Type("Name", "Ann");
-		PlayerHost.Tap("OK");
-		Assert.True(PlayerHost.WaitFor("Main Menu", 10));
+		StartAtTheMainMenu(serverPort, "Main Menu");
 		Assert.True(RunUntil(() => !string.IsNullOrEmpty(Profile.ServerClide) &&
 			App.Instance.Network.State == NetworkManager.NetworkState.Connected, 20));
 		// Billing is set up once a process (PangolinIAP keeps it in statics, subscribed to the first
@@ -85,7 +70,7 @@ public class ShopTests : TestData
 			StartAtMainMenu(port);
 			OpenShopFromTheResourcesBar();
 			Assert.Contains("Lucky Crate", PlayerHost.Screen());
-			Assert.Equal(500, Balance(ResourceType.SoftCurrency1));
+			Assert.Equal(500, Get(ResourceType.SoftCurrency1));
 			int awards = 0;
 			Profile.EventBus.AddListener<PlayerProfile.ChestAwardingEvent>(e => awards++);
 
@@ -93,13 +78,13 @@ public class ShopTests : TestData
 			Assert.True(PlayerHost.WaitFor("GatchaRewardDialog(Clone)/", 5));
 			Assert.Equal(1, awards);
 			// The crate may hold coins (200), so the balance ends below the 500 it cost from.
-			int coins = Balance(ResourceType.SoftCurrency1);
+			int coins = Get(ResourceType.SoftCurrency1);
 			Assert.True(coins < 500);
 
 			Assert.True(PlayerHost.Tap("Coins: 500"));
 			PlayerHost.RunFrames(10);
 			Assert.Equal(1, awards);
-			Assert.Equal(coins, Balance(ResourceType.SoftCurrency1));
+			Assert.Equal(coins, Get(ResourceType.SoftCurrency1));
 		}
 	}
 
@@ -119,7 +104,7 @@ public class ShopTests : TestData
 			Assert.Equal("iap_gems_small", account.StartedPurchaseChestId);
 			Assert.Empty(account.AcceptedOrders);
 			Assert.Empty(account.ConsumedRewards);
-			Assert.Equal(20, Balance(ResourceType.PremiumCurrency));
+			Assert.Equal(20, Get(ResourceType.PremiumCurrency));
 			Assert.Equal(0, Profile.Stats.Get(StatType.IAPCount));
 		}
 	}
@@ -137,7 +122,7 @@ public class ShopTests : TestData
 				BuyInApp("sku_gems_small");
 
 				Assert.True(PlayerHost.WaitFor("Gems: 100", 10));
-				Assert.True(RunUntil(() => Balance(ResourceType.PremiumCurrency) == 120, 10));
+				Assert.True(RunUntil(() => Get(ResourceType.PremiumCurrency) == 120, 10));
 				Account account = server.GetAccount(Profile.ServerClide);
 				Assert.Single(account.AcceptedOrders);
 				Assert.Equal(new[] { "iap_gems_100" }, account.ConsumedRewards);
@@ -171,9 +156,9 @@ public class ShopTests : TestData
 				Tag vipTag = GameConfigHandler.Instance.Data.GetSubscriptionConfigById("sub_vip").playerBuff.Tag;
 				Assert.Single(Profile.Buffs.FindByTag(vipTag));
 				// Today's chest (250 coins) is claimed at once, and only once.
-				Assert.Equal(750, Balance(ResourceType.SoftCurrency1));
+				Assert.Equal(750, Get(ResourceType.SoftCurrency1));
 				Profile.Subscriptions.TryClaimAnyReward();
-				Assert.Equal(750, Balance(ResourceType.SoftCurrency1));
+				Assert.Equal(750, Get(ResourceType.SoftCurrency1));
 				// The shop no longer offers a subscription the player has.
 				PlayerHost.RunFrames(2);
 				Assert.DoesNotContain("VIP Pass", PlayerHost.Screen());
@@ -206,9 +191,9 @@ public class ShopTests : TestData
 				BuyInApp("sku_gems_small");
 
 				Assert.True(RunUntil(() => !DeviceSettings.IAP_ConsumePurchaseRetryOnce.Value &&
-					Balance(ResourceType.PremiumCurrency) == 120, 10));
+					Get(ResourceType.PremiumCurrency) == 120, 10));
 				PlayerHost.RunFrames(60);
-				Assert.Equal(120, Balance(ResourceType.PremiumCurrency));
+				Assert.Equal(120, Get(ResourceType.PremiumCurrency));
 				Account account = server.GetAccount(Profile.ServerClide);
 				Assert.Single(account.AcceptedOrders);
 				Assert.Equal(new[] { "iap_gems_100" }, account.ConsumedRewards);
@@ -280,7 +265,7 @@ public class ShopTests : TestData
 			StartAtMainMenu(port);
 			const long day = 86400000L;
 			long now = ServerTime.Instance.GetCurrentTimeLongMs();
-			int coins = Balance(ResourceType.SoftCurrency1);
+			int coins = Get(ResourceType.SoftCurrency1);
 
 			// Started two days ago: today's chest and the two missed ones.
 			Profile.Subscriptions.AddSubscription(new SubscriptionReward
@@ -288,9 +273,9 @@ public class ShopTests : TestData
 				subscriptionConfig_id = "sub_vip", orderId = "order-a",
 				subscriptionStartTimestamp = now - 2 * day, subscriptionExpiryTimestamp = now + 28 * day
 			});
-			Assert.Equal(coins + 3 * 250, Balance(ResourceType.SoftCurrency1));
+			Assert.Equal(coins + 3 * 250, Get(ResourceType.SoftCurrency1));
 			Profile.Subscriptions.TryClaimAnyReward();
-			Assert.Equal(coins + 3 * 250, Balance(ResourceType.SoftCurrency1));
+			Assert.Equal(coins + 3 * 250, Get(ResourceType.SoftCurrency1));
 
 			// Ran from ten days ago to five days ago: only the days it ran are paid.
 			Profile.Subscriptions.AddSubscription(new SubscriptionReward
@@ -299,7 +284,7 @@ public class ShopTests : TestData
 				subscriptionStartTimestamp = now - 10 * day, subscriptionExpiryTimestamp = now - 5 * day
 			});
 			long periods = (now - 5 * day) / day - (now - 10 * day) / day + 1;
-			Assert.Equal(coins + (3 + periods) * 250, Balance(ResourceType.SoftCurrency1));
+			Assert.Equal(coins + (3 + periods) * 250, Get(ResourceType.SoftCurrency1));
 
 			// Without an order the reward is not a subscription.
 			Profile.Subscriptions.AddSubscription(new SubscriptionReward

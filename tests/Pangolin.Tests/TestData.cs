@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using com.torvinex.pangolin.config;
 using UnityEngine;
 using Xunit;
 
@@ -10,7 +11,8 @@ using Xunit;
 
 /// <summary>
 /// Gives each test a fresh, empty persistent data folder (saves, prefs, config cache) with the
-/// baked configs loaded, and quits the game after it, even when an assertion ended it early.
+/// baked configs loaded, and quits the game after it, even when an assertion ended it early;
+/// and the steps the tests share.
 /// </summary>
 public abstract class TestData : IDisposable
 {
@@ -27,6 +29,56 @@ public abstract class TestData : IDisposable
 	{
 		EngineLoop.Quit();
 		Directory.Delete(DataPath, true);
+	}
+
+	/// <summary>The server's clock moved on by Offset, as if that much time had passed.</summary>
+	protected class LaterServerTime : ServerTime
+	{
+		public TimeSpan Offset;
+
+		public override DateTime GetCurrentTime()
+		{
+			return DateTime.UtcNow + Offset;
+		}
+	}
+
+	protected static PlayerProfile Profile
+	{
+		get { return App.Instance.Profile; }
+	}
+
+	protected static int Get(ResourceType type)
+	{
+		return Profile.Resources.Get(type);
+	}
+
+	/// <summary>Starts the game against the server on port, names the player Ann and waits for the menu's text.</summary>
+	protected static void StartAtTheMainMenu(int port, string menuText = "[Play]", float seconds = 10)
+	{
+		AppConfig.Selected().Login.port = port;
+		PlayerHost.Boot();
+		Assert.True(PlayerHost.WaitFor("What's your name?", 20));
+		PlayerHost.Type("Name", "Ann");
+		PlayerHost.Tap("OK");
+		Assert.True(PlayerHost.WaitFor(menuText, seconds));
+	}
+
+	/// <summary>
+	/// Plays a race from Play to the continue offer and declines it, back to the main menu;
+	/// duringTheRace runs a second into it.
+	/// </summary>
+	protected static void RaceAndComeBack(Action duringTheRace = null)
+	{
+		Assert.True(PlayerHost.Tap("Play"));
+		if (duringTheRace != null)
+		{
+			RunGameUntil(() => false, 1);
+			duringTheRace();
+		}
+		Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("Continue?"), 60));
+		RunGameUntil(() => false, 1);
+		Assert.True(PlayerHost.Tap("No thanks"));
+		Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("Main Menu") && !App.Instance.IsGameActive, 10));
 	}
 
 	protected static int FreePort()
