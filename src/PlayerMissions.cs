@@ -67,7 +67,13 @@ public class PlayerMissions : IDisposable, IProfileComponent
         }
 
         DateTime now = ServerTime.Instance.GetCurrentTime();
-        float multiplier = profile.Buffs.GetJobRechargeRateMultiplier(now);
+        // Each span counts at the rate of the buffs in force at its start, as the keys' charge does.
+        for (DateTime next = profile.Buffs.GetNextBuffEvent(jobCharger.JobChargeTime); next < now; next = profile.Buffs.GetNextBuffEvent(jobCharger.JobChargeTime))
+        {
+            jobCharger.AdvanceJobChargeTime(next, profile.Buffs.GetJobRechargeRateMultiplier(jobCharger.JobChargeTime));
+        }
+
+        float multiplier = profile.Buffs.GetJobRechargeRateMultiplier(jobCharger.JobChargeTime);
         if (jobCharger.GetJobChargeProgress(now, multiplier) >= 1f)
         {
             jobCharger.AdvanceJobChargeTime(now, multiplier);

@@ -132,6 +132,23 @@ public class EventTests : TestData
 			Assert.True(RunGameUntil(() => DailyMissions().Length == 2, 1));
 			MissionEntryTO again = Profile.PopulateToTO().Missions[1];
 			Assert.Equal(Profile.Stats.Get(StatType.VehiclesDestroyed), again.Start);
+
+			// A job-recharge buff doubles the rate while it lasts: its 30 minutes charge a job, where
+			// the rate after it would take the hour.
+			PlayerBuffTemplate fastFuel = GameConfigHandler.Instance.Data.GetPlayerBuffTemplateById("buff_fast_fuel");
+			restoreConfig = () => fastFuel.JobRechargeRateBonusPercent = 0;
+			fastFuel.JobRechargeRateBonusPercent = 100;
+			Profile.Stats.Add(StatType.VehiclesDestroyed, 5);
+			Assert.Single(DailyMissions());
+			RunGameUntil(() => false, 0.1f);
+			Profile.Buffs.AddBuff(fastFuel);
+			clock.Offset = TimeSpan.FromMinutes(61 + 29);
+			RunGameUntil(() => false, 0.1f);
+			Assert.Single(DailyMissions());
+			// (Frames first: reading the save prunes the ended buff, as the game's own save does.)
+			clock.Offset = TimeSpan.FromMinutes(61 + 31);
+			RunGameUntil(() => false, 0.1f);
+			Assert.Equal(2, DailyMissions().Length);
 			EngineLoop.Quit();
 		}
 	}
