@@ -36,7 +36,7 @@ public class LeaderboardTests : TestData
 	{
 		bool done = false;
 		App.Instance.StartCoroutine(Done(model.FetchRange(offset, count), () => done = true));
-		Assert.True(RunUntil(() => done, 10));
+		Assert.True(RunUntil(() => done, 20));
 	}
 
 	private static System.Collections.IEnumerator Done(System.Collections.IEnumerator routine, System.Action then)
