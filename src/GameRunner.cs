@@ -78,9 +78,10 @@ public class GameRunner : MonoBehaviour
 		while (dialog != null)
 		{
 			dialog.Close();
-			if (root.Dialogs.CurrentDialog == dialog)
+			// A dialog that animates out stays on top until it has closed.
+			while (root.Dialogs.CurrentDialog == dialog)
 			{
-				break;
+				yield return null;
 			}
 			dialog = root.Dialogs.CurrentDialog;
 		}
