@@ -96,6 +96,7 @@ public class GameRunner : MonoBehaviour
 		session.ActiveVehicle = player;
 		session.Vehicles.Add(player);
 		input = new PlayerInputController(player.Runner);
+		session.OnStateChanged.AddListener(ClearCrash);
 
 		if (player.Template.weaponSystem != null)
 		{
@@ -263,6 +264,26 @@ public class GameRunner : MonoBehaviour
 			PlayerInfo = new LeagueRoomPlayerInfoTO { Name = profile.Name, ProfileImage = profile.ProfileImage, Level = profile.Resources.Level }
 		});
 		return new RivalTracker(entries, playerEntry);
+	}
+
+	/// <summary>
+	/// A continue puts the car back into the race: what it crashed into leaves the road.
+	/// </summary>
+	private void ClearCrash(GameSessionModel.GameState state)
+	{
+		if (state != GameSessionModel.GameState.Playing)
+		{
+			return;
+		}
+
+		foreach (VehicleModel vehicle in session.Vehicles.FindAll(v => v != player && Touches(player.Runner, v.Runner)))
+		{
+			RemoveVehicle(vehicle);
+		}
+		foreach (ObstacleModel obstacle in session.Obstacles.FindAll(o => Touches(player.Runner, o.Runner)))
+		{
+			RemoveObstacle(obstacle);
+		}
 	}
 
 	private BaseHUD AddHUD(string prefab)
@@ -481,10 +502,7 @@ public class GameRunner : MonoBehaviour
 				session.SessionResources.Add(session.Zone.killReward);
 				vehicle.OnDestroyed.Fire(vehicle);
 			}
-			guns.RemoveAll(g => g.Weapons == vehicle.Weapons);
-			dodged.Remove(vehicle);
-			vehicle.CleanUp();
-			session.Vehicles.Remove(vehicle);
+			RemoveVehicle(vehicle);
 		}
 
 		foreach (ObstacleModel obstacle in session.Obstacles.ToArray())
@@ -498,10 +516,7 @@ public class GameRunner : MonoBehaviour
 			{
 				profile.Stats.Add(StatType.ObstaclesDestroyed, 1);
 			}
-			guns.RemoveAll(g => g.Weapons == obstacle.Weapons);
-			dodged.Remove(obstacle);
-			obstacle.CleanUp();
-			session.Obstacles.Remove(obstacle);
+			RemoveObstacle(obstacle);
 		}
 
 		foreach (PickupModel pickup in session.Pickups.FindAll(p => p.Runner.Distance < behind))
@@ -509,5 +524,21 @@ public class GameRunner : MonoBehaviour
 			pickup.CleanUp();
 			session.Pickups.Remove(pickup);
 		}
+	}
+
+	private void RemoveVehicle(VehicleModel vehicle)
+	{
+		guns.RemoveAll(g => g.Weapons == vehicle.Weapons);
+		dodged.Remove(vehicle);
+		vehicle.CleanUp();
+		session.Vehicles.Remove(vehicle);
+	}
+
+	private void RemoveObstacle(ObstacleModel obstacle)
+	{
+		guns.RemoveAll(g => g.Weapons == obstacle.Weapons);
+		dodged.Remove(obstacle);
+		obstacle.CleanUp();
+		session.Obstacles.Remove(obstacle);
 	}
 }

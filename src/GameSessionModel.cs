@@ -89,7 +89,8 @@ public class GameSessionModel
 
 	/// <summary>
 	/// Pays the continue cost, brings the player's vehicle back to full health, clears the enemy
-	/// shots from the road and plays on. A DryRun only checks.
+	/// shots from the road and plays on (GameRunner then takes what the car crashed into off the
+	/// road). A DryRun only checks.
 	/// </summary>
 	public ContinueRaceResult ContinueRace(OpTypes opType)
 	{

@@ -142,6 +142,37 @@ public class RaceTests : TestData
 	}
 
 	[Fact]
+	public void AContinueBoughtAtTheCrashDrivesOnPastWhatTheCarCrashedInto()
+	{
+		using (GameServerHost.Start(port))
+		{
+			StartAtTheMainMenu(port);
+			GameSessionModel session = TapPlay();
+			VehicleModel car = session.ActiveVehicle;
+			// A road block too strong for the car stands in its lane just ahead.
+			var block = new ObstacleModel { Definition = new ObstacleTemplate { health = 1000 } };
+			block.Health.MaxHealth = 1000;
+			block.Controller = new ObstacleController(block);
+			block.Init(session);
+			block.Runner.Position = car.Runner.Position;
+			block.Runner.Distance = car.Runner.Distance + 10;
+			session.Obstacles.Add(block);
+
+			Assert.True(RunGameUntil(() => session.State == GameSessionModel.GameState.Continue, 5));
+			Assert.True(block.Health.IsAlive);
+			float crashedAt = car.Runner.Distance;
+			Profile.Resources.Add(session.GetCurrentContinueCost());
+			Assert.True(PlayerHost.Tap("Continue"));
+
+			RunGameSeconds(1);
+			Assert.Equal(GameSessionModel.GameState.Playing, session.State);
+			Assert.DoesNotContain(block, session.Obstacles);
+			Assert.True(car.Runner.Distance > crashedAt + 5);
+			EngineLoop.Quit();
+		}
+	}
+
+	[Fact]
 	public void ExperienceLevelsThePlayerUpWithTheLevelsRewardsAndIsNotScaledByLevelWhenAddedForTheUI()
 	{
 		using (GameServerHost.Start(port))
