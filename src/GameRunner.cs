@@ -45,6 +45,15 @@ public class GameRunner : MonoBehaviour
 	private PlayerProfile profile;
 	private GameSessionModel session;
 	private VehicleModel player;
+	/// <summary>
+	/// The player's own vehicle and its guns, off the road while a transformation drives.
+	/// </summary>
+	private VehicleModel car;
+	private List<Gun> carGuns;
+	/// <summary>
+	/// The metres already counted off DistanceToTransformation and DistanceToBoss.
+	/// </summary>
+	private long counted;
 	private IInputController input;
 	private float roadLength;
 	private float nextVehicleSpawn;
@@ -86,26 +95,9 @@ public class GameRunner : MonoBehaviour
 			dialog = root.Dialogs.CurrentDialog;
 		}
 
-		player = new VehicleModel();
-		player.Definition = profile.Garage.Vehicles[0];
-		player.Controller = new VehicleController(player, profile);
-		player.Team = Teams.Player;
-		player.Health.MaxHealth = player.Template.health;
-		player.Init(session, true, false);
-		player.Runner.Position = LaneX(PlayerLane);
-		session.ActiveVehicle = player;
-		session.Vehicles.Add(player);
+		player = AddPlayerVehicle(profile.Garage.Vehicles[0], false);
 		input = new PlayerInputController(player.Runner);
 		session.OnStateChanged.AddListener(ClearCrash);
-
-		if (player.Template.weaponSystem != null)
-		{
-			WeaponHardpointItem[] hardpoints = player.Template.weaponSystem.weaponHardpoints;
-			for (int i = 0; i < hardpoints.Length; i++)
-			{
-				AddGun(player.Weapons, player.Weapons.GetWeapon(i, player.GetUpgradeLevel(hardpoints[i].upgradeRef)), player.Buffs, player.Health);
-			}
-		}
 
 		int slot = 0;
 		foreach (DroneProfileTO droneProfile in profile.Garage.Drones)
@@ -165,6 +157,10 @@ public class GameRunner : MonoBehaviour
 			yield return null;
 		}
 
+		if (player.IsTransformation)
+		{
+			EndTransformation();
+		}
 		profile.Stats.Add(StatType.GamesPlayed, 1);
 		profile.Stats.Add(StatType.DistanceTravelled, Score);
 		profile.Stats.Add(StatType.TotalScore, Score);
@@ -197,6 +193,7 @@ public class GameRunner : MonoBehaviour
 			vehicle.Buffs.Tick(deltaTime);
 			vehicle.Runner.Distance += vehicle.FinalMoveSpeed * deltaTime;
 		}
+		CountDown();
 
 		foreach (RoadChunkModel chunk in session.RoadChunks)
 		{
@@ -231,6 +228,15 @@ public class GameRunner : MonoBehaviour
 
 		session.RivalTracking.SetPlayerScore(Score);
 
+		if (player.IsTransformation)
+		{
+			player.Duration -= deltaTime;
+			if (player.Duration <= 0f)
+			{
+				EndTransformation();
+			}
+		}
+
 		if (!player.Health.IsAlive)
 		{
 			profile.Stats.Add(StatType.TimesDied, 1);
@@ -264,6 +270,108 @@ public class GameRunner : MonoBehaviour
 			PlayerInfo = new LeagueRoomPlayerInfoTO { Name = profile.Name, ProfileImage = profile.ProfileImage, Level = profile.Resources.Level }
 		});
 		return new RivalTracker(entries, playerEntry);
+	}
+
+	/// <summary>
+	/// The player's vehicle, or a transformation of it, in the player's lane with its guns.
+	/// </summary>
+	private VehicleModel AddPlayerVehicle(VehicleProfileTO definition, bool isTransformation)
+	{
+		VehicleModel vehicle = new VehicleModel();
+		vehicle.Definition = definition;
+		vehicle.Controller = new VehicleController(vehicle, profile);
+		vehicle.Team = Teams.Player;
+		vehicle.Health.MaxHealth = vehicle.Template.health;
+		vehicle.Init(session, true, isTransformation);
+		vehicle.Runner.Position = LaneX(PlayerLane);
+		session.ActiveVehicle = vehicle;
+		session.Vehicles.Add(vehicle);
+
+		if (vehicle.Template.weaponSystem != null)
+		{
+			WeaponHardpointItem[] hardpoints = vehicle.Template.weaponSystem.weaponHardpoints;
+			for (int i = 0; i < hardpoints.Length; i++)
+			{
+				AddGun(vehicle.Weapons, vehicle.Weapons.GetWeapon(i, vehicle.GetUpgradeLevel(hardpoints[i].upgradeRef)), vehicle.Buffs, vehicle.Health);
+			}
+		}
+		return vehicle;
+	}
+
+	/// <summary>
+	/// The metres driven count down the distances to the next transformation and the next boss
+	/// (App.GameStarted sets a new one when the last is used up, so what is left carries over to
+	/// the next race). Each happens as its distance reaches zero.
+	/// </summary>
+	private void CountDown()
+	{
+		long metres = Score - counted;
+		if (metres <= 0)
+		{
+			return;
+		}
+		counted = Score;
+
+		if (ReachesZero(StatType.DistanceToTransformation, metres))
+		{
+			StartTransformation();
+		}
+		if (ReachesZero(StatType.DistanceToBoss, metres))
+		{
+			Logger.InfoCh("race", "The boss", session.Zone.boss_id, "appears at", Score);
+			SpawnVehicle(session.Zone.boss, player.Runner.Distance + SpawnAhead, PlayerLane);
+		}
+	}
+
+	/// <summary>
+	/// Counts the stat down by the metres; true when that takes it to zero.
+	/// </summary>
+	private bool ReachesZero(StatType stat, long metres)
+	{
+		long left = profile.Stats.Get(stat, StatScopeType.Global);
+		profile.Stats.Add(stat, -metres);
+		return left > 0 && left <= metres;
+	}
+
+	/// <summary>
+	/// The player's vehicle turns into one of the transformations the player has unlocked, where
+	/// the car is, until the transformation's Duration runs out or the race ends; the
+	/// Transformation stat scope is active while it lasts. With none unlocked nothing happens.
+	/// </summary>
+	private void StartTransformation()
+	{
+		List<VehicleProfileTO> unlocked = profile.Garage.Vehicles.FindAll(v => ArrayUtils.Contains(GameConfigHandler.Instance.Data.TransformationVehicleDatabase, GameConfigHandler.Instance.GetVehicleById(v.Template)));
+		if (unlocked.Count == 0)
+		{
+			return;
+		}
+
+		car = player;
+		carGuns = guns.FindAll(g => g.Health == car.Health);
+		guns.RemoveAll(g => g.Health == car.Health);
+		session.Vehicles.Remove(car);
+		player = AddPlayerVehicle(unlocked[Random.Range(0, unlocked.Count)], true);
+		player.Runner.Distance = car.Runner.Distance;
+		profile.Stats.AddScope(StatScopeType.Transformation);
+		profile.Stats.Add(StatType.Transformations, 1);
+		Logger.InfoCh("race", "Transformed into", player.Definition.Template, "at", Score, "for", player.Duration, "s");
+	}
+
+	/// <summary>
+	/// The car takes over again where the transformation is.
+	/// </summary>
+	private void EndTransformation()
+	{
+		Logger.InfoCh("race", "The transformation ends at", Score);
+		profile.Stats.RemoveScope(StatScopeType.Transformation);
+		guns.RemoveAll(g => g.Health == player.Health);
+		guns.AddRange(carGuns);
+		session.Vehicles.Remove(player);
+		player.CleanUp();
+		car.Runner.Distance = player.Runner.Distance;
+		session.Vehicles.Add(car);
+		session.ActiveVehicle = car;
+		player = car;
 	}
 
 	/// <summary>
@@ -334,7 +442,7 @@ public class GameRunner : MonoBehaviour
 		if (nextVehicleSpawn <= 0f && zone.npcVehicles_id.Length > 0)
 		{
 			nextVehicleSpawn += Random.Range(zone.fauna.MinVehicleSpawnInterval, zone.fauna.MaxVehicleSpawnInterval);
-			SpawnVehicle(zone.npcVehicles[Random.Range(0, zone.npcVehicles_id.Length)], ahead);
+			SpawnVehicle(zone.npcVehicles[Random.Range(0, zone.npcVehicles_id.Length)], ahead, Random.Range(0, LaneCount));
 		}
 
 		nextObstacleSpawn -= deltaTime;
@@ -362,7 +470,7 @@ public class GameRunner : MonoBehaviour
 	/// NPCs have every weapon of their template at its first level, and health scaled like the
 	/// enemies DebugHUD weighs: by the player's power and the enemy power multiplier.
 	/// </summary>
-	private void SpawnVehicle(VehicleTemplate template, float distance)
+	private void SpawnVehicle(VehicleTemplate template, float distance, int lane)
 	{
 		WeaponHardpointItem[] hardpoints = template.weaponSystem != null ? template.weaponSystem.weaponHardpoints : new WeaponHardpointItem[0];
 
@@ -377,7 +485,7 @@ public class GameRunner : MonoBehaviour
 		vehicle.HomeZoneTemplate = session.Zone;
 		vehicle.Health.MaxHealth = template.health * player.Power * session.EnemyPowerMultiplier;
 		vehicle.Init(session, false, false);
-		vehicle.SpawnedLane = Random.Range(0, LaneCount);
+		vehicle.SpawnedLane = lane;
 		vehicle.Runner.Position = LaneX(vehicle.SpawnedLane);
 		vehicle.Runner.Distance = distance;
 		session.Vehicles.Add(vehicle);
@@ -501,6 +609,11 @@ public class GameRunner : MonoBehaviour
 				profile.Stats.Add(StatType.VehiclesDestroyed, 1);
 				session.SessionResources.Add(session.Zone.killReward);
 				vehicle.OnDestroyed.Fire(vehicle);
+				if (vehicle.Definition.Template == session.Zone.boss_id)
+				{
+					profile.Stats.Add(StatType.BossesKilled, 1);
+					Logger.InfoCh("race", "The boss is killed at", Score);
+				}
 			}
 			RemoveVehicle(vehicle);
 		}

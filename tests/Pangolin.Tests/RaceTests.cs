@@ -173,6 +173,52 @@ public class RaceTests : TestData
 	}
 
 	[Fact]
+	public void TheDistanceDrivenCountsDownToATransformationAndTheBossCarriedOverBetweenRaces()
+	{
+		using (GameServerHost.Start(port))
+		{
+			StartAtTheMainMenu(port);
+			Profile.Resources.Add(ResourceType.SoftCurrency1, 1000);
+			Assert.Equal(PlayerGarage.UnlockVehicleResult.Success, Profile.Garage.UnlockVehicle(Config.GetVehicleById("transform_monster"), OpTypes.Real));
+
+			// What is left before a race is not rolled again; the race counts it down.
+			Profile.Stats.Set(StatType.DistanceToTransformation, 1000);
+			Profile.Stats.Set(StatType.DistanceToBoss, 2000);
+			RaceAndComeBack();
+			long driven = Profile.Stats.Get(StatType.DistanceTravelled);
+			Assert.True(driven > 0);
+			Assert.Equal(1000 - driven, Profile.Stats.Get(StatType.DistanceToTransformation));
+			Assert.Equal(2000 - driven, Profile.Stats.Get(StatType.DistanceToBoss));
+
+			// On a quiet road (no traffic, road blocks or pickups) only the boss comes.
+			ZoneTemplate zone = Config.ZoneDatabase[0];
+			zone.npcVehicles_id = new string[0];
+			zone.obstacleSpawnInterval = 0f;
+			zone.pickupSpawnInterval = 0f;
+			Profile.Stats.Set(StatType.DistanceToTransformation, 20);
+			Profile.Stats.Set(StatType.DistanceToBoss, 60);
+			GameSessionModel session = TapPlay();
+			VehicleModel car = session.ActiveVehicle;
+			Assert.True(RunGameUntil(() => session.ActiveVehicle.IsTransformation, 5));
+			VehicleModel transformation = session.ActiveVehicle;
+			Assert.Equal("transform_monster", transformation.Definition.Template);
+			Assert.InRange(transformation.Runner.Distance, 20f, 21f);
+			Assert.DoesNotContain(car, session.Vehicles);
+			Assert.Equal(1, Profile.Stats.Get(StatType.Transformations, StatScopeType.Transformation));
+
+			Assert.True(RunGameUntil(() => session.Vehicles.Exists(v => v.Definition.Template == "npc_boss"), 5));
+			Assert.True(RunGameUntil(() => Profile.Stats.Get(StatType.BossesKilled) == 1, 12));
+
+			// The car takes over again after the transformation's 15 seconds, where it got to.
+			Assert.True(RunGameUntil(() => session.ActiveVehicle == car, 15));
+			Assert.True(transformation.Duration <= 0f);
+			Assert.Equal(transformation.Runner.Distance, car.Runner.Distance);
+			Assert.Equal(0, Profile.Stats.Get(StatType.Transformations, StatScopeType.Transformation));
+			EngineLoop.Quit();
+		}
+	}
+
+	[Fact]
 	public void ExperienceLevelsThePlayerUpWithTheLevelsRewardsAndIsNotScaledByLevelWhenAddedForTheUI()
 	{
 		using (GameServerHost.Start(port))

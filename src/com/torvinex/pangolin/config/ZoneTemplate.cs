@@ -60,6 +60,18 @@ namespace com.torvinex.pangolin.config
 		/// </summary>
 		public Resource killReward;
 
+		/// <summary>
+		/// The NPC vehicle that comes as the race boss when DistanceToBoss runs out.
+		/// </summary>
+		public string boss_id = string.Empty;
+
+		[JsonFx.Json.JsonIgnore]
+		[Newtonsoft.Json.JsonIgnore]
+		public VehicleTemplate boss
+		{
+			get { return GetDb<GameConfig>().GetVehicleById(boss_id); }
+		}
+
 		public ZoneTemplate() {}
 		public ZoneTemplate(RakshaRoot root) : base(root) {}
 	}
