@@ -253,6 +253,9 @@ public class GameRunner : MonoBehaviour
 
 	private RivalTracker CreateRivalTracker()
 	{
+		// The room as the race starts: the cache or the bots when no Sync brought one, and the
+		// player's row rebuilt from the live profile (its name too).
+		App.Instance.Network.RefreshLeaderboardData();
 		List<LeagueRoomEntryModel> entries = App.Instance.Network.LeagueRoom.Entries ?? new List<LeagueRoomEntryModel>();
 		string clide = profile.GetServerOrLocalClide();
 		LeagueRoomEntryModel playerEntry = entries.FirstOrDefault(e => e.Clide == clide) ?? new LeagueRoomEntryModel(new LeagueRoomEntryTO

@@ -128,6 +128,25 @@ public class LeaderboardTests : TestData
 	}
 
 	[Fact]
+	public void OfflineARaceTakesItsRivalsFromTheCachedRoom()
+	{
+		using (GameServerHost server = GameServerHost.Start(port))
+		{
+			AddRivals(server, 3);
+			StartAtTheMainMenu(port);
+			Assert.True(RunUntil(() => App.Instance.Network.LeagueRoom.Entries != null, 10));
+			EngineLoop.Quit();
+		}
+
+		// A new start with the server gone: no Sync, so only the cache can give the race its rivals.
+		PlayerHost.Boot();
+		Assert.True(PlayerHost.WaitFor("[Play]", 20));
+		Assert.True(PlayerHost.Tap("Play"));
+		Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("Continue?"), 60));
+		Assert.Contains("ContinueHUD(Clone)/Regular/Rival/Name: Rival", PlayerHost.Screen());
+	}
+
+	[Fact]
 	public void TheModelKeepsOneContiguousCacheBubblesTheFresherOwnScoreAndKeepsTheFetchError()
 	{
 		using (GameServerHost server = GameServerHost.Start(port))
