@@ -332,6 +332,17 @@ public class PlayerProfile : IDisposable
         }
 
         Stats.Set(StatType.HighScore, newScore, current => newScore > current);
+
+        // A score past the tier's boss kills it; the flag stays until the promotion arrives, and
+        // login asks for the promotion again while it is set.
+        LeagueRoomTemplate league = GameConfigHandler.Instance.GetLeagueRoom(LeagueTier);
+        if (!LeagueBossKilled && league != null && newScore > league.BossScoreToBeat)
+        {
+            LeagueBossKilled = true;
+            Stats.Add(StatType.LeagueBossesKilled, 1);
+            MarkDirty();
+            App.Instance.Network.RequestLeaguePromotion(LeagueTier + 1);
+        }
     }
 
     /// <summary>

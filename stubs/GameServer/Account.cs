@@ -22,7 +22,10 @@ namespace GameServer
 		/// <summary>The HighScore stat (Global) of the stored profile.</summary>
 		public long HighScore { get; internal set; }
 
-		/// <summary>The league tier: the stored profile's, or the one of the last promotion; 1 at first.</summary>
+		/// <summary>
+		/// The league tier: the one of the last promotion, or a higher one of a stored profile (a
+		/// profile sent before its promotion's answer arrived does not take the tier back); 1 at first.
+		/// </summary>
 		public int LeagueTier { get; internal set; } = 1;
 
 
@@ -56,7 +59,7 @@ namespace GameServer
 				return;
 			}
 			Profile = profile;
-			if (profile.LeagueTier > 0)
+			if (profile.LeagueTier > LeagueTier)
 			{
 				LeagueTier = profile.LeagueTier;
 			}

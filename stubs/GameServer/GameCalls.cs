@@ -173,12 +173,20 @@ namespace GameServer
 			return new CompleteEventMissionResp();
 		}
 
-		/// <summary>The player and the other accounts of the tier (best first), at most a full room.</summary>
+		/// <summary>
+		/// The player, the other accounts of the tier (best first) and the tier's boss (clide "BOSS",
+		/// its score the tier's BossScoreToBeat), at most a full room.
+		/// </summary>
 		private LeagueRoomTO Room(Account account, int tier)
 		{
 			int size = Math.Max(1, game.GlobalConfig != null && game.GlobalConfig.MaxPlayersPerRoom > 0 ? game.GlobalConfig.MaxPlayersPerRoom : 10);
-			IEnumerable<Account> others = Ranked().Where(a => a != account && a.LeagueTier == tier).Take(size - 1);
-			return new LeagueRoomTO { Entries = new[] { account }.Concat(others).Select(a => a.Entry()).ToArray() };
+			LeagueRoomTemplate league = game.GetLeagueRoom(tier);
+			LeagueRoomEntryTO[] boss = league == null ? new LeagueRoomEntryTO[0] : new[] { new LeagueRoomEntryTO
+			{
+				Clide = "BOSS", Score = league.BossScoreToBeat, PlayerInfo = new LeagueRoomPlayerInfoTO { Name = "BOSS", ProfileImage = "", Level = 1 }
+			} };
+			IEnumerable<Account> others = Ranked().Where(a => a != account && a.LeagueTier == tier).Take(size - 1 - boss.Length);
+			return new LeagueRoomTO { Entries = new[] { account }.Concat(others).Select(a => a.Entry()).Concat(boss).ToArray() };
 		}
 
 		/// <summary>Accounts with a stored profile, by high score (best first), then clide.</summary>

@@ -14,11 +14,12 @@ public class LeaderboardTests : TestData
 
 	private const string Rows = "GlobalLeaderboardMenu(Clone)/Leaderboard/Scroll/Content/LeaderboardElement(Clone)/";
 	private const string Pinned = "GlobalLeaderboardMenu(Clone)/Leaderboard/MyBottom/";
+	private const string LeagueRows = "LeagueViewMenu(Clone)/Room/LeaderboardElement(Clone)/";
 
 	/// <summary>The shown rows' values of one kind ("Rank", "Name", "Score"), top to bottom.</summary>
-	private static List<string> Shown(string field)
+	private static List<string> Shown(string field, string rows = Rows)
 	{
-		return PlayerHost.Screen().Split('\n').Where(l => l.Contains(Rows + field + ": "))
+		return PlayerHost.Screen().Split('\n').Where(l => l.Contains(rows + field + ": "))
 			.Select(l => l.Substring(l.IndexOf(": ") + 2)).ToList();
 	}
 
@@ -100,15 +101,15 @@ public class LeaderboardTests : TestData
 			// the position kept in the profile and the room cached.
 			LeagueRoomModel room = App.Instance.Network.LeagueRoom;
 			Assert.True(RunUntil(() => room.Entries != null, 10));
-			Assert.Equal(new[] { "Rival3", "Rival2", "Rival1", "Ann" }, room.Entries.Select(e => e.Name));
-			Assert.Equal(3, Profile.LeaguePosition);
+			Assert.Equal(new[] { "BOSS", "Rival3", "Rival2", "Rival1", "Ann" }, room.Entries.Select(e => e.Name));
+			Assert.Equal(4, Profile.LeaguePosition);
 			Assert.True(File.Exists(Application.persistentDataPath + LeagueRoomModel.LeagueCacheFilename));
 
 			Profile.Stats.Set(StatType.HighScore, 1500);
 			App.Instance.Network.CheckRequestLeagueRoom();
 			Assert.True(RunUntil(() => room.Entries.Any(e => e.Score == 1500), 10));
-			Assert.Equal(new[] { "Rival3", "Rival2", "Ann", "Rival1" }, room.Entries.Select(e => e.Name));
-			Assert.Equal(2, Profile.LeaguePosition);
+			Assert.Equal(new[] { "BOSS", "Rival3", "Rival2", "Ann", "Rival1" }, room.Entries.Select(e => e.Name));
+			Assert.Equal(3, Profile.LeaguePosition);
 
 			int coins = Profile.Resources.Get(ResourceType.SoftCurrency1);
 			App.Instance.Network.RequestLeaguePromotion(2);
@@ -119,11 +120,41 @@ public class LeaderboardTests : TestData
 			Assert.True(PlayerHost.Tap("OK"));
 
 			Assert.True(PlayerHost.WaitFor("LeagueViewMenu(Clone)/Position", 5));
-			string screen = PlayerHost.Screen();
-			string[] names = screen.Split('\n').Where(l => l.Contains("LeagueViewMenu(Clone)/Room/LeaderboardElement(Clone)/Name: "))
-				.Select(l => l.Substring(l.IndexOf(": ") + 2)).ToArray();
-			Assert.Equal(new[] { "Rival2", "Ann", "Rival1" }, names);
-			Assert.Contains("LeagueViewMenu(Clone)/Position: Your position: 2", screen);
+			Assert.Equal(new[] { "BOSS", "Rival2", "Ann", "Rival1" }, Shown("Name", LeagueRows));
+			Assert.Contains("LeagueViewMenu(Clone)/Position: Your position: 3", PlayerHost.Screen());
+		}
+	}
+
+	[Fact]
+	public void ARacePastTheTiersBossKillsItAndPromotesThePlayer()
+	{
+		using (GameServerHost server = GameServerHost.Start(port))
+		{
+			AddRivals(server, 2, 2);
+			StartAtTheMainMenu(port);
+			LeagueRoomModel room = App.Instance.Network.LeagueRoom;
+			Assert.True(RunUntil(() => room.Entries != null, 10));
+			Assert.Equal(5000, room.Entries.Single(e => e.Clide == "BOSS").Score);
+
+			// The race's score is its distance: a second in, the player is put past the boss.
+			GameSessionModel session = null;
+			App.Instance.ProfileUtil.CurrentProfileBus.AddListener<App.GameStartedEvent>(e => session = e.gameSessionModel, null);
+			RaceAndComeBack(() => session.ActiveVehicle.Runner.Distance += 5000);
+			Assert.Equal(1, Profile.Stats.Get(StatType.LeagueBossesKilled, StatScopeType.Global));
+
+			// The menu's video offer may come first.
+			if (RunUntil(() => PlayerHost.Screen().Contains("[Not now]"), 1))
+			{
+				Assert.True(PlayerHost.Tap("Not now"));
+			}
+			Assert.True(PlayerHost.WaitFor("Promoted!", 10));
+			Assert.Equal(2, Profile.LeagueTier);
+			Assert.False(Profile.LeagueBossKilled);
+			Assert.Equal(2, server.GetAccount(Profile.ServerClide).LeagueTier);
+			Assert.True(PlayerHost.Tap("OK"));
+
+			Assert.True(PlayerHost.WaitFor("LeagueViewMenu(Clone)/Position", 5));
+			Assert.Equal(new[] { "BOSS", "Ann", "Rival2", "Rival1" }, Shown("Name", LeagueRows));
 		}
 	}
 
