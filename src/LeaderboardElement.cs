@@ -23,6 +23,9 @@ public class LeaderboardElement : MonoBehaviour
     [SerializeField]
     private Image profilePicture;
 
+    [SerializeField]
+    private Text riseText;
+
     public int RankNumber { get; private set; }
 
     /// <summary>The clide of the entry shown; null for a row set with SetForTopPlayer.</summary>
@@ -43,6 +46,16 @@ public class LeaderboardElement : MonoBehaviour
         if (levelText != null)
         {
             levelText.text = info != null ? info.Level.ToString() : "";
+        }
+    }
+
+    /// <summary>How much the entry's score rose since the player last saw it; hidden when it did not rise.</summary>
+    public void SetRise(long rise)
+    {
+        if (riseText != null)
+        {
+            riseText.text = "+" + ScoreTracker.GetCommaShortenedScore(rise, false);
+            riseText.gameObject.SetActive(rise > 0);
         }
     }
 

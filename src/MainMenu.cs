@@ -21,6 +21,12 @@ public class MainMenu : BaseDialog
         RootUI.AddDialogPrefab<BaseDialog>(UnityEngine.Resources.Load<BaseDialog>("UIPrefabs/GlobalLeaderboardMenu"));
     }
 
+    /// <summary>The League button: opens the league screen over the menu.</summary>
+    public void OpenLeague()
+    {
+        RootUI.AddDialogPrefab<LeagueViewDialog>(UnityEngine.Resources.Load<LeagueViewDialog>("UIPrefabs/LeagueViewMenu"));
+    }
+
     /// <summary>The debug button: shows or hides the network diagnostics overlay.</summary>
     public void ToggleNetworkDiagnostics()
     {
