@@ -912,6 +912,12 @@ public class App : MonoBehaviour
         else
         {
             Analytics.StartSession();
+            // A resumed session syncs again, so maintenance switched on the server meanwhile reaches
+            // the running game.
+            if (Network != null && Network.HaveDoneInitialSync)
+            {
+                Network.ConnectionProvider.GameService.Queue(new SyncRpcCommand());
+            }
         }
     }
 

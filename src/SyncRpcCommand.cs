@@ -24,12 +24,20 @@ public class SyncRpcCommand : AbstractRpcCommand<SyncReq, SyncResp> {
 	}
 
 	/// <summary>
-	/// Passes false to OnBanInfo first, then applies the profile and league room before
-	/// SyncCommandCompleted runs.
+	/// Passes false to OnBanInfo first, then applies the profile, its maintenance flag and the league
+	/// room before SyncCommandCompleted runs.
 	/// </summary>
 	protected override void HandleResponse(SyncResp response) {
 		App.Instance.Network.OnBanInfo(false);
 		App.Instance.Network.RecievedPlayerProfile(response.userProfile, response.restorePending, response.isDebug);
+		// The server switches maintenance on and off through the flag of the profile it sends.
+		if (response.userProfile != null) {
+			if (response.userProfile.IsInMaintenanceMode) {
+				App.Instance.Profile.StartMaintenanceMode();
+			} else {
+				App.Instance.Profile.StopMaintenanceMode();
+			}
+		}
 		App.Instance.Network.RecievedLeagueRoom(response.leagueRoom);
 		App.Instance.Network.SyncCommandCompleted();
 		App.Instance.Network.CheckRequestLeagueRoom();

@@ -2,6 +2,7 @@
 // accounts' stored profiles, league tiers and high scores.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using com.torvinex.pangolin.commands;
@@ -38,7 +39,11 @@ namespace GameServer
 		private ProtoItem Sync(Account account, Request request)
 		{
 			Body<SyncReq>(request);
-			Note(account.Profile != null ? "profile held" : "no profile");
+			if (account.Profile != null)
+			{
+				account.Profile.IsInMaintenanceMode = !string.IsNullOrEmpty(MaintenanceFile) && File.Exists(MaintenanceFile);
+			}
+			Note(account.Profile == null ? "no profile" : account.Profile.IsInMaintenanceMode ? "profile held, in maintenance" : "profile held");
 			return new SyncResp
 			{
 				userProfile = account.Profile,

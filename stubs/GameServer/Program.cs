@@ -1,8 +1,9 @@
 // Stand-in for the game's server: the console program. It listens on 127.0.0.1 until killed.
 //   dotnet GameServer.dll [--port N] [--banned clide1,clide2] [--config-version X]
 // The port defaults to the client settings beside the build (Resources/Config/AppConfig.json).
-// Banned clides also come from banned.txt beside the program, re-read on each login. Each new
-// account gets a recovery code, printed to the console.
+// Banned clides also come from banned.txt beside the program, re-read on each login; while
+// maintenance.txt lies beside it, the server is in maintenance. Each new account gets a recovery
+// code, printed to the console.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;

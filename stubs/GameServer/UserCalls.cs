@@ -24,6 +24,12 @@ namespace GameServer
 		/// </summary>
 		public string BannedFile { get; set; } = Path.Combine(AppContext.BaseDirectory, "banned.txt");
 
+		/// <summary>
+		/// While this file exists the server is in maintenance (checked on each Sync, which says so in
+		/// the profile it sends). Default: maintenance.txt beside the program.
+		/// </summary>
+		public string MaintenanceFile { get; set; } = Path.Combine(AppContext.BaseDirectory, "maintenance.txt");
+
 		/// <summary>Whether each new account gets a recovery code, printed to the console (the console program sets it).</summary>
 		public bool PrintRecoveryCodes { get; set; }
 

@@ -99,15 +99,20 @@ public class AccountTests : TestData
 	}
 
 	[Fact]
-	public void MaintenanceModeShowsItsDialogUntilItEnds()
+	public void MaintenanceSwitchedByTheServerShowsItsDialogUntilItEnds()
 	{
 		using (GameServerHost server = GameServerHost.Start(port))
 		{
+			server.MaintenanceFile = Path.Combine(DataPath, "maintenance.txt");
 			StartNamed(server, "Ann");
-			App.Instance.Profile.StartMaintenanceMode();
+			File.WriteAllText(server.MaintenanceFile, "");
+			EngineLoop.Pause(true);
+			EngineLoop.Pause(false);
 			Assert.True(PlayerHost.WaitFor("down for maintenance", 5));
 
-			App.Instance.Profile.StopMaintenanceMode();
+			File.Delete(server.MaintenanceFile);
+			EngineLoop.Pause(true);
+			EngineLoop.Pause(false);
 			Assert.True(RunUntil(() => !PlayerHost.Screen().Contains("down for maintenance"), 5));
 			EngineLoop.Quit();
 		}
