@@ -35,14 +35,14 @@ public class OptionsDialog : BaseDialog
 
     /// <summary>
     /// The Recover button. A code the server accepts restarts the app into the recovered account;
-    /// NetworkManager itself tells of a failed connection.
+    /// NetworkManager or the recovery call itself tells of a failed connection.
     /// </summary>
     public void OnRecoverPressed()
     {
         App.Instance.CoroutineRunner.StartProfiledCoroutine("RecoverAccount", App.Instance.Network.RecoverAccount(RecoveryCodeInput.text.Trim()));
     }
 
-    /// <summary>Null when no connection was made; empty when the server refused the code.</summary>
+    /// <summary>Null when no connection was made or the call failed (the player was told); empty when the server refused the code.</summary>
     private void OnRecoverLogin(string cinta)
     {
         if (cinta != null && cinta.Length == 0)

@@ -57,7 +57,7 @@ namespace com.torvinex.network
 			this.consume = consume;
 		}
 
-		/// <summary>The recovered cinta; empty when the code was refused.</summary>
+		/// <summary>The recovered cinta; empty when the code was refused, null when the call failed.</summary>
 		public string RecoveredCinta { get; private set; }
 
 		public override int RpcTypeCode
@@ -74,6 +74,16 @@ namespace com.torvinex.network
 		protected override void HandleResponse(RecoverLoginResp response)
 		{
 			RecoveredCinta = response.status == ReqRepStatus.OK ? response.cinta : string.Empty;
+		}
+
+		/// <summary>A call lost in transit tells the player, as a Recover tap that cannot connect does.</summary>
+		public override bool ReceivedError(RpcError error)
+		{
+			if (error.code == RpcError.ConnectionFailed)
+			{
+				BasicDialog.AppendSequence(Lang.Tran("help-recoverynoconnect", "Cannot connect to server."), true);
+			}
+			return base.ReceivedError(error);
 		}
 	}
 }
