@@ -116,7 +116,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A code the server issued answers its account's cinta. With consume the code is used up and
+		/// A code the server issued answers its account's cinta, once the account holds a profile
+		/// (before that it is refused as an unknown code). With consume the code is used up and
 		/// the account moves to a new cinta: the old device's cinta no longer reaches it, and the
 		/// account's next Syncs say restorePending until CompleteRestoreAudit.
 		/// </summary>
@@ -124,9 +125,9 @@ namespace GameServer
 		{
 			var recover = Body<RecoverLoginReq>(request);
 			string clide;
-			if (!recoveryCodes.TryGetValue(recover.code ?? "", out clide))
+			if (!recoveryCodes.TryGetValue(recover.code ?? "", out clide) || accounts[clide].Profile == null)
 			{
-				Note("unknown code");
+				Note(clide == null ? "unknown code" : "code of " + clide + ", which holds no profile");
 				return new RecoverLoginResp { status = ReqRepStatus.NOT_FOUND };
 			}
 			Account account = accounts[clide];

@@ -154,6 +154,29 @@ public class AccountTests : TestData
 	}
 
 	[Fact]
+	public void TheCodeOfAnAccountThatNeverSavedAProfileIsRefused()
+	{
+		using (GameServerHost server = GameServerHost.Start(port))
+		{
+			// Player E quits at the name prompt.
+			StartGame();
+			Assert.True(PlayerHost.WaitFor("What's your name?", 20));
+			Assert.True(RunUntil(() => !string.IsNullOrEmpty(App.Instance.Profile.ServerClide), 10));
+			string code = server.IssueRecoveryCode(App.Instance.Profile.ServerClide);
+			EngineLoop.Quit();
+
+			Application.persistentDataPath = Path.Combine(DataPath, "second-device");
+			StartNamed(server, "Fay");
+			Assert.True(PlayerHost.Tap("Options"));
+			PlayerHost.Type("RecoveryCode", code);
+			PlayerHost.Tap("Recover");
+			Assert.True(PlayerHost.WaitFor("That recovery code is not valid.", 10));
+			Assert.False(PlayerPrefs.HasKey("PENDING_RESTORE_CINTA"));
+			EngineLoop.Quit();
+		}
+	}
+
+	[Fact]
 	public void DevLoginFlushesTheProfileAndSwitchesToANewAccount()
 	{
 		using (GameServerHost server = GameServerHost.Start(port))
