@@ -99,15 +99,20 @@ public class AccountTests : TestData
 	}
 
 	[Fact]
-	public void MaintenanceModeShowsItsDialogUntilItEnds()
+	public void MaintenanceSwitchedByTheServerShowsItsDialogUntilItEnds()
 	{
 		using (GameServerHost server = GameServerHost.Start(port))
 		{
+			server.MaintenanceFile = Path.Combine(DataPath, "maintenance.txt");
 			StartNamed(server, "Ann");
-			App.Instance.Profile.StartMaintenanceMode();
+			File.WriteAllText(server.MaintenanceFile, "");
+			EngineLoop.Pause(true);
+			EngineLoop.Pause(false);
 			Assert.True(PlayerHost.WaitFor("down for maintenance", 5));
 
-			App.Instance.Profile.StopMaintenanceMode();
+			File.Delete(server.MaintenanceFile);
+			EngineLoop.Pause(true);
+			EngineLoop.Pause(false);
 			Assert.True(RunUntil(() => !PlayerHost.Screen().Contains("down for maintenance"), 5));
 			EngineLoop.Quit();
 		}
@@ -144,6 +149,29 @@ public class AccountTests : TestData
 			Assert.True(PlayerHost.WaitFor("You've moved this account to a new device", 20));
 			Assert.True(PlayerHost.Tap("Contact us"));
 			Assert.Contains("OpenURL: mailto:support@torvinex.example?subject=Account%20recovery%20query%3A%20" + clide, log.ToString());
+			EngineLoop.Quit();
+		}
+	}
+
+	[Fact]
+	public void TheCodeOfAnAccountThatNeverSavedAProfileIsRefused()
+	{
+		using (GameServerHost server = GameServerHost.Start(port))
+		{
+			// Player E quits at the name prompt.
+			StartGame();
+			Assert.True(PlayerHost.WaitFor("What's your name?", 20));
+			Assert.True(RunUntil(() => !string.IsNullOrEmpty(App.Instance.Profile.ServerClide), 10));
+			string code = server.IssueRecoveryCode(App.Instance.Profile.ServerClide);
+			EngineLoop.Quit();
+
+			Application.persistentDataPath = Path.Combine(DataPath, "second-device");
+			StartNamed(server, "Fay");
+			Assert.True(PlayerHost.Tap("Options"));
+			PlayerHost.Type("RecoveryCode", code);
+			PlayerHost.Tap("Recover");
+			Assert.True(PlayerHost.WaitFor("That recovery code is not valid.", 10));
+			Assert.False(PlayerPrefs.HasKey("PENDING_RESTORE_CINTA"));
 			EngineLoop.Quit();
 		}
 	}
