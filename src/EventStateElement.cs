@@ -76,9 +76,6 @@ public class EventStateElement : MonoBehaviour
     /// </summary>
     public void Set(MissionEntryTO entry, ConfigMission template)
     {
-        // Cleared on every call so a previous mission's link is not kept when this mission has
-        // no overrides, or when there is no mission.
-        externalUrl = string.Empty;
         if (entry == null || template == null)
         {
             GameObjectUtils.SetActiveIfExists(MissionActiveRoot, false);
@@ -116,6 +113,9 @@ public class EventStateElement : MonoBehaviour
                 }
             }
 
+            // Cleared on every call so a previous mission's link is not kept when this mission has
+            // no overrides.
+            externalUrl = string.Empty;
             if (template.EventOverrides != null)
             {
                 // override the background image for the event if it has one.
