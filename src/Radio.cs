@@ -67,9 +67,12 @@ public class Radio : MonoBehaviour
         IsPaused = App.Instance.Sound.MusicState == Sound.MusicStates.Pause;
     }
 
+    /// <summary>
+    /// Ignored while paused, as the stereo ignores its skips, so the play/pause icon stays true.
+    /// </summary>
     private void Skip(int direction)
     {
-        if (stations == null || stations.Length == 0)
+        if (stations == null || stations.Length == 0 || IsPaused)
         {
             return;
         }
@@ -86,7 +89,6 @@ public class Radio : MonoBehaviour
             trackIdx = stations[stationIdx].Tracks.Length - 1;
         }
 
-        IsPaused = false;
         PlayCurrent();
     }
 
