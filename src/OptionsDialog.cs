@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The options screen (UIPrefabs/OptionsDialog, opened from the main menu): account recovery by
-/// code. SendMail opens a prefilled support mail to the support address.
+/// code and restoring purchases. SendMail opens a prefilled support mail to the support address.
 /// </summary>
 public class OptionsDialog : BaseDialog
 {
@@ -40,6 +40,12 @@ public class OptionsDialog : BaseDialog
     public void OnRecoverPressed()
     {
         App.Instance.CoroutineRunner.StartProfiledCoroutine("RecoverAccount", App.Instance.Network.RecoverAccount(RecoveryCodeInput.text.Trim()));
+    }
+
+    /// <summary>The Restore purchases button: the store hands back what the player owns, behind a spinner.</summary>
+    public void OnRestorePurchasesPressed()
+    {
+        PangolinIAP.RestorePurchases();
     }
 
     /// <summary>Null when no connection was made; empty when the server refused the code.</summary>
