@@ -1037,6 +1037,7 @@ public class App : MonoBehaviour
         }
 
         CheckOnboardingFlow();
+        Profile.CheckTutorials();
 
         SpawnPersistentUIs();
 
