@@ -82,6 +82,22 @@ public class PlayerMissions : IDisposable, IProfileComponent
     }
 
     /// <summary>
+    /// When the job charge is next full, at the job-recharge rate in force now; null while no daily
+    /// mission is free to hand out, since the charge then waits at zero.
+    /// </summary>
+    public DateTime? CalculateTimeJobCharged()
+    {
+        if (!FreeTemplates(MissionCategoryType.Daily).Any())
+        {
+            return null;
+        }
+        DateTime now = ServerTime.Instance.GetCurrentTime();
+        float multiplier = profile.Buffs.GetJobRechargeRateMultiplier(now);
+        float remaining = 1f - jobCharger.GetJobChargeProgress(now, multiplier);
+        return now.AddSeconds(remaining * GameConfigHandler.Instance.Data.GlobalConfig.JobRechargeSeconds / multiplier);
+    }
+
+    /// <summary>
     /// Hands out missions of the category, in config order, from its templates that have none in
     /// progress: count of them, or all there are when count is 0. Each one spends a job charge,
     /// unless force. With notify the profile is marked dirty, so the change is saved and synced.

@@ -1,7 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using com.torvinex.pangolin.config;
 using GameServer;
 using UnityEngine;
@@ -67,6 +69,33 @@ public class RaceTests : TestData
 			Assert.Equal(1, Profile.Stats.Get(StatType.GamesPlayed, StatScopeType.Global));
 			Assert.Equal(keys - 1, Get(ResourceType.SoftCurrency2));
 			EngineLoop.Quit();
+		}
+	}
+
+	[Fact]
+	public void AfterARaceTheFuelFullNotificationIsScheduledForWhenTheSpentKeyIsBack()
+	{
+		var log = new StringWriter();
+		TextWriter console = EngineLoop.Log;
+		EngineLoop.Log = log;
+		try
+		{
+			using (GameServerHost.Start(port))
+			{
+				StartAtTheMainMenu(port);
+				// Spent from a full tank, the key is back KeyRechargeSeconds after Play.
+				DateTime played = DateTime.Now.AddSeconds(-1);
+				RaceAndComeBack();
+				Match scheduled = null;
+				Assert.True(RunGameUntil(() => (scheduled = Regex.Match(log.ToString(), "Notifications: scheduled for (.+): Your fuel is full again!")).Success, 2));
+				DateTime fires = DateTime.Parse(scheduled.Groups[1].Value);
+				Assert.InRange(fires, played.AddSeconds(Config.GlobalConfig.KeyRechargeSeconds), DateTime.Now.AddSeconds(Config.GlobalConfig.KeyRechargeSeconds));
+				EngineLoop.Quit();
+			}
+		}
+		finally
+		{
+			EngineLoop.Log = console;
 		}
 	}
 
