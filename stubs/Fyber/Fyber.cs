@@ -1,6 +1,8 @@
 // Stand-in for the Fyber ad SDK (FyberPlugin) and the ad network behind it: every request finds an
 // ad, and a started ad reports itself finished, watched to the end, half a second later on a
-// later frame, through FyberCallback as the SDK's native side would.
+// later frame, through FyberCallback as the SDK's native side would. On Android the app is paused
+// while the ad shows (no frames run) and resumed as it closes, as Android does with the game's
+// activity behind a full-screen ad.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -40,6 +42,8 @@ namespace FyberPlugin
 
 	public class Ad
 	{
+		private const float ShowSeconds = 0.5f;
+
 		public AdFormat AdFormat { get; private set; }
 
 		internal Ad(AdFormat format)
@@ -47,15 +51,40 @@ namespace FyberPlugin
 			AdFormat = format;
 		}
 
+		/// <summary>
+		/// On Android the full-screen ad puts the game's activity behind it: the app is paused, runs
+		/// no frames while the ad shows and is resumed when it closes, before the result arrives.
+		/// </summary>
 		public void Start()
 		{
 			FyberCallback.OnAdStarted(this);
-			Fyber.Runner.StartCoroutine(Finish());
+			if (Application.platform != RuntimePlatform.Android)
+			{
+				Fyber.Runner.StartCoroutine(Finish());
+				return;
+			}
+			EngineLoop.Pause(true);
+			float shown = 0f;
+			EngineLoop.WhilePaused = () =>
+			{
+				shown += EngineLoop.FrameSeconds;
+				if (shown >= ShowSeconds)
+				{
+					EngineLoop.WhilePaused = null;
+					EngineLoop.Pause(false);
+					Finished();
+				}
+			};
 		}
 
 		private IEnumerator Finish()
 		{
-			yield return new WaitForSeconds(0.5f);
+			yield return new WaitForSeconds(ShowSeconds);
+			Finished();
+		}
+
+		private void Finished()
+		{
 			FyberCallback.OnAdFinished(new AdResult { AdFormat = AdFormat, Status = AdStatus.OK, Message = "CLOSE_FINISHED" });
 		}
 	}

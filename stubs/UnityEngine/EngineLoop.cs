@@ -161,9 +161,23 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Runs one frame.</summary>
+		/// <summary>True between Pause(true) and Pause(false): a paused player runs no frames, as on a device.</summary>
+		public static bool Paused { get; private set; }
+
+		/// <summary>What the device does outside the player while it is paused, once each frame's time (a full-screen ad).</summary>
+		internal static Action WhilePaused;
+
+		/// <summary>Runs one frame; while paused, only the frame's time passes outside the player.</summary>
 		public static void Step()
 		{
+			if (Paused && WhilePaused != null)
+			{
+				WhilePaused();
+			}
+			if (Paused)
+			{
+				return;
+			}
 			Time.Advance(FrameSeconds);
 			behaviours.RemoveAll(b => b.destroyed);
 			StartNewBehaviours();
@@ -207,9 +221,10 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Sends OnApplicationPause(paused) to every active script.</summary>
+		/// <summary>Sends OnApplicationPause(paused) to every active script; the frames stop until resumed.</summary>
 		public static void Pause(bool paused)
 		{
+			Paused = paused;
 			SendToAll("OnApplicationPause", b => b.awoken && b.gameObject.activeInHierarchy, paused);
 		}
 
@@ -233,6 +248,8 @@ namespace UnityEngine
 			pendingDestroys.Clear();
 			GuiLabels.Clear();
 			pendingScene = null;
+			Paused = false;
+			WhilePaused = null;
 			Time.Reset();
 		}
 
