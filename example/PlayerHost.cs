@@ -145,17 +145,23 @@ public static class PlayerHost
 		return label != null ? label.text : component.name;
 	}
 
+	/// <summary>
+	/// What a touch can reach: a dialog's full-screen blocker takes the touches meant for what lies
+	/// under it, so of the dialog layer only the topmost (last drawn) active dialog is reached; the
+	/// layers drawn above it are.
+	/// </summary>
 	private static IEnumerable<T> Find<T>(string query) where T : Component
 	{
 		var found = new List<T>();
+		Transform dialogLayer = App.Instance != null && App.Instance.RootUI != null ? App.Instance.RootUI.DialogLayer : null;
 		foreach (GameObject root in EngineLoop.Roots)
 		{
-			Collect(root.transform, root.name, query, found);
+			Collect(root.transform, root.name, query, found, dialogLayer);
 		}
 		return found;
 	}
 
-	private static void Collect<T>(Transform transform, string path, string query, List<T> found) where T : Component
+	private static void Collect<T>(Transform transform, string path, string query, List<T> found, Transform dialogLayer) where T : Component
 	{
 		if (!transform.gameObject.activeSelf)
 		{
@@ -166,9 +172,13 @@ public static class PlayerHost
 		{
 			found.Add(component);
 		}
+		Transform topmost = transform == dialogLayer ? transform.Cast<Transform>().LastOrDefault(c => c.gameObject.activeSelf) : null;
 		foreach (Transform child in transform)
 		{
-			Collect(child, path + "/" + child.name, query, found);
+			if (topmost == null || child == topmost)
+			{
+				Collect(child, path + "/" + child.name, query, found, dialogLayer);
+			}
 		}
 	}
 

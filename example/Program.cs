@@ -7,8 +7,9 @@ using UnityEngine;
 /// then frames and the typed commands that stand for touch and screen (see "help").
 /// Options: --data DIR (the device's data folder; a second one plays a second device),
 /// --platform Android|IPhonePlayer, --device MODEL, --server-port N (instead of the client
-/// settings' port). The same settings can come from the
-/// environment (PANGOLIN_DATA_PATH, PANGOLIN_PLATFORM, PANGOLIN_DEVICE_MODEL, PANGOLIN_SEED).
+/// settings' port), --no-server (no server stand-in is started, so the game starts offline).
+/// The same settings can come from the environment (PANGOLIN_DATA_PATH, PANGOLIN_PLATFORM,
+/// PANGOLIN_DEVICE_MODEL, PANGOLIN_SEED).
 /// </summary>
 public static class Program
 {
@@ -18,6 +19,8 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
+		bool server = Array.IndexOf(args, "--no-server") < 0;
+		args = Array.FindAll(args, a => a != "--no-server");
 		for (int i = 0; i + 1 < args.Length; i += 2)
 		{
 			switch (args[i])
@@ -40,7 +43,10 @@ public static class Program
 			}
 		}
 
-		PlayerHost.EnsureServer();
+		if (server)
+		{
+			PlayerHost.EnsureServer();
+		}
 		PlayerHost.Boot();
 		PlayerHost.RunFrames(30);
 		Console.WriteLine(Help);
