@@ -46,6 +46,7 @@ public class AccountTests : TestData
 		PlayerHost.Type("Name", name);
 		PlayerHost.Tap("OK");
 		Assert.True(PlayerHost.WaitFor("Main Menu", 10));
+		CloseTheTutorialPrompt(FirstRaceTutorial);
 		Assert.True(RunUntil(() => server.GetProfile(App.Instance.Profile.ServerClide) != null, 20));
 		return App.Instance.Profile.ServerClide;
 	}
@@ -130,6 +131,7 @@ public class AccountTests : TestData
 			PlayerHost.Tap("Recover");
 			Assert.True(PlayerHost.WaitFor("That recovery code is not valid.", 10));
 			PlayerHost.Tap("BasicDialog(Clone)/Close");
+			Assert.True(RunUntil(() => !PlayerHost.Screen().Contains("That recovery code is not valid."), 5));
 
 			PlayerHost.Type("RecoveryCode", code);
 			PlayerHost.Tap("Recover");
@@ -179,7 +181,9 @@ public class AccountTests : TestData
 			EngineLoop.Quit();
 
 			StartGame();
-			Assert.True(PlayerHost.WaitFor("Hey Ann, are you enjoying the game?", 20));
+			// Three races also bring the upgrades tutorial's prompt, before the rating question.
+			CloseTheTutorialPrompt(UpgradesTutorial);
+			Assert.True(PlayerHost.WaitFor("Hey Ann, are you enjoying the game?", 5));
 			int gems = Gems;
 			PlayerHost.Tap("Yes");
 			Assert.True(PlayerHost.WaitFor("You can tell others to join the party!", 5));
@@ -190,6 +194,25 @@ public class AccountTests : TestData
 			Assert.Equal(gems + 10, Gems);
 			Assert.Contains("OpenURL: " + GameConfigHandler.Instance.GlobalConfig.AndroidRatingURL, log.ToString());
 			Assert.Contains("flow_rate_game", App.Instance.Profile.CompletedOnboardingFlows);
+			EngineLoop.Quit();
+		}
+	}
+
+	[Fact]
+	public void AOnceOnlyTutorialPromptShowsOnTheFirstMenuItsStatHoldsOnAndNotAgain()
+	{
+		using (GameServerHost server = GameServerHost.Start(port))
+		{
+			// No race played yet: the first-race tutorial's prompt comes with the first main menu.
+			StartNamed(server, "Ann");
+			App.Instance.ProfileUtil.Save();
+			EngineLoop.Quit();
+
+			StartGame();
+			Assert.True(PlayerHost.WaitFor("ResourcesMenu(Clone)", 20));
+			PlayerHost.RunFrames(30);
+			Assert.Equal(0, App.Instance.Profile.Stats.Get(StatType.GamesPlayed));
+			Assert.DoesNotContain(FirstRaceTutorial, PlayerHost.Screen());
 			EngineLoop.Quit();
 		}
 	}
@@ -234,6 +257,7 @@ public class AccountTests : TestData
 		PlayerHost.Type("Name", "Ann");
 		PlayerHost.Tap("OK");
 		Assert.True(PlayerHost.WaitFor("Main Menu", 10));
+		CloseTheTutorialPrompt(FirstRaceTutorial);
 		PlayerHost.Tap("Options");
 		PlayerHost.Type("RecoveryCode", "ABCD2345");
 		PlayerHost.Tap("Recover");

@@ -83,7 +83,8 @@ public class AdsAndRewardsTests : TestData
 				Assert.True(RunGameUntil(() => !PlayerHost.Screen().Contains("CurrencyRewardDialog"), 10));
 			}
 
-			// The baked offer allows two a day.
+			// The baked offer allows two a day. Two races brought the upgrades tutorial's prompt.
+			CloseTheTutorialPrompt(UpgradesTutorial);
 			RunUntil(() => DateTime.UtcNow > Profile.Videos.GlobalCooldown, 3);
 			RaceAndComeBack();
 			RunGameUntil(() => false, 2);

@@ -64,15 +64,14 @@ public class EventTests : TestData
 
 			Assert.DoesNotContain("[Claim]", PlayerHost.Screen());
 			Profile.Stats.Add(StatType.DistanceTravelled, 5000);
+			// Play lies under the main menu's video offer, if one came back with the race.
+			DeclineTheVideoOffer();
 			RaceAndComeBack();
 			Assert.Contains("[Claim]", PlayerHost.Screen());
 			int tokens = Profile.Resources.Get(ResourceType.EventCurrency1);
 			Assert.True(PlayerHost.Tap("Claim"));
 			// The claim is queued behind the main menu's video offer, if one is open.
-			if (RunUntil(() => PlayerHost.Screen().Contains("[Not now]"), 1))
-			{
-				Assert.True(PlayerHost.Tap("Not now"));
-			}
+			DeclineTheVideoOffer();
 			Assert.True(RunUntil(() => Profile.Events.ShowingEvent.ActiveMission.Mission == "mission_spring_destroy", 5));
 			Assert.Equal(tokens + 50, Profile.Resources.Get(ResourceType.EventCurrency1));
 			Assert.True(RunUntil(() => PlayerHost.Screen().Contains("EventCurrency/Amount: " + (tokens + 50)), 2), PlayerHost.Screen());
@@ -82,23 +81,35 @@ public class EventTests : TestData
 			Assert.True(PlayerHost.Tap("Claim") == false);
 			Assert.Equal(tokens + 50, Profile.Resources.Get(ResourceType.EventCurrency1));
 
-			// The next mission's link.
+			// The next mission's link, once the prompt that two races bring is closed.
+			CloseTheTutorialPrompt(UpgradesTutorial);
 			Assert.True(PlayerHost.Tap("Event link"));
 			Assert.Contains("OpenURL: https://www.torvinex.example/events/spring", log.ToString());
 
-			// With every mission claimed, the link no longer opens the last mission's page.
+			// With every mission claimed, the link opens the last mission's page.
 			Profile.Stats.Add(StatType.VehiclesDestroyed, 10);
 			RaceAndComeBack();
 			Assert.True(PlayerHost.Tap("Claim"));
-			if (RunUntil(() => PlayerHost.Screen().Contains("[Not now]"), 1))
-			{
-				Assert.True(PlayerHost.Tap("Not now"));
-			}
+			DeclineTheVideoOffer();
 			Assert.True(RunUntil(() => Profile.Events.ShowingEvent.ActiveMission == null, 5));
+			// Three races bring the rating question over the menu; declined, the link can be reached.
+			Assert.True(PlayerHost.WaitFor("are you enjoying the game?", 10));
+			Assert.True(PlayerHost.Tap("No"));
+			Assert.True(PlayerHost.Tap("No thanks"));
+			Assert.True(RunUntil(() => !PlayerHost.Screen().Contains("Sad to hear") && !PlayerHost.Screen().Contains("enjoying"), 5));
 			log.GetStringBuilder().Clear();
-			PlayerHost.Tap("Event link");
-			Assert.DoesNotContain("OpenURL", log.ToString());
+			Assert.True(PlayerHost.Tap("Event link"));
+			Assert.Contains("OpenURL: https://www.torvinex.example/events/spring", log.ToString());
 			EngineLoop.Quit();
+		}
+	}
+
+	private static void DeclineTheVideoOffer()
+	{
+		if (RunUntil(() => PlayerHost.Screen().Contains("[Not now]"), 3))
+		{
+			Assert.True(PlayerHost.Tap("Not now"));
+			Assert.True(RunUntil(() => !PlayerHost.Screen().Contains("[Not now]"), 3));
 		}
 	}
 

@@ -179,6 +179,8 @@ public class ProfileCallsTests : TestData
 			PlayerProfile profile = StartToMainMenu();
 			PlayerStats stats = profile.Stats;
 			StatType stat = StatType.GamesPlayed;
+			// The running event's scope, added once the game is online, is dropped: the Event scope starts unused.
+			stats.RemoveScope(StatScopeType.Event);
 
 			stats.Add(stat, 3);
 			Assert.Equal(3, stats.Get(stat, StatScopeType.Global));

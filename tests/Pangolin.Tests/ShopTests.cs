@@ -110,6 +110,22 @@ public class ShopTests : TestData
 	}
 
 	[Fact]
+	public void RestorePurchasesOnTheOptionsScreenShowsTheSpinnerUntilTheStoreHasAnswered()
+	{
+		using (GameServerHost.Start(port))
+		{
+			StartAtMainMenu(port);
+			Func<bool> spinner = () => App.Instance.RootUI.TransitionLayer.Cast<Transform>().Any(t => t.gameObject.activeSelf);
+			Assert.False(spinner());
+			Assert.True(PlayerHost.Tap("Options"));
+			Assert.True(PlayerHost.Tap("Restore purchases"));
+			Assert.True(spinner());
+			// Unpaid, the store has nothing to restore: its answer hides the spinner.
+			Assert.True(RunUntil(() => !spinner(), 5));
+		}
+	}
+
+	[Fact]
 	public void APaidInAppPurchaseIsConsumedOnTheServerAndItsRewardsArrive()
 	{
 		using (GameServerHost server = GameServerHost.Start(port))

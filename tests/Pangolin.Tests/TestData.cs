@@ -52,7 +52,10 @@ public abstract class TestData : IDisposable
 		return Profile.Resources.Get(type);
 	}
 
-	/// <summary>Starts the game against the server on port, names the player Ann and waits for the menu's text.</summary>
+	/// <summary>
+	/// Starts the game against the server on port, names the player Ann, waits for the menu's text
+	/// and closes the first-race tutorial's prompt over it.
+	/// </summary>
 	protected static void StartAtTheMainMenu(int port, string menuText = "[Play]", float seconds = 10)
 	{
 		AppConfig.Selected().Login.port = port;
@@ -61,6 +64,19 @@ public abstract class TestData : IDisposable
 		PlayerHost.Type("Name", "Ann");
 		PlayerHost.Tap("OK");
 		Assert.True(PlayerHost.WaitFor(menuText, seconds));
+		CloseTheTutorialPrompt(FirstRaceTutorial);
+	}
+
+	/// <summary>The prompts of the config's tutorials: on a new player's first main menu, and once two races are played.</summary>
+	protected const string FirstRaceTutorial = "Tap Play and take to the road!";
+	protected const string UpgradesTutorial = "Spend your coins on upgrades to go further.";
+
+	/// <summary>Waits for the tutorial's prompt, which covers the menu, and closes it with its OK.</summary>
+	protected static void CloseTheTutorialPrompt(string text)
+	{
+		Assert.True(PlayerHost.WaitFor(text, 20));
+		Assert.True(PlayerHost.Tap("CharacterPrompt(Clone)/OK"));
+		PlayerHost.RunFrames(1);
 	}
 
 	/// <summary>
