@@ -226,7 +226,8 @@ public class PlayerResources : ResourcesCollection, IDisposable, IProfileCompone
     public DateTime CalculateTimeKeysRecharged()
     {
         var remainingKeys = GetCap(ResourceType.SoftCurrency2) - Get(ResourceType.SoftCurrency2);
-        var targetTime = ServerTime.Instance.GetCurrentTime();
+        // The charger's progress stands at its KeyChargeTime, so the steps count from there.
+        var targetTime = keyCharger.KeyChargeTime;
         // Simulates on a copy so the real charger is not advanced.
         var cachedKeyCharger = new KeyCharger(keyCharger);
 
