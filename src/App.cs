@@ -1043,6 +1043,7 @@ public class App : MonoBehaviour
         }
 
         CheckOnboardingFlow();
+        Profile.CheckTutorials();
 
         SpawnPersistentUIs();
 
