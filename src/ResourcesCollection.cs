@@ -48,8 +48,8 @@ public class ResourcesCollection
 
 	public bool CanAfford(ResourceType type, int amount)
 	{
-		// PremiumCurrency is always reported affordable here, whatever its balance.
-		return (type == ResourceType.PremiumCurrency) || !(Get(type) < amount);
+		// Every type, PremiumCurrency too, is affordable only up to its balance.
+		return !(Get(type) < amount);
 	}
 
 	public void Spend(ResourcesCollection resources)
