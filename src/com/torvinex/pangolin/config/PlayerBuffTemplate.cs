@@ -41,11 +41,12 @@ namespace com.torvinex.pangolin.config
 		public PlayerBuffTemplate(RakshaRoot root) : base(root) {}
 
 		/// <summary>
-		/// True for a buff that pays out at the end of a race (any end-of-race bonus).
+		/// True for a buff meant for one race: an end-of-race bonus with no duration of its own. A
+		/// timed buff lasts its DurationSeconds, end-of-race bonus or not.
 		/// </summary>
 		public bool IsEndOfRaceBuff()
 		{
-			return EndOfRacePremiumBonusPercent > 0 || EndOfRaceXPBonusPercent > 0 || EndOfRaceSoftCurrency1BonusPercent > 0;
+			return DurationSeconds <= 0 && (EndOfRacePremiumBonusPercent > 0 || EndOfRaceXPBonusPercent > 0 || EndOfRaceSoftCurrency1BonusPercent > 0);
 		}
 	}
 }
