@@ -6,7 +6,8 @@ using com.torvinex.pangolin.model;
 
 /// <summary>
 /// The vehicles and drones the player owns, each with the upgrades unlocked on it. Drones also
-/// carry a star rank: 1 when first unlocked, one more for every duplicate.
+/// carry a star rank: 0 when first unlocked (shown as level 1, RewardProxy shows rank + 1), one
+/// more for every duplicate.
 /// </summary>
 public class PlayerGarage : IDisposable, IProfileComponent
 {
@@ -176,7 +177,7 @@ public class PlayerGarage : IDisposable, IProfileComponent
     }
 
     /// <summary>
-    /// Adds the drone at star rank 1 with its free upgrades, at no cost: drones come from rewards.
+    /// Adds the drone at star rank 0 with its free upgrades, at no cost: drones come from rewards.
     /// Fires DroneUnlockedEvent on the profile's bus.
     /// </summary>
     public UnlockDroneResult UnlockDrone(DroneTemplate template, OpTypes op)
@@ -193,7 +194,7 @@ public class PlayerGarage : IDisposable, IProfileComponent
 
         if (op == OpTypes.Real)
         {
-            drones.Add(new DroneProfileTO {Template = template.id, Stars = 1});
+            drones.Add(new DroneProfileTO {Template = template.id, Stars = 0});
             foreach (UpgradeItem upgradeItem in template.upgradeOptions)
             {
                 if (upgradeItem.unlockCost == null)
