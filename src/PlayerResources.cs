@@ -210,12 +210,8 @@ public class PlayerResources : ResourcesCollection, IDisposable, IProfileCompone
 
     internal TimeSpan GetTimeUntilNextKey()
     {
-        // At the rate of the buffs active now, e.g. progress 0.25 with 600 seconds per key and a
-        // 2x buff gives 225 seconds.
-        var remainingProgress = 1f - GetCurrentKeyChargeProgress();
-        var secondsPerKey = GameConfigHandler.Instance.Data.GlobalConfig.KeyRechargeSeconds;
-        var buffMultiplier = Profile.Buffs.GetKeyRechargeRateMultiplier(ServerTime.Instance.GetCurrentTime());
-        return TimeSpan.FromSeconds(remainingProgress * secondsPerKey / buffMultiplier);
+        // The time the next key arrives, worked out through the coming buff boundaries.
+        return CalculateTimeKeysRecharged(1) - ServerTime.Instance.GetCurrentTime();
     }
 
     /// <summary>
@@ -225,10 +221,14 @@ public class PlayerResources : ResourcesCollection, IDisposable, IProfileCompone
     /// </summary>
     public DateTime CalculateTimeKeysRecharged()
     {
-        var remainingKeys = GetCap(ResourceType.SoftCurrency2) - Get(ResourceType.SoftCurrency2);
-        var targetTime = ServerTime.Instance.GetCurrentTime();
-        // Simulates on a copy so the real charger is not advanced.
+        return CalculateTimeKeysRecharged(GetCap(ResourceType.SoftCurrency2) - Get(ResourceType.SoftCurrency2));
+    }
+
+    private DateTime CalculateTimeKeysRecharged(int remainingKeys)
+    {
+        // Simulates on a copy so the real charger is not advanced, from its last advance on.
         var cachedKeyCharger = new KeyCharger(keyCharger);
+        var targetTime = cachedKeyCharger.KeyChargeTime;
 
         var secondsPerKey = GameConfigHandler.Instance.Data.GlobalConfig.KeyRechargeSeconds;
 
@@ -236,7 +236,7 @@ public class PlayerResources : ResourcesCollection, IDisposable, IProfileCompone
         while (remainingKeys > 0 && infiniteLoopGuard-- > 0)
         {
             var nextBuff = Profile.Buffs.GetNextBuffEvent(targetTime);
-            var buffMultiplier = Profile.Buffs.GetKeyRechargeRateMultiplier(nextBuff);
+            var buffMultiplier = Profile.Buffs.GetKeyRechargeRateMultiplier(targetTime);
 
             var postKeyTime = targetTime.AddSeconds(((1f - cachedKeyCharger.KeyChargeProgress) * secondsPerKey) / buffMultiplier);
             // Each step ends at the next key or the next buff event, whichever is sooner, e.g.
