@@ -54,13 +54,15 @@ public class PlayerMissions : IDisposable, IProfileComponent
     }
 
     /// <summary>
-    /// Called every frame outside races. While a daily mission is free to hand out, the job
-    /// charges over GlobalConfig.JobRechargeSeconds (faster under job-recharge buffs), and each
-    /// full charge hands one out. With none free the charge waits at zero.
+    /// Called every frame outside races. While a daily mission is free to hand out or one is
+    /// complete, the job charges over GlobalConfig.JobRechargeSeconds (faster under job-recharge
+    /// buffs), and each full charge hands one out, replacing a completed one when none is free.
+    /// Otherwise the charge waits at zero.
     /// </summary>
     public void CheckForJobRefresh()
     {
-        if (!FreeTemplates(MissionCategoryType.Daily).Any())
+        MissionEntryTO completed = missions.Find(m => m.Complete);
+        if (completed == null && !FreeTemplates(MissionCategoryType.Daily).Any())
         {
             jobCharger.Reset();
             return;
@@ -77,14 +79,18 @@ public class PlayerMissions : IDisposable, IProfileComponent
         if (jobCharger.GetJobChargeProgress(now, multiplier) >= 1f)
         {
             jobCharger.AdvanceJobChargeTime(now, multiplier);
+            if (!FreeTemplates(MissionCategoryType.Daily).Any())
+            {
+                missions.Remove(completed);
+            }
             RefreshDailyMissions(false, true, 1, MissionCategoryType.Daily);
         }
     }
 
     /// <summary>
     /// Hands out missions of the category, in config order, from its templates that have none in
-    /// progress: count of them, or all there are when count is 0. Each one spends a job charge,
-    /// unless force. With notify the profile is marked dirty, so the change is saved and synced.
+    /// progress or completed (an empty place): count of them, or all there are when count is 0.
+    /// Each one spends a job charge, unless force. With notify the profile is marked dirty, so the change is saved and synced.
     /// </summary>
     public void RefreshDailyMissions(bool force, bool notify, int count, MissionCategoryType category)
     {
@@ -156,7 +162,7 @@ public class PlayerMissions : IDisposable, IProfileComponent
     /// <summary>
     /// The active event mission and the daily missions follow their stat's Global value until it
     /// reaches their Amount. Daily missions have no claim button: one pays out as it completes,
-    /// which frees its job.
+    /// and keeps its place until the job charge replaces it.
     /// </summary>
     private void OnStatUpdate(PlayerStats.StatUpdate update)
     {
@@ -198,7 +204,8 @@ public class PlayerMissions : IDisposable, IProfileComponent
     /// <summary>
     /// Claims a completed mission, once: a daily one, or the event's current mission. Its rewards
     /// are added to the profile (the claim animation updates the resources bar). A daily mission
-    /// then leaves; for the event's the server is told, and the event's next mission starts.
+    /// stays, complete, until the job charge replaces it; for the event's the server is told, and
+    /// the event's next mission starts.
     /// </summary>
     public ResolveMissionResult ResolveMission(MissionEntry mission)
     {
@@ -228,7 +235,6 @@ public class PlayerMissions : IDisposable, IProfileComponent
 
         if (daily)
         {
-            missions.Remove(mission.Entry);
             profile.MarkDirty();
             return ResolveMissionResult.SUCCESS;
         }
