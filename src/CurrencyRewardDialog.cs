@@ -35,6 +35,9 @@ public class CurrencyRewardDialog : BaseDialog, IChestRewardDialog
                     yield return StartCoroutine(rewardEffects.AddReward(reward, playerLevelAtTimeOfReward, useConfirmButton));
                 }
             }
+            // The last trail may still be in flight: it lands now, so its counter gets the amount
+            // before the dialog goes.
+            rewardEffects.StopAllActiveEffects();
         }
         Close();
     }

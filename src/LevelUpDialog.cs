@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using com.torvinex.pangolin.config;
 using UnityEngine;
@@ -72,12 +73,22 @@ public class LevelUpDialog : BaseDialog
 
     private void OnOk()
     {
+        StartCoroutine(FlyRewardsAndClose());
+    }
+
+    /// <summary>
+    /// Launches every trail, then lands them at once, so each counter gets its amount before the
+    /// alert goes.
+    /// </summary>
+    private IEnumerator FlyRewardsAndClose()
+    {
         if (rewardEffects != null)
         {
             foreach (Resource reward in rewards)
             {
-                rewardEffects.AddResource(reward.type, reward.amount, 0.0f);
+                yield return rewardEffects.AddResource(reward.type, reward.amount, 0.0f);
             }
+            rewardEffects.StopAllActiveEffects();
         }
         Close();
     }

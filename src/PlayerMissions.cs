@@ -203,9 +203,10 @@ public class PlayerMissions : IDisposable, IProfileComponent
 
     /// <summary>
     /// Claims a completed mission, once: a daily one, or the event's current mission. Its rewards
-    /// are added to the profile (the claim animation updates the resources bar). A daily mission
-    /// stays, complete, until the job charge replaces it; for the event's the server is told, and
-    /// the event's next mission starts.
+    /// are added to the profile (the claim animation updates the resources bar; a daily mission has
+    /// none, so its rewards update the bar as they are added). A daily mission stays, complete,
+    /// until the job charge replaces it; for the event's the server is told, and the event's next
+    /// mission starts.
     /// </summary>
     public ResolveMissionResult ResolveMission(MissionEntry mission)
     {
@@ -230,7 +231,7 @@ public class PlayerMissions : IDisposable, IProfileComponent
         foreach (Resource reward in mission.Template.Rewards)
         {
             profile.Resources.Add(reward.type,
-                mission.Template.RewardsScaleWithLevel ? reward.GetModifiedCurrencyAmount(level) : reward.amount);
+                mission.Template.RewardsScaleWithLevel ? reward.GetModifiedCurrencyAmount(level) : reward.amount, daily);
         }
 
         if (daily)
