@@ -6,7 +6,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The main-menu video offer, the level-up dialog after a race, and the offer rules they rest on.</summary>
+/// <summary>The main-menu video offer, the level-up and drone dialogs, and the offer rules they rest on.</summary>
 public class AdsAndRewardsTests : TestData
 {
 	private readonly int port = FreePort();
@@ -123,6 +123,25 @@ public class AdsAndRewardsTests : TestData
 
 			Assert.True(PlayerHost.Tap("Collect"));
 			Assert.True(RunGameUntil(() => !PlayerHost.Screen().Contains("Level up!"), 5));
+		}
+	}
+
+	[Fact]
+	public void ASecondCopyOfADroneRanksItUpWithTheRankUpDialog()
+	{
+		using (GameServerHost.Start(port))
+		{
+			StartAtTheMainMenu();
+			ChestTemplate pack = GameConfigHandler.Instance.Data.GetChestDatabaseById("chest_starter_pack");
+			DroneTemplate scout = GameConfigHandler.Instance.GetDroneById("drone_scout");
+			// The first copy unlocks it at rank 0 (shown as level 1), the second ranks it up.
+			Profile.AwardChest(pack, false, true);
+			Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("Drone unlocked!"), 60));
+			Assert.Equal(0, Profile.Garage.GetStarLevel(scout));
+			Assert.True(PlayerHost.Tap("OK"));
+			Profile.AwardChest(pack, false, true);
+			Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("Drone ranked up!"), 60));
+			Assert.Equal(1, Profile.Garage.GetStarLevel(scout));
 		}
 	}
 

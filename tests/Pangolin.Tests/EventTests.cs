@@ -102,9 +102,10 @@ public class EventTests : TestData
 		}
 	}
 
+	/// <summary>The daily missions in progress (a completed one keeps its place until its job charges).</summary>
 	private static string[] DailyMissions()
 	{
-		return Profile.PopulateToTO().Missions.Select(m => m.Mission).ToArray();
+		return Profile.PopulateToTO().Missions.Where(m => !m.Complete).Select(m => m.Mission).ToArray();
 	}
 
 	[Fact]
@@ -123,8 +124,14 @@ public class EventTests : TestData
 			Profile.Stats.Add(StatType.VehiclesDestroyed, 1);
 			Assert.Equal(new[] { "mission_daily_distance" }, DailyMissions());
 			Assert.Equal(coins + 150, Profile.Resources.Get(ResourceType.SoftCurrency1));
+			// Back at the main menu (as after a race) the completed one is not handed out again.
+			App.Instance.GotoMainMenu();
+			RunGameUntil(() => false, 3);
+			Profile.Stats.Add(StatType.VehiclesDestroyed, 5);
+			Assert.Equal(new[] { "mission_daily_distance" }, DailyMissions());
+			Assert.Equal(coins + 150, Profile.Resources.Get(ResourceType.SoftCurrency1));
 
-			// The freed job takes JobRechargeSeconds (an hour) to hand out a new mission.
+			// The completed one's job takes JobRechargeSeconds (an hour) to hand out a new mission.
 			clock.Offset = TimeSpan.FromMinutes(59);
 			RunGameUntil(() => false, 0.1f);
 			Assert.Single(DailyMissions());

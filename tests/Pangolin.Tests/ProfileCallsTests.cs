@@ -255,15 +255,12 @@ public class ProfileCallsTests : TestData
 				Assert.NotSame(fastFuel.Tag, reloadedTag);
 				Assert.Same(buff, Assert.Single(buffs.FindByTag(reloadedTag)));
 
-				// Kept until 20 s past its end; the end-of-race buff is kept until a race pays it out.
+				// Kept until 20 s past its end, as is the double XP (timed too, end-of-race bonus or not).
 				clock.Now = buff.EndTime.AddSeconds(19);
 				buffs.PruneBuffsByTime();
 				Assert.Single(buffs.FindByTag(reloadedTag));
 				clock.Now = buff.EndTime.AddSeconds(21);
 				buffs.PruneBuffsByTime();
-				Assert.Empty(buffs.FindByTag(reloadedTag));
-				Assert.Equal(new[] { "buff_double_xp" }, buffs.FindAll(b => true).Select(b => b.BuffTemplate.Id));
-				buffs.PruneRaceRewardsBuffs();
 				Assert.Empty(buffs.FindAll(b => true));
 			}
 			finally

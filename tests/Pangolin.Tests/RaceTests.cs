@@ -60,10 +60,10 @@ public class RaceTests : TestData
 			int sessionCoins = session.SessionResources.Get(ResourceType.SoftCurrency1);
 			int sessionXp = session.SessionResources.Get(ResourceType.Xp);
 			Assert.True(sessionCoins + sessionXp > 0);
-			// The double-XP buff pays the race's XP once more, then leaves with the race.
+			// The double-XP buff pays the race's XP once more, and stays for the rest of its hour.
 			Assert.Equal(xp + 2 * sessionXp, Get(ResourceType.Xp));
 			Assert.True(Get(ResourceType.SoftCurrency1) >= coins + sessionCoins);
-			Assert.Empty(Profile.Buffs.FindAll(b => b.IsEndOfRaceBuff()));
+			Assert.Single(Profile.Buffs.FindAll(b => b.BuffTemplate.Id == "buff_double_xp"));
 			Assert.Equal(1, Profile.Stats.Get(StatType.GamesPlayed, StatScopeType.Global));
 			Assert.Equal(keys - 1, Get(ResourceType.SoftCurrency2));
 			EngineLoop.Quit();
@@ -106,6 +106,31 @@ public class RaceTests : TestData
 			clock.Offset = TimeSpan.FromSeconds(1801);
 			RunGameSeconds(0.1f);
 			Assert.DoesNotContain("FuelRecharge/Multiplier", PlayerHost.Screen());
+			EngineLoop.Quit();
+		}
+	}
+
+	[Fact]
+	public void TheFuelCountdownIsTheRealWaitAcrossTheEndOfABuff()
+	{
+		using (GameServerHost.Start(port))
+		{
+			StartAtTheMainMenu(port);
+			var clock = new LaterServerTime { Offset = TimeSpan.FromSeconds(-1620) };
+			ServerTime.Instance = clock;
+			// A 30-minute double-rate buff with 3 minutes left: 0.6 of a key at 2x, then 0.4 at 1x.
+			Profile.Buffs.AddBuff(Config.GetPlayerBuffTemplateById("buff_fast_fuel"));
+			clock.Offset = TimeSpan.Zero;
+			Assert.True(Profile.Resources.SpendKey());
+			int keys = Get(ResourceType.SoftCurrency2);
+			RunGameSeconds(0.1f);
+			Assert.Matches("FuelRecharge/Time: (6m 5.s|7m 0s)", PlayerHost.Screen());
+
+			clock.Offset = TimeSpan.FromSeconds(418);
+			RunGameSeconds(0.1f);
+			Assert.Equal(keys, Get(ResourceType.SoftCurrency2));
+			clock.Offset = TimeSpan.FromSeconds(421);
+			Assert.True(RunGameUntil(() => Get(ResourceType.SoftCurrency2) == keys + 1, 1));
 			EngineLoop.Quit();
 		}
 	}

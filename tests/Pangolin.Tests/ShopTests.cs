@@ -85,6 +85,15 @@ public class ShopTests : TestData
 			PlayerHost.RunFrames(10);
 			Assert.Equal(1, awards);
 			Assert.Equal(coins, Get(ResourceType.SoftCurrency1));
+
+			// Gems are held to their balance too: with 5, the confirmed 20-gem bag is refused.
+			Profile.Resources.Set(ResourceType.PremiumCurrency, 5);
+			Assert.True(PlayerHost.Tap("Gems: 20"));
+			Assert.True(PlayerHost.WaitFor("[20 Gems]", 5));
+			Assert.True(PlayerHost.Tap("20 Gems"));
+			PlayerHost.RunFrames(10);
+			Assert.Equal(1, awards);
+			Assert.Equal(5, Get(ResourceType.PremiumCurrency));
 		}
 	}
 
