@@ -106,7 +106,7 @@ public class KeyCharger {
         KeyChargeProgress += advanceProgress*multiplier;
 
         debugMessage += " advanced to " + KeyChargeProgress + "@" + KeyChargeTime;
-        Logger.InfoCh("res", debugMessage);
+        Logger.DebugCh("res", debugMessage);
     }
 
     public void ConsumeOneCharge() {
