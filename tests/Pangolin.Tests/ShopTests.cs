@@ -74,6 +74,15 @@ public class ShopTests : TestData
 			int awards = 0;
 			Profile.EventBus.AddListener<PlayerProfile.ChestAwardingEvent>(e => awards++);
 
+			// Gems are held to their balance too: with 5, the confirmed 20-gem bag is refused.
+			Profile.Resources.Set(ResourceType.PremiumCurrency, 5);
+			Assert.True(PlayerHost.Tap("Gems: 20"));
+			Assert.True(PlayerHost.WaitFor("[20 Gems]", 5));
+			Assert.True(PlayerHost.Tap("20 Gems"));
+			PlayerHost.RunFrames(10);
+			Assert.Equal(0, awards);
+			Assert.Equal(5, Get(ResourceType.PremiumCurrency));
+
 			Assert.True(PlayerHost.Tap("Coins: 500"));
 			Assert.True(PlayerHost.WaitFor("GatchaRewardDialog(Clone)/", 5));
 			Assert.Equal(1, awards);
@@ -85,15 +94,6 @@ public class ShopTests : TestData
 			PlayerHost.RunFrames(10);
 			Assert.Equal(1, awards);
 			Assert.Equal(coins, Get(ResourceType.SoftCurrency1));
-
-			// Gems are held to their balance too: with 5, the confirmed 20-gem bag is refused.
-			Profile.Resources.Set(ResourceType.PremiumCurrency, 5);
-			Assert.True(PlayerHost.Tap("Gems: 20"));
-			Assert.True(PlayerHost.WaitFor("[20 Gems]", 5));
-			Assert.True(PlayerHost.Tap("20 Gems"));
-			PlayerHost.RunFrames(10);
-			Assert.Equal(1, awards);
-			Assert.Equal(5, Get(ResourceType.PremiumCurrency));
 		}
 	}
 
