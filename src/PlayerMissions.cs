@@ -88,19 +88,28 @@ public class PlayerMissions : IDisposable, IProfileComponent
     }
 
     /// <summary>
-    /// When the job charge is next full, at the job-recharge rate in force now; null while no daily
-    /// mission is free to hand out, since the charge then waits at zero.
+    /// When the job charge is next full, each span at the rate of the buffs in force at its start as
+    /// CheckForJobRefresh counts it; null while the charge waits at zero.
     /// </summary>
     public DateTime? CalculateTimeJobCharged()
     {
-        if (!FreeTemplates(MissionCategoryType.Daily).Any())
+        if (!missions.Exists(m => m.Complete) && !FreeTemplates(MissionCategoryType.Daily).Any())
         {
             return null;
         }
-        DateTime now = ServerTime.Instance.GetCurrentTime();
-        float multiplier = profile.Buffs.GetJobRechargeRateMultiplier(now);
-        float remaining = 1f - jobCharger.GetJobChargeProgress(now, multiplier);
-        return now.AddSeconds(remaining * GameConfigHandler.Instance.Data.GlobalConfig.JobRechargeSeconds / multiplier);
+        // Steps a copy, so the real charge is not advanced.
+        JobCharger charger = new JobCharger(jobCharger);
+        while (true)
+        {
+            float multiplier = profile.Buffs.GetJobRechargeRateMultiplier(charger.JobChargeTime);
+            DateTime full = charger.JobChargeTime.AddSeconds((1f - charger.JobChargeProgress) * GameConfigHandler.Instance.Data.GlobalConfig.JobRechargeSeconds / multiplier);
+            DateTime next = profile.Buffs.GetNextBuffEvent(charger.JobChargeTime);
+            if (full <= next)
+            {
+                return full;
+            }
+            charger.AdvanceJobChargeTime(next, multiplier);
+        }
     }
 
     /// <summary>

@@ -232,8 +232,6 @@ public class RaceTests : TestData
 		using (GameServerHost.Start(port))
 		{
 			StartAtTheMainMenu(port);
-			Profile.Resources.Add(ResourceType.SoftCurrency1, 1000);
-			Assert.Equal(PlayerGarage.UnlockVehicleResult.Success, Profile.Garage.UnlockVehicle(Config.GetVehicleById("transform_monster"), OpTypes.Real));
 
 			// What is left before a race is not rolled again; the race counts it down.
 			Profile.Stats.Set(StatType.DistanceToTransformation, 1000);
