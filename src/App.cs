@@ -1238,15 +1238,15 @@ public class App : MonoBehaviour
     }
 
     /// <summary>
-    /// Bonus resources are computed from the session before race buffs are pruned. The session
-    /// resources are then added, the UI is notified per type, and the profile is saved before
+    /// Bonus resources are computed from the session before race buffs are pruned and shown on the
+    /// bar as they are added. The session resources are then added, the UI is notified per type, and the profile is saved before
     /// returning to the menu.
     /// </summary>
     private void GameEnded(GameEndedEvent @event)
     {
         IsGameActive = false;
         ResourcesCollection bonusResources = Profile.Buffs.GetBonusResources(@event.gameSessionModel.SessionResources);
-        Profile.ApplyResources(bonusResources);
+        Profile.ApplyResources(bonusResources, false, true);
         Profile.Buffs.PruneRaceRewardsBuffs();
         Profile.Stats.RemoveScope(StatScopeType.Race);
 

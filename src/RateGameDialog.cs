@@ -69,10 +69,11 @@ public class RateGameDialog : BaseDialog
     IEnumerator RatingProcess(Resource resource)
     {
         Application.OpenURL(GameConfigHandler.Instance.GlobalConfig.AndroidRatingURL);
-        // The returned coroutine ends once the trail is launched, not when it lands; the wait
-        // below adds another kRewardDelay before Close.
+        // The returned coroutine ends once the trail is launched, not when it lands; after another
+        // kRewardDelay a trail still in flight lands at once, so the bar gets the reward before Close.
         yield return RewardEffects.AddResource(resource.type, resource.amount, kRewardDelay);
         yield return new WaitForSeconds(kRewardDelay);
+        RewardEffects.StopAllActiveEffects();
         Close();
     }
 
@@ -81,6 +82,7 @@ public class RateGameDialog : BaseDialog
         GiveFeedback();
         yield return RewardEffects.AddResource(resource.type, resource.amount, kRewardDelay);
         yield return new WaitForSeconds(kRewardDelay);
+        RewardEffects.StopAllActiveEffects();
         Close();
     }
 

@@ -220,6 +220,8 @@ public class AccountTests : TestData
 			Assert.True(RunUntil(() => !PlayerHost.Screen().Contains("join the party"), 5));
 
 			Assert.Equal(gems + 10, Gems);
+			// The bar's own count got the reward too.
+			Assert.Equal(Gems, App.Instance.ResourcesView.GetComponent<ResourcesPanel>().PremiumCurrencyAmount);
 			Assert.Contains("OpenURL: " + GameConfigHandler.Instance.GlobalConfig.AndroidRatingURL, log.ToString());
 			Assert.Contains("flow_rate_game", App.Instance.Profile.CompletedOnboardingFlows);
 			EngineLoop.Quit();
