@@ -61,8 +61,7 @@ public class PlayerMissions : IDisposable, IProfileComponent
     /// </summary>
     public void CheckForJobRefresh()
     {
-        MissionEntryTO completed = missions.Find(m => m.Complete);
-        if (completed == null && !FreeTemplates(MissionCategoryType.Daily).Any())
+        if (!IsJobCharging())
         {
             jobCharger.Reset();
             return;
@@ -81,10 +80,18 @@ public class PlayerMissions : IDisposable, IProfileComponent
             jobCharger.AdvanceJobChargeTime(now, multiplier);
             if (!FreeTemplates(MissionCategoryType.Daily).Any())
             {
-                missions.Remove(completed);
+                missions.Remove(missions.Find(m => m.Complete));
             }
             RefreshDailyMissions(false, true, 1, MissionCategoryType.Daily);
         }
+    }
+
+    /// <summary>
+    /// The job charges while a daily mission is free to hand out or one is complete.
+    /// </summary>
+    private bool IsJobCharging()
+    {
+        return missions.Exists(m => m.Complete) || FreeTemplates(MissionCategoryType.Daily).Any();
     }
 
     /// <summary>
@@ -93,7 +100,7 @@ public class PlayerMissions : IDisposable, IProfileComponent
     /// </summary>
     public DateTime? CalculateTimeJobCharged()
     {
-        if (!missions.Exists(m => m.Complete) && !FreeTemplates(MissionCategoryType.Daily).Any())
+        if (!IsJobCharging())
         {
             return null;
         }
