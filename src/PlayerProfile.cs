@@ -431,6 +431,7 @@ public class PlayerProfile : IDisposable
                 if (tutorialTemplate.OnceOnly)
                 {
                     CompletedTutorials.Add(tutorialTemplate.id);
+                    MarkDirty();
                 }
             }
         }

@@ -28,6 +28,8 @@ namespace GameServer
 		/// </summary>
 		public int LeagueTier { get; internal set; } = 1;
 
+		/// <summary>Set when a recovery code is consumed; its Syncs say restorePending until CompleteRestoreAudit.</summary>
+		public bool RestorePending { get; internal set; }
 
 		/// <summary>The IAP chest id of the last StartPurchase; null when none.</summary>
 		public string StartedPurchaseChestId { get; internal set; }

@@ -43,11 +43,12 @@ namespace GameServer
 			{
 				account.Profile.IsInMaintenanceMode = !string.IsNullOrEmpty(MaintenanceFile) && File.Exists(MaintenanceFile);
 			}
-			Note(account.Profile == null ? "no profile" : account.Profile.IsInMaintenanceMode ? "profile held, in maintenance" : "profile held");
+			Note((account.Profile == null ? "no profile" : account.Profile.IsInMaintenanceMode ? "profile held, in maintenance" : "profile held")
+				+ (account.RestorePending ? ", restore pending" : ""));
 			return new SyncResp
 			{
 				userProfile = account.Profile,
-				restorePending = false,
+				restorePending = account.RestorePending,
 				isDebug = false,
 				leagueRoom = Room(account, account.LeagueTier),
 				rewards = null
@@ -150,6 +151,8 @@ namespace GameServer
 
 		private ProtoItem CompleteRestoreAudit(Account account, Request request)
 		{
+			account.RestorePending = false;
+			Note("restore confirmed, " + account.Clide);
 			return new ProtoItem();
 		}
 

@@ -137,6 +137,7 @@ namespace GameServer
 				byCinta.Remove(account.Cinta);
 				account.Cinta = NewCinta();
 				byCinta[account.Cinta] = account;
+				account.RestorePending = true;
 				Note("code consumed, " + clide + " moved to a new cinta");
 			}
 			else

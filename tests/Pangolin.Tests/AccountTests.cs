@@ -144,6 +144,12 @@ public class AccountTests : TestData
 				&& !App.Instance.Network.AccountRecoveryInProgress, 20));
 			Assert.True(PlayerHost.WaitFor("Main Menu", 10));
 			Assert.Equal(clide, App.Instance.Profile.ServerClide);
+			// The restore is pending on the server until the next Sync's profile is applied and confirmed.
+			Assert.True(server.GetAccount(clide).RestorePending);
+			EngineLoop.Pause(true);
+			EngineLoop.Pause(false);
+			Assert.True(RunUntil(() => !server.GetAccount(clide).RestorePending, 10));
+			Assert.Equal("Ann", App.Instance.Profile.Name);
 			EngineLoop.Quit();
 
 			Application.persistentDataPath = firstDevice;
@@ -233,9 +239,14 @@ public class AccountTests : TestData
 	{
 		using (GameServerHost server = GameServerHost.Start(port))
 		{
-			// No race played yet: the first-race tutorial's prompt comes with the first main menu.
-			StartNamed(server, "Ann");
-			App.Instance.ProfileUtil.Save();
+			// No race played yet: the first-race tutorial's prompt comes with the first main menu;
+			// the player quits as it shows.
+			StartGame();
+			Assert.True(PlayerHost.WaitFor("What's your name?", 20));
+			PlayerHost.Type("Name", "Ann");
+			PlayerHost.Tap("OK");
+			Assert.True(PlayerHost.WaitFor(FirstRaceTutorial, 20));
+			PlayerHost.RunFrames(1);
 			EngineLoop.Quit();
 
 			StartGame();
