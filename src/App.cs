@@ -991,7 +991,7 @@ public class App : MonoBehaviour
     /// <summary>
     /// With the splash still up, no random transition is shown; the splash covers the scene swap
     /// and is closed last. Sequences resume only after the menu dialog, the name prompt and
-    /// onboarding setup are done.
+    /// onboarding setup are done, and not while a race tapped meanwhile is starting or running.
     /// </summary>
     private IEnumerator GotoMenuTask(string prefab)
     {
@@ -1047,8 +1047,11 @@ public class App : MonoBehaviour
 
         SpawnPersistentUIs();
 
-        SequenceRunner.Pause(false);
-        TutorialSequenceRunner.Pause(false);
+        if (!IsStartingGame && !IsGameActive)
+        {
+            SequenceRunner.Pause(false);
+            TutorialSequenceRunner.Pause(false);
+        }
 
         if (SplashScreen != null && !SplashScreen.IsClosed)
         {

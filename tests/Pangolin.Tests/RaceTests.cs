@@ -196,6 +196,21 @@ public class RaceTests : TestData
 	}
 
 	[Fact]
+	public void PlayTappedAsTheMenuComesBackGivesARaceWithNoMenuPromptOverItsContinue()
+	{
+		using (GameServerHost.Start(port))
+		{
+			StartAtTheMainMenu(port);
+			RaceAndComeBack();
+			GameSessionModel session = TapPlay();
+			Assert.True(RunGameUntil(() => session.State == GameSessionModel.GameState.Continue, 60));
+			Assert.True(PlayerHost.Tap("Continue"));
+			Assert.Equal(GameSessionModel.GameState.Playing, session.State);
+			EngineLoop.Quit();
+		}
+	}
+
+	[Fact]
 	public void AContinueBoughtAtTheCrashDrivesOnPastWhatTheCarCrashedInto()
 	{
 		using (GameServerHost.Start(port))
