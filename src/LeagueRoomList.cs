@@ -27,7 +27,9 @@ public class LeagueRoomList : MonoBehaviour
     {
         LeagueRoomModel room = App.Instance.Network.LeagueRoom;
         room.RefreshLeagueRoomEntries.AddListener(Show);
-        Show(room.Entries);
+        // Refreshed as the race start does: the cache or the bots when no Sync brought a room, and
+        // the player's row rebuilt from the live profile (score and name); its notice shows it.
+        App.Instance.Network.RefreshLeaderboardData();
     }
 
     private void OnDisable()

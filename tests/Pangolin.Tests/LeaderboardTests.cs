@@ -159,6 +159,27 @@ public class LeaderboardTests : TestData
 	}
 
 	[Fact]
+	public void AfterARaceTheLeagueScreenShowsThePlayersRowWithTheNewScore()
+	{
+		using (GameServerHost server = GameServerHost.Start(port))
+		{
+			StartAtTheMainMenu(port);
+			Assert.True(RunUntil(() => App.Instance.Network.LeagueRoom.Entries != null, 10));
+			RaceAndComeBack();
+			if (RunUntil(() => PlayerHost.Screen().Contains("[Not now]"), 3))
+			{
+				Assert.True(PlayerHost.Tap("Not now"));
+				Assert.True(RunUntil(() => !PlayerHost.Screen().Contains("[Not now]"), 3));
+			}
+
+			Assert.True(PlayerHost.Tap("League"));
+			Assert.True(PlayerHost.WaitFor("LeagueViewMenu(Clone)/Position", 5));
+			int own = Shown("Name", LeagueRows).IndexOf("Ann");
+			Assert.Equal(Profile.Stats.Get(StatType.HighScore, StatScopeType.Global).ToString("#,0"), Shown("Score", LeagueRows)[own]);
+		}
+	}
+
+	[Fact]
 	public void OfflineARaceTakesItsRivalsFromTheCachedRoom()
 	{
 		using (GameServerHost server = GameServerHost.Start(port))
