@@ -271,6 +271,23 @@ public class RaceTests : TestData
 	}
 
 	[Fact]
+	public void TheCarCatchesUpWithTheBossInTheTrafficAndItsKillCountsInBossesKilled()
+	{
+		using (GameServerHost.Start(port))
+		{
+			StartAtTheMainMenu(port);
+			// The boss comes 45 m in, ahead among the zone's traffic, and the starter car catches up
+			// with it. Once the start's calls are answered the race's spawns are the same each run.
+			Profile.Stats.Set(StatType.DistanceToBoss, 45);
+			Assert.True(RunUntil(() => App.Instance.PendingConfigLoaders.Count == 2, 10));
+			GameSessionModel session = TapPlay();
+			Assert.True(RunGameUntil(() => session.Vehicles.Exists(v => v.Definition.Template == "npc_boss"), 10));
+			Assert.True(RunGameUntil(() => Profile.Stats.Get(StatType.BossesKilled) == 1, 20));
+			EngineLoop.Quit();
+		}
+	}
+
+	[Fact]
 	public void ExperienceLevelsThePlayerUpWithTheLevelsRewardsAndIsNotScaledByLevelWhenAddedForTheUI()
 	{
 		using (GameServerHost.Start(port))
