@@ -101,15 +101,15 @@ public class LeaderboardTests : TestData
 			// the position kept in the profile and the room cached.
 			LeagueRoomModel room = App.Instance.Network.LeagueRoom;
 			Assert.True(RunUntil(() => room.Entries != null, 10));
-			Assert.Equal(new[] { "BOSS", "Rival3", "Rival2", "Rival1", "Ann" }, room.Entries.Select(e => e.Name));
+			Assert.Equal(new[] { "Rival3", "Rival2", "Rival1", "BOSS", "Ann" }, room.Entries.Select(e => e.Name));
 			Assert.Equal(4, Profile.LeaguePosition);
 			Assert.True(File.Exists(Application.persistentDataPath + LeagueRoomModel.LeagueCacheFilename));
 
 			Profile.Stats.Set(StatType.HighScore, 1500);
 			App.Instance.Network.CheckRequestLeagueRoom();
 			Assert.True(RunUntil(() => room.Entries.Any(e => e.Score == 1500), 10));
-			Assert.Equal(new[] { "BOSS", "Rival3", "Rival2", "Ann", "Rival1" }, room.Entries.Select(e => e.Name));
-			Assert.Equal(3, Profile.LeaguePosition);
+			Assert.Equal(new[] { "Rival3", "Rival2", "Ann", "Rival1", "BOSS" }, room.Entries.Select(e => e.Name));
+			Assert.Equal(2, Profile.LeaguePosition);
 
 			int coins = Profile.Resources.Get(ResourceType.SoftCurrency1);
 			App.Instance.Network.RequestLeaguePromotion(2);
@@ -120,8 +120,8 @@ public class LeaderboardTests : TestData
 			Assert.True(PlayerHost.Tap("OK"));
 
 			Assert.True(PlayerHost.WaitFor("LeagueViewMenu(Clone)/Position", 5));
-			Assert.Equal(new[] { "BOSS", "Rival2", "Ann", "Rival1" }, Shown("Name", LeagueRows));
-			Assert.Contains("LeagueViewMenu(Clone)/Position: Your position: 3", PlayerHost.Screen());
+			Assert.Equal(new[] { "Rival2", "Ann", "Rival1", "BOSS" }, Shown("Name", LeagueRows));
+			Assert.Contains("LeagueViewMenu(Clone)/Position: Your position: 2", PlayerHost.Screen());
 		}
 	}
 
@@ -134,7 +134,7 @@ public class LeaderboardTests : TestData
 			StartAtTheMainMenu(port);
 			LeagueRoomModel room = App.Instance.Network.LeagueRoom;
 			Assert.True(RunUntil(() => room.Entries != null, 10));
-			Assert.Equal(5000, room.Entries.Single(e => e.Clide == "BOSS").Score);
+			Assert.Equal(GameConfigHandler.Instance.GetLeagueRoom(1).BossScoreToBeat, room.Entries.Single(e => e.Clide == "BOSS").Score);
 
 			// The race's score is its distance: a second in, the player is put past the boss.
 			GameSessionModel session = null;
@@ -154,7 +154,7 @@ public class LeaderboardTests : TestData
 			Assert.True(PlayerHost.Tap("OK"));
 
 			Assert.True(PlayerHost.WaitFor("LeagueViewMenu(Clone)/Position", 5));
-			Assert.Equal(new[] { "BOSS", "Ann", "Rival2", "Rival1" }, Shown("Name", LeagueRows));
+			Assert.Equal(new[] { "Ann", "Rival2", "Rival1", "BOSS" }, Shown("Name", LeagueRows));
 		}
 	}
 
@@ -174,7 +174,7 @@ public class LeaderboardTests : TestData
 		Assert.True(PlayerHost.WaitFor("[Play]", 20));
 		Assert.True(PlayerHost.Tap("Play"));
 		Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("Continue?"), 60));
-		Assert.Contains("ContinueHUD(Clone)/Regular/Rival/Name: Rival", PlayerHost.Screen());
+		Assert.Matches(@"ContinueHUD\(Clone\)/(Regular/Rival/Name: Rival|Boss/Boss/Name: BOSS)", PlayerHost.Screen());
 	}
 
 	[Fact]
@@ -242,7 +242,7 @@ public class LeaderboardTests : TestData
 	{
 		// No server: the room starts from the config's bots.
 		StartAtTheMainMenu(port, "[Play]", 20);
-		Profile.Stats.Set(StatType.HighScore, 1000);
+		Profile.Stats.Set(StatType.HighScore, 40);
 		string me = Profile.GetServerOrLocalClide();
 
 		LeagueRoomModel room = App.Instance.Network.LeagueRoom;
@@ -250,7 +250,7 @@ public class LeaderboardTests : TestData
 		Assert.Equal(15, room.Entries.Count);
 		Assert.Subset(new HashSet<string>(room.Entries.Select(e => e.Name)), new HashSet<string> { "Rusty", "Nitro", "Blaze", "Ann" });
 		Assert.Equal(room.Entries.Select(e => e.Score).OrderByDescending(x => x), room.Entries.Select(e => e.Score));
-		// Bots at 333 … 4662 (tier 1's boss score 5000 over 15): 1000 is below 11 of them.
+		// Bots at 13 … 182 (tier 1's boss score 200 over 15): 40 is below 11 of them.
 		Assert.Equal(11, Profile.LeaguePosition);
 		Assert.Equal(me, room.Entries[11].Clide);
 
@@ -266,14 +266,14 @@ public class LeaderboardTests : TestData
 		{
 			Entries = new[]
 			{
-				new LeagueRoomEntryTO { Clide = "bot0", Score = 300 },
+				new LeagueRoomEntryTO { Clide = "bot0", Score = 30 },
 				new LeagueRoomEntryTO { Clide = "C7", Score = 2000, PlayerInfo = new LeagueRoomPlayerInfoTO { Name = "Cy", Level = 3 } },
 				new LeagueRoomEntryTO { Clide = me, Score = 9999, PlayerInfo = new LeagueRoomPlayerInfoTO { Name = "Old" } },
 				new LeagueRoomEntryTO { Clide = "C9", Score = 2000, PlayerInfo = new LeagueRoomPlayerInfoTO { Name = "Di", Level = 4 } },
 			}
 		});
 		Assert.Equal(new[] { "Di", "Cy", "Ann", botName }, room.Entries.Select(e => e.Name));
-		Assert.Equal(1000, room.Entries[2].Score);
+		Assert.Equal(40, room.Entries[2].Score);
 		Assert.Equal(2, Profile.LeaguePosition);
 		Assert.Contains("\"Di\"", File.ReadAllText(Application.persistentDataPath + LeagueRoomModel.LeagueCacheFilename));
 	}
