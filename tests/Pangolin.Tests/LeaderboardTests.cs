@@ -139,7 +139,7 @@ public class LeaderboardTests : TestData
 			// The race's score is its distance: a second in, the player is put past the boss.
 			GameSessionModel session = null;
 			App.Instance.ProfileUtil.CurrentProfileBus.AddListener<App.GameStartedEvent>(e => session = e.gameSessionModel, null);
-			RaceAndComeBack(() => session.ActiveVehicle.Runner.Distance += 5000);
+			RaceAndComeBack(() => session.ActiveVehicle.Runner.Distance += 5000, true);
 			Assert.Equal(1, Profile.Stats.Get(StatType.LeagueBossesKilled, StatScopeType.Global));
 
 			// The menu's video offer may come first.

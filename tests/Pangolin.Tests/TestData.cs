@@ -81,10 +81,13 @@ public abstract class TestData : IDisposable
 
 	/// <summary>
 	/// Plays a race from Play to the continue offer and declines it, back to the main menu;
-	/// duringTheRace runs a second into it.
+	/// duringTheRace runs a second into it. A race past the tier's boss brings the promotion and
+	/// then the league screen (after the menu's video offer, if one came back); unless the caller
+	/// keeps them, they are closed as a player does.
 	/// </summary>
-	protected static void RaceAndComeBack(Action duringTheRace = null)
+	protected static void RaceAndComeBack(Action duringTheRace = null, bool keepThePromotion = false)
 	{
+		long bossesKilled = Profile.Stats.Get(StatType.LeagueBossesKilled, StatScopeType.Global);
 		Assert.True(PlayerHost.Tap("Play"));
 		if (duringTheRace != null)
 		{
@@ -95,6 +98,20 @@ public abstract class TestData : IDisposable
 		RunGameUntil(() => false, 1);
 		Assert.True(PlayerHost.Tap("No thanks"));
 		Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("Main Menu") && !App.Instance.IsGameActive, 10));
+		if (!keepThePromotion && Profile.Stats.Get(StatType.LeagueBossesKilled, StatScopeType.Global) > bossesKilled)
+		{
+			if (RunUntil(() => PlayerHost.Screen().Contains("[Not now]"), 1))
+			{
+				Assert.True(PlayerHost.Tap("Not now"));
+			}
+			Assert.True(PlayerHost.WaitFor("Promoted!", 10));
+			Assert.True(PlayerHost.Tap("OK"));
+			// Its close button answers once the screen has come in.
+			Assert.True(PlayerHost.WaitFor("LeagueViewMenu(Clone)/Position", 5));
+			PlayerHost.RunFrames(30);
+			Assert.True(PlayerHost.Tap("LeagueViewMenu(Clone)/Close"));
+			Assert.True(RunUntil(() => !PlayerHost.Screen().Contains("LeagueViewMenu(Clone)"), 5));
+		}
 	}
 
 	protected static int FreePort()
