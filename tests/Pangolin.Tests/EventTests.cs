@@ -104,15 +104,6 @@ public class EventTests : TestData
 		}
 	}
 
-	private static void DeclineTheVideoOffer()
-	{
-		if (RunUntil(() => PlayerHost.Screen().Contains("[Not now]"), 3))
-		{
-			Assert.True(PlayerHost.Tap("Not now"));
-			Assert.True(RunUntil(() => !PlayerHost.Screen().Contains("[Not now]"), 3));
-		}
-	}
-
 	/// <summary>The daily missions in progress (a completed one keeps its place until its job charges).</summary>
 	private static string[] DailyMissions()
 	{

@@ -166,11 +166,7 @@ public class LeaderboardTests : TestData
 			StartAtTheMainMenu(port);
 			Assert.True(RunUntil(() => App.Instance.Network.LeagueRoom.Entries != null, 10));
 			RaceAndComeBack();
-			if (RunUntil(() => PlayerHost.Screen().Contains("[Not now]"), 3))
-			{
-				Assert.True(PlayerHost.Tap("Not now"));
-				Assert.True(RunUntil(() => !PlayerHost.Screen().Contains("[Not now]"), 3));
-			}
+			DeclineTheVideoOffer();
 
 			Assert.True(PlayerHost.Tap("League"));
 			Assert.True(PlayerHost.WaitFor("LeagueViewMenu(Clone)/Position", 5));

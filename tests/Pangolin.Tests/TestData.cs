@@ -100,10 +100,7 @@ public abstract class TestData : IDisposable
 		Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("Main Menu") && !App.Instance.IsGameActive, 10));
 		if (!keepThePromotion && Profile.Stats.Get(StatType.LeagueBossesKilled, StatScopeType.Global) > bossesKilled)
 		{
-			if (RunUntil(() => PlayerHost.Screen().Contains("[Not now]"), 1))
-			{
-				Assert.True(PlayerHost.Tap("Not now"));
-			}
+			DeclineTheVideoOffer();
 			Assert.True(PlayerHost.WaitFor("Promoted!", 10));
 			Assert.True(PlayerHost.Tap("OK"));
 			// Its close button answers once the screen has come in.
@@ -111,6 +108,16 @@ public abstract class TestData : IDisposable
 			PlayerHost.RunFrames(30);
 			Assert.True(PlayerHost.Tap("LeagueViewMenu(Clone)/Close"));
 			Assert.True(RunUntil(() => !PlayerHost.Screen().Contains("LeagueViewMenu(Clone)"), 5));
+		}
+	}
+
+	/// <summary>Declines the main menu's video offer, if one opens.</summary>
+	protected static void DeclineTheVideoOffer()
+	{
+		if (RunUntil(() => PlayerHost.Screen().Contains("[Not now]"), 3))
+		{
+			Assert.True(PlayerHost.Tap("Not now"));
+			Assert.True(RunUntil(() => !PlayerHost.Screen().Contains("[Not now]"), 3));
 		}
 	}
 
