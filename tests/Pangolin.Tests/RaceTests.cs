@@ -257,30 +257,42 @@ public class RaceTests : TestData
 			Assert.Equal(1000 - driven, Profile.Stats.Get(StatType.DistanceToTransformation));
 			Assert.Equal(2000 - driven, Profile.Stats.Get(StatType.DistanceToBoss));
 
-			// On a quiet road (no traffic, road blocks or pickups) only the boss comes.
+			// On a quiet road (no traffic, road blocks or pickups) only the boss comes. The zone may be
+			// the baked config's, which outlives the test, so it is put back as it was.
 			ZoneTemplate zone = Config.ZoneDatabase[0];
+			string[] traffic = zone.npcVehicles_id;
+			float obstacleSpawnInterval = zone.obstacleSpawnInterval, pickupSpawnInterval = zone.pickupSpawnInterval;
 			zone.npcVehicles_id = new string[0];
 			zone.obstacleSpawnInterval = 0f;
 			zone.pickupSpawnInterval = 0f;
-			Profile.Stats.Set(StatType.DistanceToTransformation, 20);
-			Profile.Stats.Set(StatType.DistanceToBoss, 60);
-			GameSessionModel session = TapPlay();
-			VehicleModel car = session.ActiveVehicle;
-			Assert.True(RunGameUntil(() => session.ActiveVehicle.IsTransformation, 5));
-			VehicleModel transformation = session.ActiveVehicle;
-			Assert.Equal("transform_monster", transformation.Definition.Template);
-			Assert.InRange(transformation.Runner.Distance, 20f, 21f);
-			Assert.DoesNotContain(car, session.Vehicles);
-			Assert.Equal(1, Profile.Stats.Get(StatType.Transformations, StatScopeType.Transformation));
+			try
+			{
+				Profile.Stats.Set(StatType.DistanceToTransformation, 20);
+				Profile.Stats.Set(StatType.DistanceToBoss, 60);
+				GameSessionModel session = TapPlay();
+				VehicleModel car = session.ActiveVehicle;
+				Assert.True(RunGameUntil(() => session.ActiveVehicle.IsTransformation, 5));
+				VehicleModel transformation = session.ActiveVehicle;
+				Assert.Equal("transform_monster", transformation.Definition.Template);
+				Assert.InRange(transformation.Runner.Distance, 20f, 21f);
+				Assert.DoesNotContain(car, session.Vehicles);
+				Assert.Equal(1, Profile.Stats.Get(StatType.Transformations, StatScopeType.Transformation));
 
-			Assert.True(RunGameUntil(() => session.Vehicles.Exists(v => v.Definition.Template == "npc_boss"), 5));
-			Assert.True(RunGameUntil(() => Profile.Stats.Get(StatType.BossesKilled) == 1, 12));
+				Assert.True(RunGameUntil(() => session.Vehicles.Exists(v => v.Definition.Template == "npc_boss"), 5));
+				Assert.True(RunGameUntil(() => Profile.Stats.Get(StatType.BossesKilled) == 1, 12));
 
-			// The car takes over again after the transformation's 15 seconds, where it got to.
-			Assert.True(RunGameUntil(() => session.ActiveVehicle == car, 15));
-			Assert.True(transformation.Duration <= 0f);
-			Assert.Equal(transformation.Runner.Distance, car.Runner.Distance);
-			Assert.Equal(0, Profile.Stats.Get(StatType.Transformations, StatScopeType.Transformation));
+				// The car takes over again after the transformation's 15 seconds, where it got to.
+				Assert.True(RunGameUntil(() => session.ActiveVehicle == car, 15));
+				Assert.True(transformation.Duration <= 0f);
+				Assert.Equal(transformation.Runner.Distance, car.Runner.Distance);
+				Assert.Equal(0, Profile.Stats.Get(StatType.Transformations, StatScopeType.Transformation));
+			}
+			finally
+			{
+				zone.npcVehicles_id = traffic;
+				zone.obstacleSpawnInterval = obstacleSpawnInterval;
+				zone.pickupSpawnInterval = pickupSpawnInterval;
+			}
 			EngineLoop.Quit();
 		}
 	}
