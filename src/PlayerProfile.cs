@@ -918,7 +918,7 @@ public class PlayerProfile : IDisposable
         var league = GameConfigHandler.Instance.GetLeagueRoom(LeagueTier);
         foreach (var resource in league.Rewards)
         {
-            Resources.Add(resource);
+            Resources.Add(resource, autoUpdateUI: true);
         }
 
 

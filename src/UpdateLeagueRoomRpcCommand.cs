@@ -35,7 +35,10 @@ public class UpdateLeagueRoomRpcCommand : AbstractPersistedGameServiceRpc<Update
 		if (lockedInProfile != null && App.Instance.Profile.LeagueTier < leagueTier) {
 			App.Instance.Profile.LeaguePromotion(leagueTier);
 		}
-		App.Instance.Network.RecievedLeagueRoom(response.leagueRoom);
+		// A refresh asked for before a promotion answered brings a tier the player has left.
+		if (leagueTier >= App.Instance.Profile.LeagueTier) {
+			App.Instance.Network.RecievedLeagueRoom(response.leagueRoom);
+		}
 	}
 
 	/// <summary>A newer request replaces a plain refresh still queued; a promotion is never replaced.</summary>

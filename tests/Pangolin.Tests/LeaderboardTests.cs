@@ -117,6 +117,8 @@ public class LeaderboardTests : TestData
 			Assert.Equal(2, Profile.LeagueTier);
 			Assert.Equal(2, server.GetAccount(Profile.ServerClide).LeagueTier);
 			Assert.Equal(coins + 500, Profile.Resources.Get(ResourceType.SoftCurrency1));
+			// The bar's own count got the tier's reward too.
+			Assert.Equal(coins + 500, App.Instance.ResourcesView.GetComponent<ResourcesPanel>().SoftCurrency1Amount);
 			Assert.True(PlayerHost.Tap("OK"));
 
 			Assert.True(PlayerHost.WaitFor("LeagueViewMenu(Clone)/Position", 5));
@@ -155,6 +157,31 @@ public class LeaderboardTests : TestData
 
 			Assert.True(PlayerHost.WaitFor("LeagueViewMenu(Clone)/Position", 5));
 			Assert.Equal(new[] { "Ann", "Rival2", "Rival1", "BOSS" }, Shown("Name", LeagueRows));
+		}
+	}
+
+	[Fact]
+	public void APromotionAskedForAtStartUpKeepsTheNewTiersRoomOverTheOldTiersRefresh()
+	{
+		using (GameServerHost server = GameServerHost.Start(port))
+		{
+			AddRivals(server, 3);
+			AddRivals(server, 2, 2);
+			StartAtTheMainMenu(port);
+			// The tier's boss was beaten, and the app closed before the promotion was answered.
+			Profile.LeagueBossKilled = true;
+			Profile.MarkDirty(true);
+			EngineLoop.Quit();
+
+			// The start's catch-up asks for the promotion; the Sync then refreshes the tier 1 room.
+			PlayerHost.Boot();
+			Assert.True(PlayerHost.WaitFor("Promoted!", 20));
+			Assert.True(PlayerHost.Tap("OK"));
+			Assert.True(PlayerHost.WaitFor("LeagueViewMenu(Clone)/Position", 5));
+			Assert.Equal(new[] { "Rival2", "Rival1", "BOSS", "Ann" }, Shown("Name", LeagueRows));
+			NetworkManager network = App.Instance.Network;
+			Assert.True(RunUntil(() => !network.NetworkRequests.Concat(network.AwaitingResponses).OfType<UpdateLeagueRoomRpcCommand>().Any(), 10));
+			Assert.Equal(new[] { "Rival2", "Rival1", "BOSS", "Ann" }, network.LeagueRoom.Entries.Select(e => e.Name));
 		}
 	}
 
