@@ -145,10 +145,7 @@ public class LeaderboardTests : TestData
 			Assert.Equal(1, Profile.Stats.Get(StatType.LeagueBossesKilled, StatScopeType.Global));
 
 			// The menu's video offer may come first.
-			if (RunUntil(() => PlayerHost.Screen().Contains("[Not now]"), 1))
-			{
-				Assert.True(PlayerHost.Tap("Not now"));
-			}
+			DeclineTheVideoOffer();
 			Assert.True(PlayerHost.WaitFor("Promoted!", 10));
 			Assert.Equal(2, Profile.LeagueTier);
 			Assert.False(Profile.LeagueBossKilled);
