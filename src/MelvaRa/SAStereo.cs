@@ -150,6 +150,12 @@ namespace MelvaRa
             {
                 if(currentInput == null)
                 {
+                    // A delayed change still pending would turn the stereo off again when it ends.
+                    if(changeInputCoroutine != null)
+                    {
+                        StopCoroutine(changeInputCoroutine);
+                        changeInputCoroutine = null;
+                    }
                     StartCoroutine(ActivateAnyInput());
                 }
             }
@@ -162,6 +168,7 @@ namespace MelvaRa
                     if(currentInput.RemoveAfterChange())
                     {
                         availableInputs.Remove(currentInput);
+                        UpdateInputsForUI();
                     }
                
                     currentInput.PrepareToDeactivate();
@@ -304,6 +311,7 @@ namespace MelvaRa
             if(currentInput != null && currentInput != upcomingInput && currentInput.RemoveAfterChange())
             {
                 availableInputs.Remove(currentInput);
+                UpdateInputsForUI();
             }
 
             if(currentInput != null)

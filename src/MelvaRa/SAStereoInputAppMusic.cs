@@ -52,6 +52,8 @@ namespace MelvaRa
             base.Activate();
             
             PlayerPrefKeys.RefreshCaches();
+            // A pause from an earlier activation does not carry over: the track below plays.
+            IsPaused = false;
 
             // Starts on a random station and track. Integer Random.Range excludes the upper bound,
             // so both indices stay in range.

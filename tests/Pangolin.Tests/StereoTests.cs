@@ -116,6 +116,30 @@ public class StereoTests : TestData
 	}
 
 	[Fact]
+	public void TheStereoTurnedOffAndOnAgainPlaysAndSkipsAfterAPause()
+	{
+		using (GameServerHost.Start(port))
+		{
+			StartNewPlayer(RuntimePlatform.Android, StereoTrack);
+			TapAndShow("PauseMusic");
+			var stereo = SAStereo.Instance;
+			stereo.SetOn(false);
+			Assert.Equal(Sound.MusicStates.Stop, Music);
+
+			// The input button pressed while off starts a delayed change; turning on meanwhile plays at once, and stays on.
+			stereo.InputButtonPressed();
+			stereo.SetOn(true);
+			EngineLoop.RunFrames((int)(3f / EngineLoop.FrameSeconds));
+			Assert.True(stereo.IsPlaying());
+			Assert.Equal(Sound.MusicStates.Play, Music);
+			string track = Shown(StereoTrack);
+			TapAndShow("SkipNext");
+			Assert.NotEqual(track, Shown(StereoTrack));
+			EngineLoop.Quit();
+		}
+	}
+
+	[Fact]
 	public void TheRadioWidgetOnIosPlaysNextPreviousAndPauses()
 	{
 		using (GameServerHost.Start(port))
