@@ -11,12 +11,13 @@ public class AdsAndRewardsTests : TestData
 {
 	private readonly int port = FreePort();
 
-	// The tests change the offers and their constants; the baked config object outlives a test.
+	// The tests change the offers, their constants and the boss; the baked config object outlives a test.
 	private readonly GameConfig baked = GameConfigHandler.Instance.BakedConfig;
 	private readonly VideoEventTemplate[] bakedOffers;
 	private readonly int bakedEventCooldown;
 	private readonly MinMax bakedMainMenuCooldown;
 	private readonly int bakedMaxPrompts;
+	private readonly long bakedBossScore;
 
 	public AdsAndRewardsTests()
 	{
@@ -24,6 +25,9 @@ public class AdsAndRewardsTests : TestData
 		bakedEventCooldown = baked.GetVideoEventDatabaseById("video_main_menu").EventCooldown;
 		bakedMainMenuCooldown = baked.VideoAdConstants.OnMainMenuCooldown;
 		bakedMaxPrompts = baked.VideoAdConstants.MaxPrompts;
+		bakedBossScore = baked.LeagueRoomDatabase[0].BossScoreToBeat;
+		// No race passes the tier's boss: its promotion would come among the dialogs these tests look at.
+		baked.LeagueRoomDatabase[0].BossScoreToBeat = long.MaxValue;
 	}
 
 	public override void Dispose()
@@ -32,6 +36,7 @@ public class AdsAndRewardsTests : TestData
 		baked.GetVideoEventDatabaseById("video_main_menu").EventCooldown = bakedEventCooldown;
 		baked.VideoAdConstants.OnMainMenuCooldown = bakedMainMenuCooldown;
 		baked.VideoAdConstants.MaxPrompts = bakedMaxPrompts;
+		baked.LeagueRoomDatabase[0].BossScoreToBeat = bakedBossScore;
 		base.Dispose();
 	}
 
@@ -68,7 +73,7 @@ public class AdsAndRewardsTests : TestData
 				Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("[Watch]"), 10));
 				int coins = Get(ResourceType.SoftCurrency1);
 				int gems = Get(ResourceType.PremiumCurrency);
-				int buffs = Profile.Buffs.FindAll(b => true).Count();
+				long buffEnds = Profile.Buffs.FindAll(b => true).Sum(b => b.EndTime.Ticks);
 				Assert.Equal(Sound.MusicStates.Play, App.Instance.Sound.MusicState);
 
 				Assert.True(PlayerHost.Tap("Watch"));
@@ -77,9 +82,9 @@ public class AdsAndRewardsTests : TestData
 				Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("CurrencyRewardDialog"), 5));
 				Assert.Equal(Sound.MusicStates.Play, App.Instance.Sound.MusicState);
 				Assert.Equal(offer, Profile.Stats.Get(StatType.VideoAdsWatched, StatScopeType.Global));
-				// The chest gives one of its three rewards.
+				// The chest gives one of its three rewards; its buff is new, or extends the first offer's.
 				Assert.True(Get(ResourceType.SoftCurrency1) > coins || Get(ResourceType.PremiumCurrency) == gems + 5
-					|| Profile.Buffs.FindAll(b => true).Count() == buffs + 1);
+					|| Profile.Buffs.FindAll(b => true).Sum(b => b.EndTime.Ticks) > buffEnds);
 				Assert.True(RunGameUntil(() => !PlayerHost.Screen().Contains("CurrencyRewardDialog"), 10));
 			}
 

@@ -14,10 +14,15 @@ public class EventTests : TestData
 	private readonly StringWriter log = new StringWriter();
 	private readonly TextWriter consoleLog = EngineLoop.Log;
 	private Action restoreConfig = () => { };
+	private readonly LeagueRoomTemplate tier1 = GameConfigHandler.Instance.Data.LeagueRoomDatabase[0];
+	private readonly long bossScore;
 
 	public EventTests()
 	{
 		EngineLoop.Log = log;
+		// No race passes the tier's boss: its promotion would come among the dialogs these tests look at.
+		bossScore = tier1.BossScoreToBeat;
+		tier1.BossScoreToBeat = long.MaxValue;
 	}
 
 	public override void Dispose()
@@ -26,6 +31,7 @@ public class EventTests : TestData
 		ServerTime.Instance = null;
 		// The baked config is shared by the tests of this run.
 		restoreConfig();
+		tier1.BossScoreToBeat = bossScore;
 		base.Dispose();
 	}
 
