@@ -163,7 +163,7 @@ public class EventsDisplayWidget : MonoBehaviour {
             if (eventTemplate != null && eventTemplate.MinPlayerLevel > Profile.Resources.Level)
             {
                 ActiveElement = EventLevelLockedRoot;
-                EventLevelLockedText.text = Lang.Tran("event-playerlevellocked-desc", "levelreq", ActiveTemplate.MinPlayerLevel.ToString(), "Come back when you're level [levelreq] to join this event.");
+                EventLevelLockedText.text = Lang.Tran("event-playerlevellocked-desc", "levelreq", eventTemplate.MinPlayerLevel.ToString(), "Come back when you're level [levelreq] to join this event.");
             }
         }
 

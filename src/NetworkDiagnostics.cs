@@ -42,6 +42,14 @@ public class NetworkDiagnostics : MonoBehaviour
 		}
 	}
 
+	private void OnDestroy()
+	{
+		if (BlackGUIStyle != null)
+		{
+			Destroy(BlackGUIStyle.normal.background);
+		}
+	}
+
 	private Texture2D MakeTex(int width, int height, Color col)
 	{
 		var pix = new Color[width * height];

@@ -32,6 +32,7 @@ public class ResourceSymbol : MonoBehaviour, IPoolableGameObject, UISymbolic, UI
     [SerializeField] protected Image ResourceIcon;
 
     private long lastAmount;
+    private Tween tallyTween;
 
     [SerializeField] private bool BlurredIcon;
 
@@ -132,6 +133,11 @@ public class ResourceSymbol : MonoBehaviour, IPoolableGameObject, UISymbolic, UI
 
         if (AmountLabel)
         {
+            // A tally still running would write its higher amount over the one written below.
+            if (tallyTween != null)
+            {
+                tallyTween.Kill();
+            }
             string amountFormat = "{0}";
             // Only SoftCurrency2 gets its cap appended. For example, amount 3 with cap 5 gives
             // "3<size=30>/5</size>".
@@ -147,6 +153,7 @@ public class ResourceSymbol : MonoBehaviour, IPoolableGameObject, UISymbolic, UI
             {
                 var tween = AmountLabel.DoCountScore(lastAmount, amount, TallyDuration, amountFormat)
                     .SetDelay(TallyDelay);
+                tallyTween = tween;
 
                 if (TallyPop)
                 {

@@ -122,6 +122,7 @@ public class RewardProxy : MonoBehaviour
         GameObjectUtils.SetActiveIfExists((Component)RewardBoostItem, false);
         GameObjectUtils.SetActiveIfExists((Component)RewardDrone, false);
         GameObjectUtils.SetActiveIfExists((Component)sprayCanItem, false);
+        GameObjectUtils.SetActiveIfExists((Component)subscriptionInfo, false);
     }
 
     private void Set(CurrencyReward reward)
@@ -209,6 +210,7 @@ public class RewardProxy : MonoBehaviour
     {
         if (rewardDrone != null)
         {
+            GameObjectUtils.SetActiveIfExists((Component)rewardDrone, true);
             // Shows the next star level. A drone at star level 2 is shown at level 3.
             int level = App.Instance.Profile.Garage.GetStarLevel(drone) + 1;
             rewardDrone.Setup(drone, level, 1, false, false, null);

@@ -169,7 +169,7 @@ public class ShopItemList : MonoBehaviour
 					var iapTemplate = App.Instance.Profile.Shop.GetIapChestTemplate(itemTemplateClosure);
 					// A resource cost takes precedence over an IAP price; with neither, the dialog
 					// shows a plain Buy label.
-					if (itemTemplateClosure.Cost != null)
+					if (itemTemplateClosure.Cost != null && itemTemplateClosure.Cost.amount > 0)
 					{
 						var resourceCost = itemTemplateClosure.Cost;
 						ConfirmDialog.DoConfirm(resourceCost, purchase,
