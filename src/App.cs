@@ -1140,13 +1140,15 @@ public class App : MonoBehaviour
             yield break;
         }
 
+        // Set before the first yield, so a second tap in the same frame finds the game starting.
+        IsStartingGame = true;
+
         yield return null;
 
         // Sequences stay paused through the race and resume in GotoMenuTask.
         SequenceRunner.Pause();
         TutorialSequenceRunner.Pause();
 
-        IsStartingGame = true;
         Performance.StartSceneTransition("StartNewGameTask");
 
         SAUITransitionLock transition = RootUI.ShowRandomTransition();

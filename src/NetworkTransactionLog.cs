@@ -164,7 +164,7 @@ public class NetworkTransactionLog {
 		}
 
 		// Make sure our Id allocation doesn't make new effect filenames in the log.
-		if (PersistentId < maxId) {
+		if (PersistentId <= maxId) {
 			// For example, with files 3 and 7 loaded and a counter of 2, the next id becomes 8.
 			PersistentId = maxId + 1;
 		}

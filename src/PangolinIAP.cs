@@ -886,7 +886,7 @@ public static class PangolinIAP
 			{ "af_quantity", "1" }
 		};
 		// The store price is preferred. The fallback reports nominal USD. Example: 499 cents gives
-		// "4.99". "F2" follows the current culture's decimal separator. With neither price source,
+		// "4.99", with a point whatever the device's culture. With neither price source,
 		// only the quantity is sent.
 		if(skuDetails != null) 
 		{
@@ -896,7 +896,7 @@ public static class PangolinIAP
 		else if(skuTemplate != null) 
 		{
 			afevent.Add("af_currency", "USD");
-			afevent.Add("af_revenue", (skuTemplate.nominalUsdCentsValue / 100f ).ToString("F2"));
+			afevent.Add("af_revenue", (skuTemplate.nominalUsdCentsValue / 100f ).ToString("F2", System.Globalization.CultureInfo.InvariantCulture));
 		}
 		AppsFlyerUtils.TrackPayment(afevent);
 	}

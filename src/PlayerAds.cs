@@ -218,9 +218,9 @@ public class PlayerAds : IDisposable, IProfileComponent
         var entry = WatchingEntry;
         var template = WatchingTemplate;
 
-        // Analytics and stats need only the template, so a success with no active entry is still
-        // counted. Negative durations are reported as 0.
-        if (result == AdsResult.Success && template != null)
+        // A success is counted even with no offer active, with a duration of 0 and no reward id then.
+        // Negative durations are reported as 0.
+        if (result == AdsResult.Success)
         {
             int duration = template != null ? template.EventDuration : 0;
             String rewardId = template != null && template.Reward != null ? template.Reward.id : null;
@@ -605,5 +605,6 @@ public class PlayerAds : IDisposable, IProfileComponent
 
     public void Dispose()
     {
+        App.Instance.Ads.OnAdResult.RemoveListener(OnVideoReward);
     }
 }

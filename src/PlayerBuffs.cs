@@ -88,6 +88,7 @@ public class PlayerBuffs : IDisposable, IProfileComponent
             if (buff != null)
             {
                 buff.Update(template, overrideSecondsRemaining);
+                playerProfile.MarkDirty();
             }
         }
     }

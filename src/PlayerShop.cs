@@ -135,7 +135,10 @@ public class PlayerShop : IDisposable, IProfileComponent
     {
         //Use a weighted picker to choose a potential candidate.
         var potentialShopItemSelection = GameConfigHandler.Instance.Data.ShopItems
-                                                          .Where(si => profile.Stats.CheckConditions(si.VisibleRequirement) && si.Duration>0 && !IsShopItemActive(si));
+                                                          .Where(si => profile.Stats.CheckConditions(si.VisibleRequirement) && si.Duration>0 && !IsShopItemActive(si)
+                                                                 // A bundle held back for an active subscription would not show, so it is not picked.
+                                                                 && !si.IapChest.Where(ic => ic != null).SelectMany(ic => ic.chest.Rewards).OfType<SubscriptionReward>()
+                                                                       .Any(sub => App.Instance.Profile.Subscriptions.IsSubscriptionConfigActive(sub.subscriptionConfig_id)));
 
         ShopItemTemplate selectedItem = GameSessionModel.SelectWeighted(potentialShopItemSelection, (template => template.Weighting));
 
@@ -345,7 +348,7 @@ public class PlayerShop : IDisposable, IProfileComponent
     private bool IsShopItemActive(ShopItemTemplate template)
     {
         /* Not to offer bundles that already have an active subscription */
-        var subscriptionRewards = template.IapChest.SelectMany(ic => ic.chest.Rewards).OfType<SubscriptionReward>();
+        var subscriptionRewards = template.IapChest.Where(ic => ic != null).SelectMany(ic => ic.chest.Rewards).OfType<SubscriptionReward>();
         if (subscriptionRewards.Any())
         {
             if (subscriptionRewards.Any(sub => App.Instance.Profile.Subscriptions.IsSubscriptionConfigActive(sub.subscriptionConfig_id)))

@@ -312,7 +312,11 @@ public class VehicleModel : BaseModel<VehicleProfileTO, IVehicleController>, ICo
 		{
 			// Clamped to the last entry: with 3 levels, upgrade level 5 uses index 2.
 			int buffLevel = Mathf.Min(GetUpgradeLevel(Template.levelSystem.buffUpgrade), Template.levelSystem.buffLevels.Length - 1);
-			Buffs.AddBuff(Template.levelSystem.buffLevels[buffLevel]);
+			// A locked buff upgrade (level -1) gives no level buff, as a locked hardpoint gives no weapon.
+			if (buffLevel >= 0)
+			{
+				Buffs.AddBuff(Template.levelSystem.buffLevels[buffLevel]);
+			}
 		}
 	}
 

@@ -95,6 +95,11 @@ public class AdsAndRewardsTests : TestData
 			RunGameUntil(() => false, 2);
 			Assert.DoesNotContain("[Watch]", PlayerHost.Screen());
 			Assert.Equal(PlayerAds.TriggerVideoEventResult.ERROR_NoAvailableEvents, Profile.Videos.TriggerVideoEvent(VideoEventType.OnMainMenu));
+
+			// A video watched with no offer active (one that ran out while its prompt was up) still counts.
+			Assert.True(Profile.Videos.WatchVideo());
+			Assert.True(RunGameUntil(() => !App.Instance.Ads.IsPlayingAd(AdsType.RewardedVideo), 5));
+			Assert.Equal(3, Profile.Stats.Get(StatType.VideoAdsWatched, StatScopeType.Global));
 		}
 	}
 

@@ -167,6 +167,19 @@ public class ProfileCallsTests : TestData
 			skins.PopulateFromTO(saved);
 			Assert.True(skins.IsSkinUnlocked(gold));
 			Assert.Equal(4, skins.UnlockedSkins.Count());
+
+			// A new config keeps the owned car's default skin, also one no longer unlocked for everyone.
+			SkinConfig red = GameConfigHandler.Instance.Data.GetSkinConfigById("skin_starter_red");
+			red.autoUnlock = false;
+			try
+			{
+				GameConfigHandler.Instance.Reload();
+				Assert.True(skins.IsSkinUnlocked(red));
+			}
+			finally
+			{
+				red.autoUnlock = true;
+			}
 			EngineLoop.Quit();
 		}
 	}
@@ -243,9 +256,11 @@ public class ProfileCallsTests : TestData
 				PlayerBuffTemplate fastFuel = config.Data.GetPlayerBuffTemplateById("buff_fast_fuel");
 				PlayerBuffTemplate doubleXp = config.Data.GetPlayerBuffTemplateById("buff_double_xp");
 
-				// Stacking: the second one extends the first (1800 s each).
+				// Stacking: the second one extends the first (1800 s each), and the extension is to be saved.
 				buffs.AddBuff(fastFuel);
+				App.Instance.ProfileUtil.Save();
 				buffs.AddBuff(fastFuel);
+				Assert.True(App.Instance.ProfileUtil.NeedsSaving);
 				PlayerBuff buff = Assert.Single(buffs.FindByTag(fastFuel.Tag));
 				Assert.Equal(clock.Now.AddSeconds(3600), buff.EndTime);
 				buffs.AddBuff(doubleXp);

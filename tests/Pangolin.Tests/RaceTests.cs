@@ -46,6 +46,8 @@ public class RaceTests : TestData
 			int coins = Get(ResourceType.SoftCurrency1);
 			int xp = Get(ResourceType.Xp);
 
+			// A quick double tap: the second tap, in the same frame, spends no second key.
+			Assert.True(PlayerHost.Tap("Play"));
 			GameSessionModel session = TapPlay();
 			Assert.Equal(keys - 1, Get(ResourceType.SoftCurrency2));
 			Assert.True(RunGameUntil(() => PlayerHost.Screen().Contains("secs"), 5));

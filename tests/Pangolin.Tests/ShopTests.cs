@@ -266,6 +266,36 @@ public class ShopTests : TestData
 	}
 
 	[Fact]
+	public void ATimedBundleOfAnActiveSubscriptionIsNotPicked()
+	{
+		using (GameServerHost.Start(port))
+		{
+			StartAtMainMenu(port);
+			ShopItemTemplate bundle = GameConfigHandler.Instance.Data.ShopItems.Find(si => si.Id == "shop_starter_bundle");
+			string[] chests = bundle.IapChest_id;
+			// The bundle sells the VIP subscription, and names a chest the config no longer has.
+			bundle.IapChest_id = new[] { "iap_gone", "iap_vip_sub" };
+			try
+			{
+				long now = ServerTime.Instance.GetCurrentTimeLongMs();
+				Profile.Subscriptions.AddSubscription(new SubscriptionReward
+				{
+					subscriptionConfig_id = "sub_vip", orderId = "order-a",
+					subscriptionStartTimestamp = now, subscriptionExpiryTimestamp = now + 86400000L
+				});
+				Profile.Shop.RefreshShop();
+				Assert.DoesNotContain(bundle, Profile.Shop.GetActiveShopItems());
+				Assert.False(Profile.Shop.NewOffersAvailable);
+				Assert.Equal(DateTime.MinValue, Profile.Shop.GetExpiryTime(bundle));
+			}
+			finally
+			{
+				bundle.IapChest_id = chests;
+			}
+		}
+	}
+
+	[Fact]
 	public void ALockedItemShowsItsLockUntilItsRequirementHolds()
 	{
 		using (GameServerHost.Start(port))
