@@ -62,7 +62,7 @@ public class PlayerSkins : IDisposable, IProfileComponent
         var userProfile = new UserProfileTO();
         // The owned vehicles go with it, so their default skins are derived again.
         userProfile.Vehicles = profile.AvailableVehicles.Select(id => new VehicleProfileTO { Template = id }).ToArray();
-        // A round trip through an empty transfer object drops ids with no config and re-derives
+        // A round trip through a fresh transfer object drops ids with no config and re-derives
         // the auto-unlocked set from the new config.
         this.PopulateToTO(userProfile);
         this.PopulateFromTO(userProfile);
