@@ -14,7 +14,7 @@ public class EventTests : TestData
 	private readonly StringWriter log = new StringWriter();
 	private readonly TextWriter consoleLog = EngineLoop.Log;
 	private Action restoreConfig = () => { };
-	private readonly LeagueRoomTemplate tier1 = GameConfigHandler.Instance.Data.LeagueRoomDatabase[0];
+	private readonly LeagueRoomTemplate tier1 = GameConfigHandler.Instance.BakedConfig.LeagueRoomDatabase[0];
 	private readonly long bossScore;
 
 	public EventTests()
