@@ -189,9 +189,9 @@ namespace MelvaRa
 		
 		public void SetCurrentInput(iSAStereoInput input)
 		{
-			var isPermissionGranted = input is SAStereoInputAppMusic;
-			GameObjectUtils.SetActiveIfExists (AppleMusicInputButtonImage, isPermissionGranted);
-			GameObjectUtils.SetActiveIfExists (InGameMusicInputButtonImage, !isPermissionGranted);
+			var isAppMusicInput = input is SAStereoInputAppMusic;
+			GameObjectUtils.SetActiveIfExists (AppleMusicInputButtonImage, isAppMusicInput);
+			GameObjectUtils.SetActiveIfExists (InGameMusicInputButtonImage, !isAppMusicInput);
 		}
 		
 		private void SetDisplayType(eDisplayState displayState)
