@@ -278,7 +278,7 @@ namespace MelvaRa
         /// deactivate the old input and activate the new one. With a time of 0 the swap happens in
         /// the same frame.
         /// </summary>
-        IEnumerator DoInputChange(iSAStereoInput input,float time = 2f )
+        IEnumerator DoInputChange(iSAStereoInput input,float time = TIME_TO_CHANGE_INPUT )
         {
             Logger.LogCh(LogCh, "Starting input change ", input, "over time=", time);
 
