@@ -16,8 +16,7 @@ namespace MelvaRa
 		/// </summary>
 		public static AppMusicScriptableObject LoadAppMusic()
 		{
-			var appMusic = Resources.Load<AppMusicScriptableObject>("RadioTracks/StereoStations");
-			return appMusic;
+			return Resources.Load<AppMusicScriptableObject>("RadioTracks/StereoStations");
 		}
 	}
 

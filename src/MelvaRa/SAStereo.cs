@@ -93,9 +93,7 @@ namespace MelvaRa
         public static SAStereo CreateInstance()
         {
             var go = new GameObject("STEREO");
-            var sa = go.AddComponent<SAStereo>();
-
-            return sa;
+            return go.AddComponent<SAStereo>();
         }
 
         private IEnumerator Create()

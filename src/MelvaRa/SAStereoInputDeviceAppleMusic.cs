@@ -33,8 +33,7 @@ namespace MelvaRa
 		public override Boolean IsAvailable()
 		{
 			// Offered only when running as the iOS player.
-			bool isAvailable = Application.platform == RuntimePlatform.IPhonePlayer;
-			return isAvailable;
+			return Application.platform == RuntimePlatform.IPhonePlayer;
 		}
 
 		public override String InputName()
