@@ -7,8 +7,8 @@ namespace com.torvinex.unityui
     {
         /// <summary>
         /// Counts the label from one score to another over duration, formatting each value into
-        /// format's {0} comma-shortened. The DOTween stand-in has no value tweens
-        /// (DOTween.To), so the label shows from until the tween ends and then shows to.
+        /// format's {0} comma-shortened. The label shows from until the tween ends and then
+        /// shows to.
         /// </summary>
         public static Tween DoCountScore(this Text label, long from, int to, float duration, string format)
         {
