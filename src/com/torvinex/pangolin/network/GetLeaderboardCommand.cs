@@ -52,7 +52,7 @@ namespace com.torvinex.pangolin.network {
 		protected override void HandleResponse(GetLeaderboardResp response) {
 			Players = response.Players;
 			// The server sends -1 when there is no position; this is exposed as null.
-			MyPosition = response.MyPosition == -1 ? (int?)null : (int?)response.MyPosition;
+			MyPosition = response.MyPosition == -1 ? (int?)null : response.MyPosition;
 		}
 
 		/// <summary>
