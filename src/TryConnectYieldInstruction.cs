@@ -10,9 +10,9 @@ public class TryConnectYieldInstruction : CustomYieldInstruction {
 	DateTime disconnectedTimeoutAt;
 	DateTime connectingTimeoutAt;
 
-	public TryConnectYieldInstruction(NetworkManager networkManager, float connectingTimeout, float timeoutSeconds) {
+	public TryConnectYieldInstruction(NetworkManager networkManager, float disconnectedTimeout, float timeoutSeconds) {
 		this.networkManager = networkManager;
-		disconnectedTimeoutAt = DateTime.UtcNow.AddSeconds(connectingTimeout);
+		disconnectedTimeoutAt = DateTime.UtcNow.AddSeconds(disconnectedTimeout);
 		connectingTimeoutAt = DateTime.UtcNow.AddSeconds(timeoutSeconds);
 	}
 
