@@ -278,7 +278,7 @@ public class RewardEffects : MonoBehaviour {
         yield return new WaitForSeconds(delay);
 
         // Spawn trail, move to target
-        GameObject activeVFX = Instantiate(rewardSetting.VFXTrailPrefab, transform, false) as GameObject;
+        GameObject activeVFX = Instantiate(rewardSetting.VFXTrailPrefab, transform, false);
         var activeAutoKill = activeVFX.AddComponent<AutoKillParticles>();
         activeVFX.transform.position = origin.position;
 
@@ -308,7 +308,7 @@ public class RewardEffects : MonoBehaviour {
     {
         if (explodeVFX != null)
         {
-            var explodeInstance = Instantiate(explodeVFX, transform, false) as GameObject;
+            var explodeInstance = Instantiate(explodeVFX, transform, false);
             // The explosion appears where the trail is when the tween completes, which is the
             // target after a full flight.
             explodeInstance.transform.position = activeVFX.transform.position;

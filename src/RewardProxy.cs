@@ -118,11 +118,11 @@ public class RewardProxy : MonoBehaviour
     /// </summary>
     private void DisableAllRewards()
     {
-        GameObjectUtils.SetActiveIfExists((Component)RewardResourceSymbol, false);
-        GameObjectUtils.SetActiveIfExists((Component)RewardBoostItem, false);
-        GameObjectUtils.SetActiveIfExists((Component)RewardDrone, false);
-        GameObjectUtils.SetActiveIfExists((Component)sprayCanItem, false);
-        GameObjectUtils.SetActiveIfExists((Component)subscriptionInfo, false);
+        GameObjectUtils.SetActiveIfExists(RewardResourceSymbol, false);
+        GameObjectUtils.SetActiveIfExists(RewardBoostItem, false);
+        GameObjectUtils.SetActiveIfExists(RewardDrone, false);
+        GameObjectUtils.SetActiveIfExists(sprayCanItem, false);
+        GameObjectUtils.SetActiveIfExists(subscriptionInfo, false);
     }
 
     private void Set(CurrencyReward reward)
@@ -188,7 +188,7 @@ public class RewardProxy : MonoBehaviour
         // The boost symbol is only activated when a template is given.
         if (playerBuff != null && resourceBoostSymbol)
         {
-            GameObjectUtils.SetActiveIfExists((Component)resourceBoostSymbol, true);
+            GameObjectUtils.SetActiveIfExists(resourceBoostSymbol, true);
             resourceBoostSymbol.Set(playerBuff);
         }
     }
@@ -200,7 +200,7 @@ public class RewardProxy : MonoBehaviour
     {
         if (canItem != null)
         {
-            GameObjectUtils.SetActiveIfExists((Component)canItem, true);
+            GameObjectUtils.SetActiveIfExists(canItem, true);
             canItem.Setup(skin);
             canItem.SetState(SprayCanItem.State.Available);
         }
@@ -210,7 +210,7 @@ public class RewardProxy : MonoBehaviour
     {
         if (rewardDrone != null)
         {
-            GameObjectUtils.SetActiveIfExists((Component)rewardDrone, true);
+            GameObjectUtils.SetActiveIfExists(rewardDrone, true);
             // Shows the next star level. A drone at star level 2 is shown at level 3.
             int level = App.Instance.Profile.Garage.GetStarLevel(drone) + 1;
             rewardDrone.Setup(drone, level, 1, false, false, null);
@@ -245,7 +245,7 @@ public class RewardProxy : MonoBehaviour
 
     static private void SetOn(SubscriptionInfo info, SubscriptionReward subscriptionReward) {
         if (info && info) {
-            GameObjectUtils.SetActiveIfExists((Component) info, true);
+            GameObjectUtils.SetActiveIfExists(info, true);
             info.Setup(subscriptionReward);
         }
     }
