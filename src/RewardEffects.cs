@@ -257,9 +257,8 @@ public class RewardEffects : MonoBehaviour {
         if (resourceType == ResourceType.NA)
             yield break;
 
-        ResourceType type = resourceType;
         RewardSetting rewardSetting = null;
-        if (!RewardsMap.TryGetValue(type, out rewardSetting))
+        if (!RewardsMap.TryGetValue(resourceType, out rewardSetting))
             yield break;
 
         if (rewardSetting == null)

@@ -108,8 +108,7 @@ public class RewardProxy : MonoBehaviour
 
     private T CloneReward<T>(T prefab) where T : Component 
     {
-        var currSymbol = Instantiate(prefab);
-        return currSymbol;
+        return Instantiate(prefab);
     }
 
     /// <summary>

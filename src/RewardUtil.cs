@@ -23,9 +23,7 @@ public static class RewardUtil
     public static int GetModifiedRewardAmount(this CurrencyReward reward, int playerLevel)
     {
         PlayerLevelTemplate template = GameConfigHandler.Instance.GetPlayerLevel(playerLevel);
-        int amount = GetModifiedRewardAmount(reward, template);
-
-        return amount;
+        return GetModifiedRewardAmount(reward, template);
     }
 
     public static int GetModifiedRewardAmount(this CurrencyReward reward, PlayerLevelTemplate levelTemplate)
