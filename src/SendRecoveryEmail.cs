@@ -14,7 +14,7 @@ public class SendRecoveryEmail : MonoBehaviour
             { "ProfileName", profile.Name },
             { "Clide", profile.GetServerOrLocalClide() },
             { "Device", SystemInfo.deviceModel },
-            { "Version", "1.14.0.3540"},
+            { "Version", BuildConfig.Version},
             { "Language", DeviceSettings.Language },
             { "League", profile.LeagueTier.ToString() }
         };
