@@ -126,9 +126,9 @@ public class PlayerProfileUtil
     /// </summary>
     public void CreateNewPlayer()
     {
-        var til = NewPlayerUtil.CreateFreshProfileTo(GameConfigHandler.Instance);
+        var profileTO = NewPlayerUtil.CreateFreshProfileTo(GameConfigHandler.Instance);
         Profile = new PlayerProfile();
-        Profile.PopulateFromTO(til);
+        Profile.PopulateFromTO(profileTO);
         Profile.MarkDirty(false, false);
     }
 
@@ -169,11 +169,11 @@ public class PlayerProfileUtil
         if (File.Exists(saveFileName))
         {
             var bytes = File.ReadAllBytes(saveFileName);
-            var til = raksha.ProtoInput.FromBytes<UserProfileTO>(bytes, null);
+            var profileTO = raksha.ProtoInput.FromBytes<UserProfileTO>(bytes, null);
 
             // Assigning here disposes the previous profile even if this load then fails.
             Profile = new PlayerProfile();
-            if (!Profile.PopulateFromTO(til))
+            if (!Profile.PopulateFromTO(profileTO))
             {
                 var savedContents = System.Text.Encoding.UTF8.GetString(bytes);
                 Logger.ErrorCh(LogCategory.save, 26, "Loaded save file, but failed to populate from ProfileTO. bytes len:" + bytes.Length +
@@ -226,9 +226,9 @@ public class PlayerProfileUtil
 
     private void CreateAutoPlayProfile()
     {
-        var til = NewPlayerUtil.CreateFreshProfileTo(GameConfigHandler.Instance);
+        var profileTO = NewPlayerUtil.CreateFreshProfileTo(GameConfigHandler.Instance);
         Profile = new PlayerProfile();
-        Profile.PopulateFromTO(til);
+        Profile.PopulateFromTO(profileTO);
         Profile.MarkDirty(false, false);
         // Range's int maximum is exclusive, so the suffix is always seven digits.
         Profile.Name = "AutoPlay_" + UnityEngine.Random.Range(1000000, 9999999);
