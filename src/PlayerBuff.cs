@@ -37,8 +37,7 @@ public class PlayerBuff
         StartTime = ServerTime.Instance.GetCurrentTime();
         // When the override is null, the template's seconds are used. For example, 90 gives 1
         // minute 30 seconds.
-        TimeSpan duration = new TimeSpan(0,0,durationSecondsOverride ?? buffTemplate.DurationSeconds);
-        Duration = duration;
+        Duration = new TimeSpan(0,0,durationSecondsOverride ?? buffTemplate.DurationSeconds);
     }
 
 
