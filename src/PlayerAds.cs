@@ -243,7 +243,7 @@ public class PlayerAds : IDisposable, IProfileComponent
         if (result == AdsResult.Success 
             && entry != null && template != null && template.Reward != null)
         {
-            PlayerProfile.AwardChestResult chestResult = Profile.AwardChest(template.Reward, true, true);
+            Profile.AwardChest(template.Reward, true, true);
         }
 
         // If a video was completed, reset the event so it's no longer active
