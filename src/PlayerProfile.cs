@@ -90,7 +90,7 @@ public class PlayerProfile : IDisposable
         Components.Add(Stats = new PlayerStats(this));
         // The parts go in order into major, minor, bugfix and build. A missing part falls back to
         // 0 through ElementAtOrDefault.
-        var parsedVersion = VersionCompare.ParseVersion("1.14.0.3540");
+        var parsedVersion = VersionCompare.ParseVersion(BuildConfig.Version);
         Stats.Add(StatType.ClientVersionMajor, parsedVersion.ElementAtOrDefault(0), null);
         Stats.Add(StatType.ClientVersionMinor, parsedVersion.ElementAtOrDefault(1), null);
         Stats.Add(StatType.ClientVersionBugfix, parsedVersion.ElementAtOrDefault(2), null);

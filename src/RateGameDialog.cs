@@ -91,7 +91,7 @@ public class RateGameDialog : BaseDialog
         PlayerProfile playerProfile = App.Instance.Profile;
         SendMail(
             string.Format(Lang.Tran("feedback-report-subject", "Feedback Report: {0}"), playerProfile.GetServerOrLocalClide()),
-            string.Format(Lang.Tran("feedback-report-body", "Hi! \n\nI have some feedback regarding Fastlane:\n\n<enter feedback here>\n\nSincerely, \n{0}. \n\nPlease do not write below this line \n________________________________________________________________________ \nClide: {1}\nDevice: {2}\nVersion: {3}\nLanguage: {4}\nLeague: {5}\n"), playerProfile.Name, playerProfile.GetServerOrLocalClide(), SystemInfo.deviceModel, "1.14.0.3540", DeviceSettings.Language, playerProfile.LeagueTier));
+            string.Format(Lang.Tran("feedback-report-body", "Hi! \n\nI have some feedback regarding Fastlane:\n\n<enter feedback here>\n\nSincerely, \n{0}. \n\nPlease do not write below this line \n________________________________________________________________________ \nClide: {1}\nDevice: {2}\nVersion: {3}\nLanguage: {4}\nLeague: {5}\n"), playerProfile.Name, playerProfile.GetServerOrLocalClide(), SystemInfo.deviceModel, BuildConfig.Version, DeviceSettings.Language, playerProfile.LeagueTier));
     }
 
     /// <summary>
