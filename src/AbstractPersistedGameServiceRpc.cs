@@ -71,10 +71,10 @@ public abstract class AbstractPersistedGameServiceRpc<ReqType, RespType, Persist
 	/// </summary>
 	public BaseCommsPersistence Save() {
 		PersistedType item = SaveImpl();
-		((BaseCommsPersistence)item).gameConfigVersion = GameConfigVersion;
-		((BaseCommsPersistence)item).langConfigVersion = LangConfigVersion;
-		((BaseCommsPersistence)item).analyticsData = analyticsData;
-		((BaseCommsPersistence)item).clientUtcTimeMs = clientUtcTimeMs;
+		item.gameConfigVersion = GameConfigVersion;
+		item.langConfigVersion = LangConfigVersion;
+		item.analyticsData = analyticsData;
+		item.clientUtcTimeMs = clientUtcTimeMs;
 		return item;
 	}
 
