@@ -1235,10 +1235,10 @@ public class App : MonoBehaviour
         IsGameActive = true;
         Profile.Stats.AddScope(StatScopeType.Race);
 
-        Profile.Stats.Set(StatType.DistanceToBoss, (long)UnityEngine.Random.Range((float)GameConfigHandler.Instance.BalanceConstants.BossMinSpawnInterval, (float)GameConfigHandler.Instance.BalanceConstants.BossMaxSpawnInterval),
+        Profile.Stats.Set(StatType.DistanceToBoss, (long)UnityEngine.Random.Range(GameConfigHandler.Instance.BalanceConstants.BossMinSpawnInterval, GameConfigHandler.Instance.BalanceConstants.BossMaxSpawnInterval),
                           (long current) => { return current <= 0; }, false);
 
-        Profile.Stats.Set(StatType.DistanceToTransformation, (long)UnityEngine.Random.Range((float)GameConfigHandler.Instance.BalanceConstants.TransformationMinSpawnInterval, (float)GameConfigHandler.Instance.BalanceConstants.TransformationMaxSpawnInterval),
+        Profile.Stats.Set(StatType.DistanceToTransformation, (long)UnityEngine.Random.Range(GameConfigHandler.Instance.BalanceConstants.TransformationMinSpawnInterval, GameConfigHandler.Instance.BalanceConstants.TransformationMaxSpawnInterval),
                           (long current) => { return current <= 0; }, false);
     }
 
