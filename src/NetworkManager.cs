@@ -311,14 +311,12 @@ public class NetworkManager {
 			}
 		}
 
-		PlayerProfile profileE = profile;
-
 		//Catch the root case. If you were mid promitping while the new league boss was triumphing, you'll get the promote lock, but not get the spine from the model. 
 		//You would have thought you were supposed to promote at the login screen but not got a new spine. In the case, we'll just set you back to the login scren.
-		if (profileE.LeagueBossKilled)
+		if (profile.LeagueBossKilled)
 		{
 			// A tier 3 profile with the boss killed asks for tier 4.
-			RequestLeaguePromotion(profileE.LeagueTier + 1);
+			RequestLeaguePromotion(profile.LeagueTier + 1);
 		}
 	}
 
