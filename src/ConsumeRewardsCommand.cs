@@ -75,9 +75,7 @@ public class ConsumeRewardsCommand : AbstractPersistedGameServiceRpc<ConsumeRewa
 	}
 
 	public override bool ReceivedError(RpcError error) {
-		bool consumed = base.ReceivedError(error);
-
-		return consumed;
+		return base.ReceivedError(error);
 	}
 
 	public override NetworkRequestSupercedability IsSupercededBy(IPersistedNetworkRequest subsequent)
