@@ -111,7 +111,7 @@ public class ContinueHUD : BaseHUD
 
 	public void OnContinueClicked()
 	{
-		GameSessionModel.ContinueRaceResult result = this.GameSession.ContinueRace(OpTypes.Real);
+		this.GameSession.ContinueRace(OpTypes.Real);
 	}
 
 	public void OnSkipContinueClicked()
