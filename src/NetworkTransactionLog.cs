@@ -54,9 +54,9 @@ public class NetworkTransactionLog {
 		get {
 			if (persistentId == -1) {
 				persistentId = 0;
-				string dir = GetTransactionFilename("persistentId");
-				if (File.Exists(dir)) {
-					var bytes = File.ReadAllBytes(dir);
+				string path = GetTransactionFilename("persistentId");
+				if (File.Exists(path)) {
+					var bytes = File.ReadAllBytes(path);
 					if (bytes.Length >= 8) {
 						persistentId = BitConverter.ToInt64(bytes, 0);
 					}
@@ -67,9 +67,9 @@ public class NetworkTransactionLog {
 		set {
 			if (persistentId != value) {
 				persistentId = value;
-				string dir = GetTransactionFilename("persistentId");
+				string path = GetTransactionFilename("persistentId");
 				var bytes = BitConverter.GetBytes(persistentId);
-				File.WriteAllBytes(dir, bytes);
+				File.WriteAllBytes(path, bytes);
 			}
 		}
 	}
