@@ -155,8 +155,8 @@ public class NetworkTransactionLog {
 						DiscardItem(id);
 					}
 				}
-			} catch (Exception exceptor) {
-				Logger.ErrorCh("comms", 24, "Failed to restore transaction log item", id, cmdType, "from file", file, exceptor.Message, exceptor.StackTrace);
+			} catch (Exception exception) {
+				Logger.ErrorCh("comms", 24, "Failed to restore transaction log item", id, cmdType, "from file", file, exception.Message, exception.StackTrace);
 				DiscardItem(id);
 				continue;
 			}
