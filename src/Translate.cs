@@ -85,15 +85,15 @@ public class Translate : MonoBehaviour
 		}
 	}
 
-	private void SetTranslation(string textText)
+	private void SetTranslation(string translation)
 	{
-		lastTranslation = textText;
+		lastTranslation = translation;
 		if (!Text)
 		{
 			Text = GetComponent<Text>();
 		}
 
-		Text.text = textText;
+		Text.text = translation;
 	}
 
 	/// <summary>
