@@ -243,7 +243,7 @@ public class RewardProxy : MonoBehaviour
     }
 
     static private void SetOn(SubscriptionInfo info, SubscriptionReward subscriptionReward) {
-        if (info && info) {
+        if (info) {
             GameObjectUtils.SetActiveIfExists(info, true);
             info.Setup(subscriptionReward);
         }
