@@ -125,7 +125,7 @@ namespace com.torvinex.pangolin.model {
             yield return coroutineRunner.StartProfiledCoroutine("GlobalLeaderboardFetch", currentCommand.Fetch());
             LastError = currentCommand.Error;
             // Runs even when no players came back; a null MyPosition clears the server position.
-            SetMyServerPosition(currentCommand.MyPosition.HasValue ? (int?) currentCommand.MyPosition.Value : null);
+            SetMyServerPosition(currentCommand.MyPosition);
 
             // Compute the player's position
             if (currentCommand.Players != null && currentCommand.Players.Length > 0) {
