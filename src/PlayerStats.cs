@@ -93,7 +93,7 @@ public class PlayerStats : IDisposable, IProfileComponent
     /// </summary>
     public bool CheckConditions(StatCondition[] conditions, TestTypes testTypes = TestTypes.And)
     {
-        bool pass = (testTypes == TestTypes.And) ? true : false;
+        bool pass = testTypes == TestTypes.And;
 
         for (int i = 0; i < conditions.Length; ++i)
         {
