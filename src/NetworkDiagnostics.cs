@@ -74,7 +74,7 @@ public class NetworkDiagnostics : MonoBehaviour
 			return;
 		}
 		int bottomAreaHeight = 100;
-		int yPos = 12;
+		int lineHeight = 12;
 
 		// Create the background box.
 		var labelRect = new Rect(0, Screen.height - bottomAreaHeight, Screen.width, bottomAreaHeight);
@@ -88,7 +88,7 @@ public class NetworkDiagnostics : MonoBehaviour
 		GUI.Label(labelRect, string.Format("State={0}", network.State.ToString()));
 
 		// Advance one line.
-		labelRect.y += yPos;
+		labelRect.y += lineHeight;
 		GUI.Label(labelRect, string.Format("HaveDoneInitialSync={0}", network.HaveDoneInitialSync.ToString()));
 
 		if (network.State == NetworkManager.NetworkState.Disconnected)
@@ -97,22 +97,22 @@ public class NetworkDiagnostics : MonoBehaviour
 			double sec = (network.LastConnectionAttemptTime.Add(network.MininumConnectionAttemptWait) - DateTime.UtcNow).TotalSeconds;
 
 			// Advance one line.	
-			labelRect.y += yPos;
+			labelRect.y += lineHeight;
 			GUI.Label(labelRect, string.Format("Next connection attempt {0}s", sec));
 
 		}
 		else if (network.State == NetworkManager.NetworkState.Connected)
 		{
 			// Advance one line.
-			labelRect.y += yPos;
+			labelRect.y += lineHeight;
 			GUI.Label(labelRect, string.Format("Connected to {0}", network.ConnectionProvider.Services.Config.NetConfig.host));
 
 			// Advance one line.
-			labelRect.y += yPos;
+			labelRect.y += lineHeight;
 			GUI.Label(labelRect, string.Format("Requests to send {0}", network.NetworkRequests.Count));
 
 			// Advance one line.
-			labelRect.y += yPos;
+			labelRect.y += lineHeight;
 			GUI.Label(labelRect, string.Format("Awaiting responses {0}", network.AwaitingResponses.Count));
 		}
 	}
